@@ -1,0 +1,5 @@
+public class FeedbackLineData
+{
+	public RankType Type;
+	public int Distance;
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FreeGachaTicketController : MonoBehaviour {
+    [SerializeField] Button orgGachaButton;
+    [SerializeField] Button ticketButton;
+    [SerializeField] Text tickCountText;
+	
+	void Update () {
+        int count = NetExtension.GetInvenItemCount(Net_ST.I, 8);
+        orgGachaButton.gameObject.SetActive(count <= 0);
+        ticketButton.gameObject.SetActive(count > 0);
+        tickCountText.text = count.ToString();
+	}
+}

@@ -1,0 +1,165 @@
+using System;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Spine.Unity;
+using Spine;
+using UnityEngine.Rendering;
+using DG.Tweening;
+
+/// <summary>
+/// Draws a sprite shadow under a target and shrinks it as the target rises above the height it had
+/// when the shadow was added.
+/// </summary>
+public class ShadowBehaviour : MonoBehaviour
+{
+    /// <summary>
+    /// Reuses an existing ShadowBehaviour on the object, so calling this again updates its settings
+    /// and builds or reuses the shadow rather than adding a second component.
+    /// </summary>
+    public static void Initialize(GameObject go, Transform targetPosition, Renderer renderer, Vector2 positionOffset, float scaleFactor)
+    {
+        ShadowBehaviour shadowBehaviour = go.GetOrAddComponent<ShadowBehaviour>();
+        shadowBehaviour.TargetPosition = targetPosition;
+        shadowBehaviour.TargetRenderer = renderer;
+        shadowBehaviour.PositionOffset = positionOffset;
+        shadowBehaviour.ScaleFactor = scaleFactor;
+        shadowBehaviour.AddShadow();
+    }
+
+    public Transform TargetPosition;
+    public Renderer TargetRenderer;
+    public Vector2 PositionOffset;
+    public float ScaleFactor;
+
+    SpriteRenderer _shadowRenderer;
+    SpriteRenderer _activateShadowRenderer;
+
+    readonly float HideDuration = 0.3f;
+    float _startY;
+    DG.Tweening.Tween _hideTween;
+
+    protected void OnEnable()
+    {
+        // Re-enabling cancels any fade started by Remove and restores full opacity, so a shadow
+        // faded out before disabling comes back visible.
+        if (TargetRenderer != null)
+        {
+            if (_hideTween != null)
+            {
+                _hideTween.Kill();
+            }
+            if (_shadowRenderer == null)
+            {
+                AddShadow();
+            }
+            if (_shadowRenderer != null)
+            {
+                _shadowRenderer.color = Color.white;
+            }
+        }
+    }
+
+    public void AddShadow()
+    {
+        // The current height becomes the baseline, so a shadow added mid-jump treats that height
+        // as ground.
+        _startY = TargetPosition.localPosition.y;
+        GameObject shadowGo;
+        // The sprite child is created only once; later calls reuse it after Remove has cleared the
+        // active reference.
+        if (_activateShadowRenderer != null)
+        {
+            _shadowRenderer = _activateShadowRenderer;
+            shadowGo = _activateShadowRenderer.gameObject;
+        }
+        else
+        {
+            shadowGo = gameObject.AddChild();
+            shadowGo.name = "Shadow";
+            SpriteRenderer sr = shadowGo.AddComponent<SpriteRenderer>();
+            sr.sprite = AssetBundleManager.LoadGameResource<Sprite>("common_shadow_item");
+            sr.sortingLayerID = TargetRenderer.sortingLayerID;
+            // One order below the target keeps the shadow drawn behind it on the same sorting
+            // layer.
+            sr.sortingOrder = TargetRenderer.sortingOrder - 1;
+            _shadowRenderer = sr;
+            _activateShadowRenderer = sr;
+        }
+        // ScaleFactor is added to 1, so a factor of -0.8 gives a shadow 0.2 times as wide as the
+        // sprite.
+        shadowGo.transform.localScale = new Vector3(1 + ScaleFactor, 1, 1);
+        shadowGo.transform.localPosition = PositionOffset;
+    }
+
+    public void Remove()
+    {
+        if (_shadowRenderer == null)
+        {
+            return;
+        }
+        SpriteRenderer shadowRenderer = _shadowRenderer;
+        // The renderer is captured locally so the fade keeps acting on it even after the field is
+        // cleared or reassigned.
+        _hideTween = DG.Tweening.DOTween.ToAlpha(
+            () => shadowRenderer.color,
+            p => shadowRenderer.color = p,
+            0,
+            HideDuration
+        ).SetUpdate(UpdateType.Fixed).OnComplete(() =>
+        {
+            // Clearing the field stops FixedUpdate from rescaling a faded shadow; the child object
+            // itself stays for reuse.
+            _shadowRenderer = null;
+        });
+    }
+
+    protected void FixedUpdate()
+    {
+        if (_shadowRenderer == null)
+        {
+            return;
+        }
+        // Height is measured in local units from the baseline; each unit risen reduces the factor
+        // by 1.
+        float diffY = TargetPosition.localPosition.y - _startY;
+        // At a rise of 1 or more the factor is zero or negative, which collapses or mirrors the
+        // shadow.
+        float factor = 1 - diffY;
+        _shadowRenderer.gameObject.transform.localScale = new Vector3((1 + ScaleFactor) * factor, (1 + ScaleFactor) * factor, 1);
+    }
+}
+
+/// <summary>
+/// Keeps an object at a fixed offset from a target and deactivates it once it reaches LimitY.
+/// </summary>
+public class WallFollowBehaviour : MonoBehaviour
+{
+    public static void Initialize(GameObject go, Transform targetTf, Vector3 positionOffset, float limitY)
+    {
+        WallFollowBehaviour cwb = go.GetOrAddComponent<WallFollowBehaviour>();
+        cwb.TargetTf = targetTf;
+        cwb.PositionOffset = positionOffset;
+        cwb.LimitY = limitY;
+        // Runs one step at once so the object is placed, and possibly hidden, without waiting for
+        // the next physics tick.
+        cwb.FixedUpdate();
+    }
+
+    public Transform TargetTf;
+    public Vector3 PositionOffset;
+    public float LimitY;
+
+    protected void FixedUpdate()
+    {
+        if (TargetTf != null)
+        {
+            transform.position = TargetTf.position + PositionOffset;
+        }
+        // The check also runs when the target is null, so an object without a target still hides
+        // at the limit.
+        if (transform.position.y >= LimitY)
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public class MapBackground
+{
+	public int Id;
+	public string Name;
+	public BackgroundData[] Backgrounds;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SceneObject : MonobehaviourCoroutineEvent
+{
+	protected void OnEnable()
+	{
+		G.SetActiveSceneObject (this);
+	}
+}
