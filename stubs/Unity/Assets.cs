@@ -1,0 +1,337 @@
+// Stand-in for Unity (UnityEngine): assets and loading: Resources, TextAsset, AssetBundle, WWW and the
+// asset types (Sprite, Texture2D, Material, Font, AudioClip ...). Not Unity itself. Resources.Load reads
+// the game's data files from the Resources folder beside the program; art, sound and prefabs are blank
+// placeholders of the type asked for, and asset bundles are placeholder files whose assets are blanks.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] m_Bytes;
+        public TextAsset() : this(string.Empty) { }
+        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? string.Empty); }
+        internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
+        public string text
+        {
+            get
+            {
+                var s = Encoding.UTF8.GetString(m_Bytes);
+                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+            }
+        }
+        public byte[] bytes { get { return m_Bytes; } }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
+
+        /// <summary>The folder that plays the part of the game's Resources folders.</summary>
+        public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        internal static string FindFile(string path)
+        {
+            string full = Path.Combine(Root, path);
+            if (File.Exists(full)) return full;
+            string dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir)) return null;
+            string prefix = Path.GetFileName(full) + ".";
+            return Directory.GetFiles(dir).Where(f => Path.GetFileName(f).StartsWith(prefix, StringComparison.Ordinal)
+                && Path.GetFileName(f).IndexOf('.', prefix.Length) < 0).OrderBy(f => f).FirstOrDefault();
+        }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
+            {
+                string file = FindFile(path);
+                if (file != null) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+                if (systemTypeInstance == typeof(TextAsset)) return null;
+                systemTypeInstance = typeof(GameObject);
+            }
+            string key = systemTypeInstance.FullName + ":" + path;
+            if (!s_Assets.TryGetValue(key, out var asset) || asset == null)
+                s_Assets[key] = asset = EngineSerializer.CreatePrefab(systemTypeInstance, Path.GetFileName(path));
+            return asset;
+        }
+        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load<T>(path)); }
+        public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
+        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        readonly Object m_Asset;
+        internal ResourceRequest(Object asset) { m_Asset = asset; Complete(); }
+        public Object asset { get { return m_Asset; } }
+    }
+
+    public class AssetBundleRequest : AsyncOperation
+    {
+        readonly Object m_Asset;
+        internal AssetBundleRequest(Object asset) { m_Asset = asset; Complete(); }
+        public Object asset { get { return m_Asset; } }
+        public Object[] allAssets { get { return m_Asset == null ? new Object[0] : new[] { m_Asset }; } }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; Complete(); }
+        public AssetBundle assetBundle { get; private set; }
+    }
+
+    public class AssetBundleManifest : Object
+    {
+        public string[] GetAllAssetBundles() { return new string[0]; }
+        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
+    }
+
+    /// <summary>A bundle read from a placeholder file: every asset asked of it is a blank of the type asked for
+    /// (a bundle holds no manifest).</summary>
+    public class AssetBundle : Object
+    {
+        readonly Dictionary<string, Object> m_Assets = new Dictionary<string, Object>();
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            return File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null;
+        }
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest(LoadFromFile(path)); }
+        public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null ? null : new AssetBundle(); }
+
+        public bool isStreamedSceneAssetBundle { get { return false; } }
+        public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
+        public Object LoadAsset(string name) { return LoadAsset(name, typeof(GameObject)); }
+        public Object LoadAsset(string name, Type type)
+        {
+            if (type == typeof(AssetBundleManifest) || m_Destroyed) return null;
+            string key = type.FullName + ":" + name;
+            if (!m_Assets.TryGetValue(key, out var asset) || asset == null)
+                m_Assets[key] = asset = EngineSerializer.CreatePrefab(type, name);
+            return asset;
+        }
+        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest(LoadAsset(name, typeof(T))); }
+        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(LoadAsset(name, type)); }
+        public Object[] LoadAllAssets() { return m_Assets.Values.ToArray(); }
+        public string[] GetAllAssetNames() { return new string[0]; }
+        public bool Contains(string name) { return true; }
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects) foreach (var a in m_Assets.Values) Engine.DestroyImmediate(a);
+            m_Assets.Clear();
+            m_Destroyed = true;
+        }
+    }
+
+    /// <summary>Reads a local file (a path or file:// address) or fetches an http(s) address; done after the
+    /// read, checked each frame.</summary>
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static readonly HttpClient s_Http = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+        readonly System.Threading.Tasks.Task<byte[]> m_Task;
+        readonly string m_Url;
+        Texture2D m_Texture;
+
+        public WWW(string url) : this(url, (byte[])null) { }
+        public WWW(string url, byte[] postData)
+        {
+            m_Url = url;
+            m_Task = System.Threading.Tasks.Task.Run(() => Fetch(url, postData));
+        }
+        public WWW(string url, WWWForm form) : this(url, form?.data) { }
+
+        static byte[] Fetch(string url, byte[] post)
+        {
+            if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                var response = post == null ? s_Http.GetAsync(url).Result : s_Http.PostAsync(url, new ByteArrayContent(post)).Result;
+                response.EnsureSuccessStatusCode();
+                return response.Content.ReadAsByteArrayAsync().Result;
+            }
+            string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
+            return File.ReadAllBytes(path);
+        }
+
+        public string url { get { return m_Url; } }
+        public bool isDone { get { return m_Task.IsCompleted; } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public override bool keepWaiting { get { return !isDone; } }
+        public string error
+        {
+            get
+            {
+                if (!m_Task.IsCompleted || !m_Task.IsFaulted) return null;
+                var e = m_Task.Exception.GetBaseException();
+                return e is FileNotFoundException || e is DirectoryNotFoundException ? "Couldn't open file " + m_Url : e.Message;
+            }
+        }
+        public byte[] bytes { get { return isDone && !m_Task.IsFaulted ? m_Task.Result : new byte[0]; } }
+        public string text { get { return Encoding.UTF8.GetString(bytes); } }
+        public AssetBundle assetBundle { get { return error == null && isDone ? new AssetBundle { name = Path.GetFileName(m_Url) } : null; } }
+        public Texture2D texture
+        {
+            get
+            {
+                if (m_Texture == null) { m_Texture = new Texture2D(8, 8); m_Texture.LoadImage(bytes); }
+                return m_Texture;
+            }
+        }
+        public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
+        public void Dispose() { }
+        public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? string.Empty).Replace("%20", "+"); }
+        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? string.Empty).Replace("+", " ")); }
+    }
+
+    public class WWWForm
+    {
+        readonly List<string> m_Fields = new List<string>();
+        public void AddField(string fieldName, string value) { m_Fields.Add(Uri.EscapeDataString(fieldName) + "=" + Uri.EscapeDataString(value ?? "")); }
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+        public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", m_Fields)); } }
+    }
+
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color[] m_Pixels;
+        public Texture2D() : this(2, 2) { }
+        public Texture2D(int width, int height) { Resize(width, height); }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+        public bool Resize(int w, int h) { width = w; height = h; m_Pixels = new Color[Math.Max(0, w * h)]; return true; }
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = c; }
+        public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? m_Pixels[y * width + x] : Color.clear; }
+        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
+        public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        /// <summary>Nothing is drawn on the stand-in: the screen reads as black.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Color.black; }
+        /// <summary>Keeps the bytes as they are (no image decoding on the stand-in).</summary>
+        public bool LoadImage(byte[] data) { m_Encoded = data; return data != null && data.Length > 0; }
+        byte[] m_Encoded;
+        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
+        public byte[] EncodeToJPG(int quality) { return m_Encoded ?? new byte[0]; }
+        public byte[] EncodeToPNG() { return m_Encoded ?? new byte[0]; }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public static RenderTexture active { get; set; }
+    }
+
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Sprite() { texture = new Texture2D(100, 100); rect = new Rect(0, 0, 100, 100); pivot = new Vector2(50, 50); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit };
+        }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
+        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+        public Material() { }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { shader = source.shader; color = source.color; }
+        public Shader shader { get; set; }
+        public Texture mainTexture { get; set; }
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public void SetColor(string name, Color value) { m_Colors[name] = value; }
+        public Color GetColor(string name) { return m_Colors.TryGetValue(name, out var c) ? c : Color.white; }
+        public void SetFloat(string name, float value) { m_Floats[name] = value; }
+        public float GetFloat(string name) { return m_Floats.TryGetValue(name, out var f) ? f : 0f; }
+        public bool HasProperty(string name) { return true; }
+        public void SetTexture(string name, Texture value) { mainTexture = value; }
+    }
+
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+
+    public struct CharacterInfo
+    {
+        public int index;
+        public int size;
+        public FontStyle style;
+        public int advance;
+    }
+
+    /// <summary>Nothing is drawn: every glyph is reported half as wide as the font size.</summary>
+    public class Font : Object
+    {
+        public int fontSize { get; set; } = 14;
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size) { return GetCharacterInfo(ch, out info, size, FontStyle.Normal); }
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
+        {
+            info = new CharacterInfo { index = ch, size = size, style = style, advance = Math.Max(1, (size == 0 ? fontSize : size) / 2) };
+            return true;
+        }
+        public bool GetCharacterInfo(char ch, out CharacterInfo info) { return GetCharacterInfo(ch, out info, fontSize); }
+        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
+        public void RequestCharactersInTexture(string characters, int size) { }
+    }
+
+    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+
+    public class AudioClip : Object
+    {
+        public float length { get; set; } = 1f;
+        public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
+        public bool LoadAudioData() { loadState = AudioDataLoadState.Loaded; return true; }
+        public bool UnloadAudioData() { loadState = AudioDataLoadState.Unloaded; return true; }
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; } = 1f;
+        public bool legacy { get; set; }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+
+    public class Mesh : Object { }
+}

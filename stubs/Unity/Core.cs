@@ -1,0 +1,384 @@
+// Stand-in for Unity (UnityEngine): Time, Application, Debug, PlayerPrefs, Input, Screen, SystemInfo,
+// Handheld and the script attributes. Not Unity itself; a plain .NET replacement. Time is advanced by
+// Engine's frame loop; PlayerPrefs are kept in a file under persistentDataPath so they last between runs.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static float s_Time, s_DeltaTime, s_UnscaledTime, s_UnscaledDeltaTime, s_FixedTime, s_FixedAccumulator, s_LevelLoadTime;
+        internal static int s_FrameCount, s_FixedSteps;
+        internal static bool s_InFixedStep;
+
+        public static float time { get { return s_InFixedStep ? s_FixedTime : s_Time; } }
+        public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static float unscaledTime { get { return s_UnscaledTime; } }
+        public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
+        public static float fixedTime { get { return s_FixedTime; } }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+        public static float timeScale { get; set; } = 1f;
+        public static float realtimeSinceStartup { get { return s_UnscaledTime; } }
+        public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
+        public static int frameCount { get { return s_FrameCount; } }
+        public static int captureFramerate { get; set; }
+
+        internal static void BeginFrame(float frame)
+        {
+            s_FrameCount++;
+            s_UnscaledDeltaTime = frame;
+            s_UnscaledTime += frame;
+            s_DeltaTime = Math.Min(frame, maximumDeltaTime) * timeScale;
+            s_Time += s_DeltaTime;
+        }
+
+        internal static void Reset()
+        {
+            s_Time = s_DeltaTime = s_UnscaledTime = s_UnscaledDeltaTime = s_FixedTime = s_FixedAccumulator = s_LevelLoadTime = 0;
+            s_FrameCount = s_FixedSteps = 0;
+            timeScale = 1f;
+        }
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+
+    public enum SystemLanguage
+    {
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
+        Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
+        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
+        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
+    }
+
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        internal static string s_PersistentDataPath;
+
+        public static int targetFrameRate { get; set; } = -1;
+        public static string version { get; set; } = "1.1.9";
+        public static string unityVersion { get { return "5.6.0f3"; } }
+        public static string identifier { get; set; } = "com.example.runner";
+        public static string bundleIdentifier { get { return identifier; } }
+        public static string productName { get; set; } = "Runner";
+        public static string companyName { get; set; } = "Example";
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+        public static bool runInBackground { get; set; }
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data").Replace('\\', '/'); } }
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets").Replace('\\', '/'); } }
+        public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "runner-game-cache").Replace('\\', '/'); } }
+
+        /// <summary>On the stand-in: the folder named by UNITY_PERSISTENT_DATA_PATH, else files/ under the user's local data folder.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (s_PersistentDataPath == null)
+                {
+                    string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+                    if (string.IsNullOrEmpty(path))
+                        path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "runner-game", "files");
+                    s_PersistentDataPath = path.Replace('\\', '/');
+                }
+                Directory.CreateDirectory(s_PersistentDataPath);
+                return s_PersistentDataPath;
+            }
+        }
+
+        public static event LogCallback logMessageReceived;
+        public static event LogCallback logMessageReceivedThreaded;
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+            logMessageReceived?.Invoke(condition, stackTrace, type);
+        }
+
+        /// <summary>Nothing is opened on the stand-in; the address is logged.</summary>
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            Engine.QuitRequested = true;
+        }
+    }
+
+    public static class Debug
+    {
+        static readonly object s_Lock = new object();
+
+        /// <summary>Where the log lines go (the console by default).</summary>
+        public static Action<LogType, string> Writer = (type, text) =>
+        {
+            string prefix = type == LogType.Log ? "" : "[" + type + "] ";
+            Console.WriteLine(prefix + text);
+        };
+
+        public static bool isDebugBuild { get { return false; } }
+
+        static void Write(LogType type, string text, string stack)
+        {
+            lock (s_Lock)
+            {
+                Writer?.Invoke(type, text);
+                Application.RaiseLog(text, stack ?? string.Empty, type);
+            }
+        }
+
+        public static void Log(object message) { Write(LogType.Log, message?.ToString() ?? "Null", null); }
+        public static void Log(object message, Object context) { Log(message); }
+        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message?.ToString() ?? "Null", null); }
+        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+        public static void LogError(object message) { Write(LogType.Error, message?.ToString() ?? "Null", null); }
+        public static void LogError(object message, Object context) { LogError(message); }
+        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
+        public static void LogException(Exception exception, Object context) { LogException(exception); }
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message?.ToString(), null); }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void Break() { }
+    }
+
+    public static class PlayerPrefs
+    {
+        sealed class Store
+        {
+            public Dictionary<string, int> Ints = new Dictionary<string, int>();
+            public Dictionary<string, float> Floats = new Dictionary<string, float>();
+            public Dictionary<string, string> Strings = new Dictionary<string, string>();
+        }
+
+        static readonly object s_Lock = new object();
+        static Store s_Store;
+        static bool s_Dirty;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+        static Store Data
+        {
+            get
+            {
+                if (s_Store == null)
+                {
+                    string path = FilePath;
+                    s_Store = File.Exists(path) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(path), new JsonSerializerSettings()) ?? new Store() : new Store();
+                }
+                return s_Store;
+            }
+        }
+
+        /// <summary>Forgets the loaded values, so that they are read again from persistentDataPath.</summary>
+        internal static void Reload() { lock (s_Lock) { s_Store = null; s_Dirty = false; } }
+
+        static void Remove(string key) { Data.Ints.Remove(key); Data.Floats.Remove(key); Data.Strings.Remove(key); }
+
+        public static void SetInt(string key, int value) { lock (s_Lock) { Remove(key); Data.Ints[key] = value; s_Dirty = true; } }
+        public static void SetFloat(string key, float value) { lock (s_Lock) { Remove(key); Data.Floats[key] = value; s_Dirty = true; } }
+        public static void SetString(string key, string value) { lock (s_Lock) { Remove(key); Data.Strings[key] = value ?? ""; s_Dirty = true; } }
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue) { lock (s_Lock) { return Data.Ints.TryGetValue(key, out var v) ? v : defaultValue; } }
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue) { lock (s_Lock) { return Data.Floats.TryGetValue(key, out var v) ? v : defaultValue; } }
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue) { lock (s_Lock) { return Data.Strings.TryGetValue(key, out var v) ? v : defaultValue; } }
+        public static bool HasKey(string key) { lock (s_Lock) { return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key); } }
+        public static void DeleteKey(string key) { lock (s_Lock) { Remove(key); s_Dirty = true; } }
+        public static void DeleteAll() { lock (s_Lock) { s_Store = new Store(); s_Dirty = true; } }
+
+        public static void Save()
+        {
+            lock (s_Lock)
+            {
+                if (s_Store == null) return;
+                File.WriteAllText(FilePath, JsonConvert.SerializeObject(s_Store, Formatting.Indented, new JsonSerializerSettings()));
+                s_Dirty = false;
+            }
+        }
+
+        internal static void FlushIfDirty() { if (s_Dirty) Save(); }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Mouse0 = 323, Mouse1, Mouse2, Menu = 319
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+        public int tapCount { get; set; }
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Held = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        static readonly List<KeyCode> s_Queued = new List<KeyCode>();
+
+        /// <summary>Stand-in only: the host presses a key; it is down for the next frame and up the frame after.</summary>
+        public static void PressKey(KeyCode key) { lock (s_Queued) s_Queued.Add(key); }
+
+        internal static void BeginFrame()
+        {
+            s_Up.Clear();
+            s_Up.UnionWith(s_Held);
+            s_Held.Clear();
+            s_Down.Clear();
+            lock (s_Queued)
+            {
+                s_Down.UnionWith(s_Queued);
+                s_Queued.Clear();
+            }
+            s_Held.UnionWith(s_Down);
+            s_Up.ExceptWith(s_Down);
+        }
+
+        public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
+        public static bool GetKey(string name) { return Enum.TryParse(name, true, out KeyCode k) && GetKey(k); }
+        public static bool GetKeyDown(string name) { return Enum.TryParse(name, true, out KeyCode k) && GetKeyDown(k); }
+        public static bool GetKeyUp(string name) { return Enum.TryParse(name, true, out KeyCode k) && GetKeyUp(k); }
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        public static bool GetButton(string name) { return false; }
+        public static bool GetButtonDown(string name) { return false; }
+        public static bool GetButtonUp(string name) { return false; }
+        public static float GetAxis(string name) { return 0f; }
+        public static float GetAxisRaw(string name) { return 0f; }
+        public static bool anyKey { get { return s_Held.Count > 0; } }
+        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
+        public static Vector3 mousePosition { get; set; }
+        public static int touchCount { get { return 0; } }
+        public static Touch[] touches { get { return new Touch[0]; } }
+        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+        public static bool multiTouchEnabled { get; set; }
+        public static bool touchSupported { get { return true; } }
+    }
+
+    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 960;
+        public static int height { get; set; } = 1280;
+        public static float dpi { get; set; } = 320f;
+        public static bool fullScreen { get; set; } = true;
+        public static int sleepTimeout { get; set; }
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public static class SystemInfo
+    {
+        static string s_DeviceId;
+
+        /// <summary>Made once on this machine and kept in persistentDataPath.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                if (s_DeviceId == null)
+                {
+                    string path = Path.Combine(Application.persistentDataPath, "device-id");
+                    if (File.Exists(path)) s_DeviceId = File.ReadAllText(path).Trim();
+                    if (string.IsNullOrEmpty(s_DeviceId))
+                    {
+                        s_DeviceId = Guid.NewGuid().ToString("N");
+                        File.WriteAllText(path, s_DeviceId);
+                    }
+                }
+                return s_DeviceId;
+            }
+        }
+        internal static void Reload() { s_DeviceId = null; }
+        public static string deviceModel { get { return "Stand-in device"; } }
+        public static string deviceName { get { return Environment.MachineName; } }
+        public static string operatingSystem { get { return "Android OS 8.0.0 / API-26"; } }
+        public static int systemMemorySize { get { return 4096; } }
+        public static string graphicsDeviceName { get { return "None"; } }
+        public static string processorType { get { return "stand-in"; } }
+    }
+
+    public static class Handheld
+    {
+        public static void Vibrate() { Debug.Log("Handheld.Vibrate"); }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        internal readonly Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+    }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+    [AttributeUsage(AttributeTargets.Method)] public sealed class ImageEffectTransformsToLDR : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+}
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+}
+
+namespace UnityEngine.Scripting
+{
+    public sealed class PreserveAttribute : Attribute { }
+}

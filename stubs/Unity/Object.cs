@@ -1,0 +1,524 @@
+// Stand-in for Unity (UnityEngine): the object model (Object, GameObject, Component, Behaviour,
+// MonoBehaviour, Transform, RectTransform). Not Unity itself; a plain .NET replacement that keeps the
+// hierarchy, the active state and the components, and hands the lifecycle to Engine.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public class Object
+    {
+        static int s_NextId;
+        internal int m_InstanceID = NextId();
+        internal bool m_Destroyed;
+        string m_Name = string.Empty;
+
+        internal static int NextId() { return System.Threading.Interlocked.Increment(ref s_NextId); }
+
+        public HideFlags hideFlags { get; set; }
+
+        public virtual string name
+        {
+            get { return m_Name; }
+            set { m_Name = value ?? string.Empty; }
+        }
+
+        public int GetInstanceID() { return m_InstanceID; }
+
+        internal virtual bool IsAlive { get { return !m_Destroyed; } }
+
+        internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
+
+        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+        public override bool Equals(object other) { return other is Object o ? this == o : other == null && !IsAlive; }
+        public override int GetHashCode() { return m_InstanceID; }
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool xNull = ReferenceEquals(x, null), yNull = ReferenceEquals(y, null);
+            if (xNull && yNull) return true;
+            if (yNull) return !x.IsAlive;
+            if (xNull) return !y.IsAlive;
+            return ReferenceEquals(x, y);
+        }
+        public static bool operator !=(Object x, Object y) { return !(x == y); }
+        public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && o.IsAlive; }
+
+        public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
+        public static void DestroyImmediate(Object obj) { Engine.DestroyImmediate(obj); }
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyImmediate(obj); }
+        public static void DestroyObject(Object obj) { Engine.Destroy(obj, 0f); }
+        public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
+
+        public static T Instantiate<T>(T original) where T : Object { return (T)EngineSerializer.Instantiate(original, null, false, null, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineSerializer.Instantiate(original, parent, false, null, null); }
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)EngineSerializer.Instantiate(original, parent, instantiateInWorldSpace, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)EngineSerializer.Instantiate(original, null, true, position, rotation); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)EngineSerializer.Instantiate(original, parent, true, position, rotation); }
+        public static Object Instantiate(Object original) { return EngineSerializer.Instantiate(original, null, false, null, null); }
+        public static Object Instantiate(Object original, Transform parent) { return EngineSerializer.Instantiate(original, parent, false, null, null); }
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return EngineSerializer.Instantiate(original, parent, instantiateInWorldSpace, null, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineSerializer.Instantiate(original, null, true, position, rotation); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return EngineSerializer.Instantiate(original, parent, true, position, rotation); }
+
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        public static Object FindObjectOfType(Type type) { return Engine.FindObjects(type, false).FirstOrDefault(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjects(typeof(T), false).Cast<T>().ToArray(); }
+        public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjects(type, false).ToArray(); }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal RectTransform m_Transform;
+        internal bool m_ActiveSelf = true;
+        internal Engine.SceneData m_Scene;
+        /// <summary>Stand-in only: a blank object standing for scene or prefab content; asked for a
+        /// component or a child that it lacks, it grows a blank one.</summary>
+        internal bool m_IsPlaceholder;
+        /// <summary>Stand-in only: a prefab held by Resources or a bundle; it is never active in a scene.</summary>
+        internal bool m_IsAsset;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, new Type[0]) { }
+        public GameObject(string name, params Type[] components)
+        {
+            base.name = name;
+            m_Transform = new RectTransform();
+            m_Transform.m_GameObject = this;
+            m_Components.Add(m_Transform);
+            Engine.Register(this);
+            foreach (var t in components) AddComponent(t);
+        }
+
+        public Transform transform { get { return m_Transform; } }
+        public GameObject gameObject { get { return this; } }
+        public bool activeSelf { get { return m_ActiveSelf; } }
+        public bool activeInHierarchy
+        {
+            get
+            {
+                for (Transform t = m_Transform; t != null; t = t.m_Parent)
+                    if (!t.m_GameObject.m_ActiveSelf || t.m_GameObject.m_IsAsset) return false;
+                return true;
+            }
+        }
+        public bool isStatic { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(m_Scene); } }
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value) return;
+            bool was = activeInHierarchy;
+            m_ActiveSelf = value;
+            bool now = activeInHierarchy;
+            if (!was && now) Engine.Activate(this);
+            else if (was && !now) Engine.Deactivate(this);
+        }
+
+        public bool CompareTag(string t) { return tag == t; }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in m_Components)
+                if (type.IsInstanceOfType(c) && c.IsAlive) return c;
+            if (m_IsPlaceholder && EngineSerializer.CanCreate(type)) return AddComponent(type);
+            return null;
+        }
+        public Component GetComponent(string type)
+        {
+            return m_Components.FirstOrDefault(c => c.GetType().Name == type);
+        }
+        public bool TryGetComponent<T>(out T component) { component = (T)(object)m_Components.FirstOrDefault(c => c is T); return component != null; }
+        public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
+        public Component[] GetComponents(Type type) { return m_Components.Where(type.IsInstanceOfType).ToArray(); }
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(m_Components.OfType<T>()); }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            var found = Walk(includeInactive).SelectMany(g => g.m_Components).FirstOrDefault(type.IsInstanceOfType);
+            if (found == null && m_IsPlaceholder && EngineSerializer.CanCreate(type))
+            {
+                var child = EngineSerializer.CreatePlaceholder(type.Name, m_Transform);
+                found = child.AddComponent(type);
+            }
+            return found;
+        }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Walk(includeInactive).SelectMany(g => g.m_Components).OfType<T>().ToArray(); }
+        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+        public Component GetComponentInParent(Type type)
+        {
+            for (Transform t = m_Transform; t != null; t = t.m_Parent)
+            {
+                if (!t.m_GameObject.activeInHierarchy) continue;
+                var c = t.m_GameObject.m_Components.FirstOrDefault(type.IsInstanceOfType);
+                if (c != null) return c;
+            }
+            return null;
+        }
+        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            for (Transform t = m_Transform; t != null; t = t.m_Parent)
+                if (includeInactive || t.m_GameObject.activeInHierarchy) list.AddRange(t.m_GameObject.m_Components.OfType<T>());
+            return list.ToArray();
+        }
+
+        internal IEnumerable<GameObject> Walk(bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) yield break;
+            yield return this;
+            foreach (var child in m_Transform.m_Children.ToArray())
+            {
+                if (!includeInactive && !child.m_GameObject.m_ActiveSelf) continue;
+                foreach (var g in child.m_GameObject.Walk(includeInactive)) yield return g;
+            }
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (var mb in m_Components.OfType<MonoBehaviour>().ToArray())
+                received |= Engine.CallMessage(mb, methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        {
+            foreach (var g in Walk(false).ToArray()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                var parts = name.Trim('/').Split(new[] { '/' }, 2);
+                foreach (var root in Engine.AllGameObjects().Where(g => g.m_Transform.m_Parent == null && g.name == parts[0] && g.activeInHierarchy))
+                {
+                    var t = root.m_Transform.Find(parts[1]);
+                    if (t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
+                }
+                return null;
+            }
+            return Engine.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject FindGameObjectWithTag(string tag) { return Engine.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject m_GameObject;
+
+        public GameObject gameObject { get { return m_GameObject; } }
+        public Transform transform { get { return m_GameObject == null ? null : m_GameObject.m_Transform; } }
+        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+
+        public override string name
+        {
+            get { return m_GameObject == null ? base.name : m_GameObject.name; }
+            set { if (m_GameObject == null) base.name = value; else m_GameObject.name = value; }
+        }
+
+        public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
+        public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
+        public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
+        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
+        public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
+        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type t) { return m_GameObject.GetComponentInChildren(t); }
+        public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(List<T> results) { m_GameObject.GetComponentsInChildren(results); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInChildren(includeInactive, results); }
+        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+        public T[] GetComponentsInParent<T>() { return m_GameObject.GetComponentsInParent<T>(false); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
+        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
+        public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName); }
+        public void BroadcastMessage(string methodName, object parameter) { m_GameObject.BroadcastMessage(methodName, parameter); }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                Engine.EnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool m_Awoken;
+        internal bool m_OnEnableCalled;
+        internal bool m_Started;
+
+        public bool useGUILayout { get; set; }
+
+        public static void print(object message) { Debug.Log(message); }
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
+            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            var routine = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
+            return Engine.StartCoroutine(this, routine, methodName);
+        }
+        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null, null); }
+        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine, null); }
+        public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, null, null, methodName); }
+        public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
+
+        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
+        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+    }
+
+    public enum Space { World, Self }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform m_Parent;
+        internal readonly List<Transform> m_Children = new List<Transform>();
+        Vector3 m_LocalPosition;
+        Quaternion m_LocalRotation = Quaternion.identity;
+        Vector3 m_LocalScale = Vector3.one;
+
+        public bool hasChanged { get; set; }
+
+        public Transform parent
+        {
+            get { return m_Parent; }
+            set { SetParent(value, true); }
+        }
+        public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
+        public int childCount { get { return m_Children.Count; } }
+
+        public void SetParent(Transform p) { SetParent(p, true); }
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == m_Parent) return;
+            Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
+            bool wasActive = m_GameObject.activeInHierarchy;
+            if (m_Parent != null) m_Parent.m_Children.Remove(this);
+            m_Parent = p;
+            if (p != null)
+            {
+                p.m_Children.Add(this);
+                Engine.ReparentScene(m_GameObject, p.m_GameObject.m_Scene);
+            }
+            if (worldPositionStays)
+            {
+                position = pos; rotation = rot;
+                Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+                m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            }
+            hasChanged = true;
+            bool nowActive = m_GameObject.activeInHierarchy;
+            if (!wasActive && nowActive) Engine.Activate(m_GameObject);
+            else if (wasActive && !nowActive) Engine.Deactivate(m_GameObject);
+        }
+
+        static float Div(float a, float b) { return b == 0 ? a : a / b; }
+
+        public Transform GetChild(int index)
+        {
+            if (m_GameObject.m_IsPlaceholder)
+                while (m_Children.Count <= index) EngineSerializer.CreatePlaceholder("Child" + m_Children.Count, this);
+            return m_Children[index];
+        }
+
+        public Transform Find(string n)
+        {
+            var parts = n.Split('/');
+            Transform t = this;
+            foreach (var part in parts)
+            {
+                if (part.Length == 0) continue;
+                var next = t.m_Children.FirstOrDefault(c => c.m_GameObject.name == part);
+                if (next == null && t.m_GameObject.m_IsPlaceholder) next = EngineSerializer.CreatePlaceholder(part, t).transform;
+                if (next == null) return null;
+                t = next;
+            }
+            return t;
+        }
+        public Transform FindChild(string n) { return Find(n); }
+
+        public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.SetParent(null, true); }
+        public void SetAsFirstSibling() { SetSiblingIndex(0); }
+        public void SetAsLastSibling() { if (m_Parent != null) SetSiblingIndex(m_Parent.m_Children.Count - 1); }
+        public void SetSiblingIndex(int index)
+        {
+            if (m_Parent == null) return;
+            var list = m_Parent.m_Children;
+            list.Remove(this);
+            list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
+        }
+        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
+        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
+
+        public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
+
+        public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
+        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; hasChanged = true; } }
+        public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; hasChanged = true; } }
+        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+
+        public Vector3 position
+        {
+            get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
+            set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+        }
+        public Quaternion rotation
+        {
+            get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+            set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+        }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
+
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
+
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            Vector3 local = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
+            return m_Parent == null ? local : m_Parent.TransformPoint(local);
+        }
+        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 inParent = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
+            Vector3 v = Quaternion.Inverse(m_LocalRotation) * (inParent - m_LocalPosition);
+            return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
+        }
+        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
+
+        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+        public void Translate(Vector3 translation, Space relativeTo)
+        {
+            position += relativeTo == Space.World ? translation : TransformDirection(translation);
+        }
+        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+        public void Rotate(Vector3 eulers, Space relativeTo)
+        {
+            var q = Quaternion.Euler(eulers);
+            if (relativeTo == Space.Self) localRotation = localRotation * q;
+            else rotation = q * rotation;
+        }
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+        public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
+        public void LookAt(Transform target) { LookAt(target.position); }
+        public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
+    }
+
+    public class RectTransform : Transform
+    {
+        public enum Edge { Left, Right, Top, Bottom }
+        public enum Axis { Horizontal, Vertical }
+
+        Vector2 m_SizeDelta = new Vector2(100, 100);
+
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 anchoredPosition
+        {
+            get { return new Vector2(localPosition.x, localPosition.y); }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        }
+        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
+        public Vector2 offsetMin
+        {
+            get { return anchoredPosition - Vector2.Scale(m_SizeDelta, pivot); }
+            set { var d = value - offsetMin; m_SizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
+        }
+        public Vector2 offsetMax
+        {
+            get { return anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - pivot); }
+            set { var d = value - offsetMax; m_SizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
+        }
+        public Rect rect { get { return new Rect(-pivot.x * m_SizeDelta.x, -pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); } }
+
+        public void GetLocalCorners(Vector3[] corners)
+        {
+            Rect r = rect;
+            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
+            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
+        }
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            GetLocalCorners(corners);
+            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
+        }
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            var s = m_SizeDelta; s[(int)axis] = size; m_SizeDelta = s;
+        }
+        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+        {
+            SetSizeWithCurrentAnchors(edge == Edge.Left || edge == Edge.Right ? Axis.Horizontal : Axis.Vertical, size);
+        }
+        public void ForceUpdateRectTransforms() { }
+    }
+}
