@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ServerProgram;
 
 /// <summary>
 /// 업적 팝업

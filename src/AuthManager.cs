@@ -9,7 +9,6 @@ using SA.Common.Pattern;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using AchievementData = NewtonsoftSerializable.AchievementData;
 
 /// <summary>
 /// Tracks sign-in per AuthType in two bool arrays indexed by the enum value: _currentAuths for this

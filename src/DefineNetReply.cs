@@ -1,6 +1,5 @@
 using System;
 using P31.NetworkLegacy;
-using GameDataBank;
 
 /// <summary>
 /// Purchase result; TreasureIds is meaningful only when ResultType is Success.

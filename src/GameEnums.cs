@@ -14,6 +14,7 @@ public enum InputMode
 {
     Touch = 0,
     Button = 1,
+    Swipe = 2,
 }
 
 /// <summary>
@@ -422,6 +423,10 @@ public enum TreasureType
 {
     Invalid = 0,
     HpMaxPlus = 1,
+    /// <summary>
+    /// The first treasure id; the treasure ids run on from it.
+    /// </summary>
+    Retokong = 1,
     HpGainRatePlus = 2,
     HpDecreaseRateMinus = 3,
     NightJumpDistanceBonusRate = 4,
@@ -480,4 +485,112 @@ public enum WallBackgroundType
 {
     Left = 0,
     Right = 1,
+}
+
+public enum BuildType
+{
+    Public = 0,
+    Test = 1,
+}
+
+public enum CharacterGaugeType
+{
+    GoldParty = 0,
+    AutoJump = 1,
+    Magnet = 2,
+}
+
+/// <summary>
+/// What a character's UpgradeSkillPoint values raise; a passive skill has no value in its text.
+/// </summary>
+public enum CharacterSkillType
+{
+    Passive = 0,
+    HpDecrease = 1,
+    HpGain = 2,
+    GoldParty = 3,
+    AutoJump = 4,
+    Magnet = 5,
+    TrapDecrease = 6,
+    DoubleJump = 7,
+    ExpBonus = 8,
+    GoldBonus = 9,
+}
+
+/// <summary>
+/// Character ids in the Character table.
+/// </summary>
+public enum CharacterType
+{
+    Player1 = 1,
+    Player2 = 2,
+    Player3 = 3,
+    Player4 = 4,
+    Player5 = 5,
+    Player6 = 6,
+    Player7 = 7,
+    Player8 = 8,
+    Player9 = 9,
+    Player10 = 10,
+    Player11 = 11,
+    Player12 = 12,
+    Player13 = 13,
+}
+
+/// <summary>
+/// Day phases of DayPostProcessing, in the order of its DayPhaseValues array.
+/// </summary>
+public enum DayType
+{
+    DAY = 0,
+    EVENING = 1,
+    NIGHT = 2,
+    DAWN = 3,
+}
+
+public enum NetLogType
+{
+}
+
+/// <summary>
+/// Ad kinds of the pay_ad log; the names are sent as they are.
+/// </summary>
+public enum AD_TYPE
+{
+    band = 0,
+    movie_s = 1,
+    movie_e = 2,
+}
+
+public enum IGAW_ACTIVITY_TYPE
+{
+    NEW_USER_STEP_0_LOGO = 0,
+    NEW_USER_STEP_3_ATTRIBUTE = 3,
+    NEW_USER_STEP_6_INTRO_SKIP = 6,
+}
+
+/// <summary>
+/// Game modes as GameStartInfo.GameMode holds them.
+/// </summary>
+public enum RoomType
+{
+    NormalMode = 0,
+}
+
+/// <summary>
+/// Shop popup pages by the value that opens them: 0 the jewel shop, 1 the gold shop, 2 the egg shop.
+/// </summary>
+public enum FourTapMenuType
+{
+    Gold = 0,
+    Crystal = 1,
+    Item = 2,
+}
+
+/// <summary>
+/// Treasure ids by name.
+/// </summary>
+public enum TreasureList
+{
+    ReadySwitchCard = 19,
 }

@@ -1,5 +1,4 @@
 using System;
-using GameDataBank;
 
 /// <summary>
 /// Options for one request: whether input is blocked, a loading object or a default popup is shown,

@@ -6,9 +6,6 @@ using System.Net.Sockets;
 using System.IO;
 using System.Security.Cryptography;
 using P31.NetworkLegacy;
-using DataBank;
-using TemplateTables;
-using GameDataBank;
 using UnityEngine;
 
 /// <summary>
@@ -61,6 +58,13 @@ public class NetSocket : MonoBehaviour
         m_LANG = "ko";
         m_chunkType = 885;
 
+        // A setting of this machine (GAME_SERVER_HOST, GAME_SERVER_PORT) points the client at another server.
+        string host = Environment.GetEnvironmentVariable("GAME_SERVER_HOST");
+        if (!string.IsNullOrEmpty(host))
+            m_URL = host;
+        int port;
+        if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out port))
+            m_PORT = port;
     }
 
     void Start()

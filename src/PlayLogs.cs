@@ -1,4 +1,4 @@
-using GameRule;
+using static GameRule;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

@@ -3,7 +3,7 @@ using System.Text;
 using UnityEngine;
 using SimpleJSON;
 using Newtonsoft.Json;
-using GameRule;
+using static GameRule;
 
 /// <summary>
 /// Player profile state; currency comes from Net_ST inventory, while login and selection values

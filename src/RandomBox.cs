@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using Tab3;
-using ServerProgram;
 
 public class RandomBox : MonoBehaviour
 {

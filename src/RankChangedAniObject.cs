@@ -1,5 +1,3 @@
-using Obscured;
-using ServerProgram;
 using System;
 using System.Collections;
 using System.Collections.Generic;

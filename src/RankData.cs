@@ -1,4 +1,4 @@
-using GameRule;
+using static GameRule;
 using LitJson;
 using Newtonsoft.Json;
 

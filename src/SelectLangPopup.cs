@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Wedge.Network;
 
 /// <summary>
 /// Language picker. Buttons are indexed by language code minus 1, so codes run from 1 to
@@ -95,7 +94,7 @@ public class SelectLangPopup : PopupBase
 
         ClientSettings.LanguageCode = lastLangCode;
 
-        IgawHelper.SetTargetingData("LanguageCode", Wedge.Network.ClientSettings.LanguageCode);
+        IgawHelper.SetTargetingData("LanguageCode", ClientSettings.LanguageCode);
         IgawHelper.FlushTargetingData();
 
         G.LoadLangDataTables(ClientSettings.LanguageCode, true);

@@ -1,5 +1,4 @@
 using Facebook.Unity;
-using ServerProgram;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

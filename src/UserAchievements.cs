@@ -21,7 +21,7 @@ public class UserAchievements
         Counts[id - 1] = System.Math.Min(AchievementData.Table[id].AchCount[Levels[id - 1]], Counts[id - 1] + value);
     }
 
-    public void ReceiveReward(int id, bool isMakeToZero)
+    public void ReceiveReward(int id, bool isMakeToZero = false)
     {
         if (Levels[id - 1] >= AchievementData.Table[id].AchCount.Length)
             return;
@@ -30,6 +30,11 @@ public class UserAchievements
 
         if (isMakeToZero)
             Counts[id - 1] = 0;
+    }
+
+    public void ApplyByUserAchivements()
+    {
+        AchievementData.ApplyByUserAchivements(this);
     }
 
     public int GetLevel(int id)

@@ -47,6 +47,14 @@ public class UserCharacter
 	public D_Int32 Level = -1;
 	public D_Int32 QuestLevel = 0;
 	public D_Int32 QuestCount = 0;
+
+	/// <summary>
+	/// "level,questLevel,questCount", as DataHelper.GetCharacterInfo reads it back.
+	/// </summary>
+	public string ToServerString()
+	{
+		return string.Format("{0},{1},{2}", (int)Level, (int)QuestLevel, (int)QuestCount);
+	}
 }
 
 public class UserTreasure

@@ -1,4 +1,4 @@
-using GameRule;
+using static GameRule;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -50,5 +50,16 @@ public class UserEpisode
         }
 
         return result;
+    }
+}
+
+public static class UserEpisodeExtension
+{
+    /// <summary>
+    /// "1" for an unlocked episode, "0" for a locked one, comma separated, as Deserialize reads it.
+    /// </summary>
+    public static string Serialize(this UserEpisode[] episodes)
+    {
+        return string.Join(",", episodes.Select(p => p.IsLocked ? "0" : "1").ToArray());
     }
 }
