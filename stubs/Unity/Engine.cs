@@ -63,6 +63,8 @@ namespace UnityEngine
         public static event Action OnUpdate;
         public static event Action OnLateUpdate;
         public static event Action OnFixedUpdate;
+        /// <summary>Raised by Reset, so that the plug-in stand-ins forget their state too.</summary>
+        public static event Action OnReset;
 
         static Engine()
         {
@@ -185,6 +187,7 @@ namespace UnityEngine
             QuitRequested = false;
             Time.Reset();
             s_WallStart = s_Wall.Elapsed.TotalSeconds;
+            Raise(OnReset);
         }
 
         // ---- objects -----------------------------------------------------------------------

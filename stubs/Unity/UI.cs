@@ -155,6 +155,8 @@ namespace UnityEngine.UI
     public class MaskableGraphic : Graphic
     {
         public bool maskable { get; set; } = true;
+        public virtual void RecalculateClipping() { }
+        public virtual void RecalculateMasking() { }
     }
 
     public class Image : MaskableGraphic
