@@ -135,7 +135,7 @@ public class ArrayEnumConverter : JsonConverter
 		Enum @enum = (Enum)value;
 		string text = @enum.ToString("G");
 		System.Type type = @enum.GetType();
-		string text2 = Newtonsoft.Json.Utilities.EnumUtils.ToEnumName(type, text, CamelCaseText);
+		string text2 = ToEnumName(type, text, CamelCaseText);
 		// Only a combined flags value yields a comma-separated name, so only that case becomes an
 		// array.
 		if (text2.Contains(","))
@@ -154,13 +154,13 @@ public class ArrayEnumConverter : JsonConverter
 	{
 		if (reader.TokenType == JsonToken.Null)
 		{
-			if (!Newtonsoft.Json.Utilities.ReflectionUtils.IsNullableType(objectType))
+			if (Nullable.GetUnderlyingType(objectType) == null)
 			{
-				throw Newtonsoft.Json.JsonSerializationException.Create(reader, Newtonsoft.Json.Utilities.StringUtils.FormatWith("Cannot convert null value to {0}.", System.Globalization.CultureInfo.InvariantCulture, objectType));
+				throw SerializationError(reader, string.Format(System.Globalization.CultureInfo.InvariantCulture, "Cannot convert null value to {0}.", objectType));
 			}
 			return null;
 		}
-		bool flag = Newtonsoft.Json.Utilities.ReflectionUtils.IsNullableType(objectType);
+		bool flag = Nullable.GetUnderlyingType(objectType) != null;
 		System.Type type = (flag ? System.Nullable.GetUnderlyingType(objectType) : objectType);
 		try
 		{
@@ -173,7 +173,7 @@ public class ArrayEnumConverter : JsonConverter
 				int num = 0;
 				for (int i = 0; i < jArray.Count; i++)
 				{
-					num |= (int)Newtonsoft.Json.Utilities.EnumUtils.ParseEnumName(jArray[i].ToString(), flag, type);
+					num |= (int)ParseEnumName(jArray[i].ToString(), flag, type);
 				}
 				return Enum.ToObject(type, num);
 			}
@@ -181,16 +181,50 @@ public class ArrayEnumConverter : JsonConverter
 			if (reader.TokenType == JsonToken.String)
 			{
 				string text = reader.Value.ToString();
-				return Newtonsoft.Json.Utilities.EnumUtils.ParseEnumName(text, flag, type);
+				return ParseEnumName(text, flag, type);
 			}
 		}
 		catch (Exception ex)
 		{
-			throw Newtonsoft.Json.JsonSerializationException.Create(reader, Newtonsoft.Json.Utilities.StringUtils.FormatWith("Error converting value {0} to type '{1}'.", System.Globalization.CultureInfo.InvariantCulture, Newtonsoft.Json.Utilities.MiscellaneousUtils.FormatValueForPrint(reader.Value), objectType), ex);
+			throw SerializationError(reader, string.Format(System.Globalization.CultureInfo.InvariantCulture, "Error converting value {0} to type '{1}'.", reader.Value == null ? "{null}" : reader.Value is string ? "\"" + reader.Value + "\"" : reader.Value.ToString(), objectType), ex);
 		}
 		// Numbers and any other token that is neither an array nor a string end here with an
 		// exception.
-		throw Newtonsoft.Json.JsonSerializationException.Create(reader, Newtonsoft.Json.Utilities.StringUtils.FormatWith("Unexpected token {0} when parsing enum.", System.Globalization.CultureInfo.InvariantCulture, reader.TokenType));
+		throw SerializationError(reader, string.Format(System.Globalization.CultureInfo.InvariantCulture, "Unexpected token {0} when parsing enum.", reader.TokenType));
+	}
+
+	// Stand-ins for Json.NET's internal EnumUtils.ToEnumName / ParseEnumName and JsonSerializationException.Create:
+	// names follow [EnumMember(Value)] where given, flags are joined with ", ", errors carry the path.
+	static string MemberName(System.Reflection.FieldInfo f)
+	{
+		var member = (System.Runtime.Serialization.EnumMemberAttribute)Attribute.GetCustomAttribute(f, typeof(System.Runtime.Serialization.EnumMemberAttribute));
+		return member != null ? member.Value : f.Name;
+	}
+
+	static string ToEnumName(System.Type type, string text, bool camelCase)
+	{
+		return string.Join(", ", Array.ConvertAll(text.Split(','), n =>
+		{
+			var field = type.GetField(n.Trim());
+			string name = field != null ? MemberName(field) : n.Trim();
+			return camelCase ? new Newtonsoft.Json.Serialization.CamelCaseNamingStrategy().GetPropertyName(name, false) : name;
+		}));
+	}
+
+	static object ParseEnumName(string text, bool isNullable, System.Type type)
+	{
+		if (text == string.Empty && isNullable) return null;
+		var fields = type.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
+		return Enum.Parse(type, string.Join(", ", Array.ConvertAll(text.Split(','), n => Array.Find(fields, f => MemberName(f) == n.Trim())?.Name ?? n.Trim())), true);
+	}
+
+	static JsonSerializationException SerializationError(JsonReader reader, string message, Exception ex = null)
+	{
+		var info = reader as IJsonLineInfo;
+		bool hasLine = info != null && info.HasLineInfo();
+		message = message.Trim() + (message.Trim().EndsWith(".") ? " " : ". ") + "Path '" + reader.Path + "'"
+			+ (hasLine ? string.Format(System.Globalization.CultureInfo.InvariantCulture, ", line {0}, position {1}", info.LineNumber, info.LinePosition) : "") + ".";
+		return new JsonSerializationException(message, reader.Path, hasLine ? info.LineNumber : 0, hasLine ? info.LinePosition : 0, ex);
 	}
 
 	public override bool CanConvert(System.Type objectType)
@@ -199,7 +233,7 @@ public class ArrayEnumConverter : JsonConverter
 		{
 			return true;
 		}
-		System.Type type = (Newtonsoft.Json.Utilities.ReflectionUtils.IsNullableType(objectType) ? System.Nullable.GetUnderlyingType(objectType) : objectType);
+		System.Type type = (Nullable.GetUnderlyingType(objectType) != null ? System.Nullable.GetUnderlyingType(objectType) : objectType);
 		return type.IsEnum;
 	}
 }
