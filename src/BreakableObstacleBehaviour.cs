@@ -52,7 +52,7 @@ public class BreakableObstacleBehaviour : ObstacleBehaviour {
 
 		if (!string.IsNullOrEmpty(_desc.BreakEffectName)) {
 			var sortingLayer = SortingLayer.ObstacleNear.GetName();
-			var effect = Controller.Effect.SpawnEffect(_desc.BreakEffectName, delay, sortingLayer, scale: Obstacle.ScaleMultiplier);
+			var effect = Controller.Effect.SpawnEffect(_desc.BreakEffectName, delay, sortingLayer, scaleMultiplier: Obstacle.ScaleMultiplier);
 			ObjectFollowBehaviour.Initialize(effect.gameObject, Obstacle.transform, effect.Offset - Obstacle.Data.CenterOffset);
 		}
 

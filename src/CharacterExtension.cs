@@ -10,12 +10,34 @@ using UnityEngine;
 /// </summary>
 public static class CharacterExtension
 {
+    /// <summary>
+    /// A character level; it reads as an int.
+    /// </summary>
+    public struct CharLevel
+    {
+        public static readonly CharLevel Invalid = new CharLevel(-1);
+        public static readonly CharLevel Lv0 = new CharLevel(0);
+
+        private readonly D_Int32 _value;
+
+        private CharLevel(int value)
+        {
+            _value = value;
+        }
+
+        public static implicit operator int(CharLevel level) { return level._value; }
+        public static implicit operator D_Int32(CharLevel level) { return level._value; }
+        public static explicit operator CharLevel(int value) { return new CharLevel(value); }
+
+        public override string ToString() { return _value.ToString(); }
+    }
+
     private static readonly Dictionary<int, D_Int32> levels = new Dictionary<int, D_Int32>();
 
-    public static D_Int32 GetCharLevel(this Character character)
+    public static CharLevel GetCharLevel(this Character character)
     {
         D_Int32 level;
-        return levels.TryGetValue(character.Id, out level) ? level : (D_Int32)(-1);
+        return (CharLevel)(levels.TryGetValue(character.Id, out level) ? (int)level : -1);
     }
 
     public static void SetCharLevel(this Character character, int level)
@@ -36,6 +58,15 @@ public static class CharacterExtension
             QuestLevel = questLevel,
             QuestCount = QuestManager.GetCharacerQuestCount(character.Id, questLevel),
         };
+    }
+
+    /// <summary>
+    /// Takes the character's level and quest from the server's state.
+    /// </summary>
+    public static void ApplyByUserCharacter(this Character character, UserCharacter userCharacter)
+    {
+        character.SetCharLevel(userCharacter.Level);
+        QuestManager.SetCharacterQuest(character.Id, userCharacter.QuestLevel, userCharacter.QuestCount);
     }
 
     private static int Index(Array values, int level)

@@ -47,7 +47,7 @@ public class CouponPopup : PopupBase
 
         // Only success clears the field and closes; any other result keeps the popup open with the
         // code intact so the player can correct it.
-        if (result.ResultType == NetCouponUseResult.Success)
+        if (result.ResultType == NetCouponUse.Type.Success)
         {
             inputField.text = string.Empty;
             OnClose();

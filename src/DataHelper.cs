@@ -57,23 +57,23 @@ public static class DataHelper
         // while NetParser.GetData calls take a fallback value instead.
         string[] loginText = text.Split('|');
 
-        G.PlayerDataInfo.LoginId = loginText[(int)LoginResultIndexType.LoginId];
+        G.PlayerDataInfo.LoginId = loginText[(int)LoginResultIndexType.Id];
         G.PlayerDataInfo.FacebookId = loginText[(int)LoginResultIndexType.FacebookId];
-        G.PlayerDataInfo.Nick = loginText[(int)LoginResultIndexType.Nick];
-        G.PlayerDataInfo.TutorialState = (TutorialType)NetParser.GetData(loginText, (int)LoginResultIndexType.Tutorial, (int)TutorialType.Tutorial01);
-        G.PlayerDataInfo.JackpotValue = NetParser.GetData(loginText, (int)LoginResultIndexType.Jackpot, 0);
+        G.PlayerDataInfo.Nick = loginText[(int)LoginResultIndexType.Nickname];
+        G.PlayerDataInfo.TutorialState = (TutorialType)NetParser.GetData(loginText, (int)LoginResultIndexType.TutorialState, (int)TutorialType.Start);
+        G.PlayerDataInfo.JackpotValue = NetParser.GetData(loginText, (int)LoginResultIndexType.JackpotValue, 0);
         G.PlayerDataInfo.Exp = NetParser.GetData(loginText, (int)LoginResultIndexType.Exp, 0);
-        G.PlayerDataInfo.SelectedEpisodeIndex = NetParser.GetData(loginText, (int)LoginResultIndexType.EpisodeIndex, 0);
+        G.PlayerDataInfo.SelectedEpisodeIndex = NetParser.GetData(loginText, (int)LoginResultIndexType.SelectedEpisodeIndex, 0);
 
         // 부스터 아이템 사용 시간
         SetUsedItem(loginText, LoginResultIndexType.UsedItem01, UsedItemType.GoldBooster);
         SetUsedItem(loginText, LoginResultIndexType.UsedItem02, UsedItemType.ExpBooster);
 
         // 장착 중인 캐릭터 아이디
-        G.PlayerDataInfo.EquipedCharID = NetParser.GetData(loginText, (int)LoginResultIndexType.EquipedCharID, 1);
+        G.PlayerDataInfo.EquipedCharID = NetParser.GetData(loginText, (int)LoginResultIndexType.SelectedCharacterId, 1);
 
         // 장착 중인 트레저 아이디 배열 - 장착 중인 트레저가 없다면 에러가 발생하므로 미리 Fix 시켜둠.
-        G.PlayerDataInfo.EquipedTreasureIDArray = NetParser.Split<int>(loginText[(int)LoginResultIndexType.Treasures], G.PlayerDataInfo.EquipedTreasureIDArray.Length, -1, ',')
+        G.PlayerDataInfo.EquipedTreasureIDArray = NetParser.Split<int>(loginText[(int)LoginResultIndexType.SelectedTreasureIds], G.PlayerDataInfo.EquipedTreasureIDArray.Length, -1, ',')
                                                   .ToArray();
 
         // Any result shorter than three slots is replaced by three empty (-1) slots, so later code
@@ -92,21 +92,21 @@ public static class DataHelper
         // must keep them in episode order.
         for (var i = 0; i < GameRule.Data.EpisodeCount; ++i)
         {
-            G.PlayerDataInfo.BestRecords[i] = NetParser.GetData(loginText, (int)LoginResultIndexType.RecordEp01 + i, 0);
+            G.PlayerDataInfo.BestRecords[i] = NetParser.GetData(loginText, (int)LoginResultIndexType.BestRecord01 + i, 0);
         }
 
         // 금일 최고 기록
         G.PlayerDataInfo.TodayBestRecords = new int[GameRule.Data.EpisodeCount];
         for (var i = 0; i < GameRule.Data.EpisodeCount; ++i)
         {
-            G.PlayerDataInfo.TodayBestRecords[i] = NetParser.GetData(loginText, (int)LoginResultIndexType.RecordEp01Day + i, 0);
+            G.PlayerDataInfo.TodayBestRecords[i] = NetParser.GetData(loginText, (int)LoginResultIndexType.TodayRecord01 + i, 0);
         }
 
         // 에피소드 최고 기록 상세 정보
         G.PlayerDataInfo.BestRecordInfos = new RecordInfoData[GameRule.Data.EpisodeCount];
         for (var i = 0; i < GameRule.Data.EpisodeCount; ++i)
         {
-            var recordText = loginText[(int)LoginResultIndexType.Record01Ep01 + i];
+            var recordText = loginText[(int)LoginResultIndexType.BestRecordInfo01 + i];
             G.PlayerDataInfo.BestRecordInfos[i] = RecordInfoData.Deserialize(recordText);
         }
 
@@ -114,7 +114,7 @@ public static class DataHelper
         G.PlayerDataInfo.AccumRecords = new int[GameRule.Data.EpisodeCount];
         for (var i = 0; i < GameRule.Data.EpisodeCount; ++i)
         {
-            G.PlayerDataInfo.AccumRecords[i] = NetParser.GetData(loginText, (int)LoginResultIndexType.AccumRecordEp01 + i, 0);
+            G.PlayerDataInfo.AccumRecords[i] = NetParser.GetData(loginText, (int)LoginResultIndexType.AccumRecord01 + i, 0);
         }
 
         // 플레이 로그
@@ -182,7 +182,7 @@ public static class DataHelper
         }
 
         // 트레져 단계
-        var r = NetParser.Split<int>(loginText[(int)LoginResultIndexType.TreasureLevelArray], TreasureData.Table.Count, -1, ',')
+        var r = NetParser.Split<int>(loginText[(int)LoginResultIndexType.Treasures], TreasureData.Table.Count, -1, ',')
                          .Select(item => item)
                          .ToArray();
 
@@ -212,13 +212,13 @@ public static class DataHelper
         }
 
         // 에피소드 Open 상태 / 프린지 상태
-        G.PlayerDataInfo.UserEpisodes = UserEpisode.Deserialize(loginText[(int)LoginResultIndexType.Episodes]);
+        G.PlayerDataInfo.UserEpisodes = UserEpisode.Deserialize(loginText[(int)LoginResultIndexType.EpisodeStates]);
             
         //친구 한테 받은 초대장 hash값.
-        G.PlayerDataInfo.FacebookInviteInfo = FacebookInviteInfo.Deserialize(loginText[(int)LoginResultIndexType.FacebookInviteInfo]);
+        G.PlayerDataInfo.FacebookInviteInfo = FacebookInviteInfo.Deserialize(loginText[(int)LoginResultIndexType.FacebookInviteIds]);
 
         // 업적
-        AchievementData.ApplyByServerString(loginText[(int)LoginResultIndexType.Achv]);
+        AchievementData.ApplyByServerString(loginText[(int)LoginResultIndexType.Achievements]);
 
         // 업적 Apply 완료후에 호출 해줘야함.
         // 현재 퀘스트 정보 로컬에서 갱신
@@ -228,7 +228,7 @@ public static class DataHelper
         G.PlayerDataInfo.FreeRandomBoxTime = new DateTime(NetParser.GetData(loginText, (int)LoginResultIndexType.FreeRandomBoxTime, 0L));
 
         // 출석체크
-        G.PlayerDataInfo.LoginComboRewardDay = NetParser.GetData(loginText, (int)LoginResultIndexType.LoginComboRewardDay, 0);
+        G.PlayerDataInfo.LoginComboRewardDay = NetParser.GetData(loginText, (int)LoginResultIndexType.LoginComboReward, 0);
 
         // Runs last, after all player fields are set, so friend data is rebuilt against the new
         // login.

@@ -48,7 +48,7 @@ public class FatherGiftPopup : PopupBase {
                 StartCoroutine(SeeMovieSucc());
             }
             else {
-                G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_CancelWatchVideo), null, false);
+                G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_CancelWatchVideo), (Action)null, false);
             }
         }, "아빠의선물", true));
     }
@@ -60,11 +60,11 @@ public class FatherGiftPopup : PopupBase {
         // and the popup stays open.
         yield return G.Net.StartCoroutine(G.Net.ProcessAddItems(reply, new Item[] { new Item(ItemType.InvenItem, 5, 1) }, "동영상 보상", true));
         if(reply.IsSuccess) {
-            yield return StartCoroutine(AchievementData.AchivementAddValue(AchievementCategoryEnum.ACT_WATCH_ADVERTISEMENT, 8, null));
-            yield return StartCoroutine(AchievementData.AchivementAddValue(AchievementCategoryEnum.ACT_WATCH_ADVERTISEMENT, 9, null));
+            yield return StartCoroutine(AchievementData.AchivementAddValue(1, 8, null));
+            yield return StartCoroutine(AchievementData.AchivementAddValue(1, 9, null));
             yield return StartCoroutine(G.Net.ProcessGetAllPosts(new NetReply()));
             FindObjectOfType<TopMenuScript>().SetMailNotiCount(G.PostList.Count);
-            G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_VideoRewardSent), null, false);
+            G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_VideoRewardSent), (Action)null, false);
             // Resets the daily game counter after the reward.
             G.todayGameCount = 0;
 

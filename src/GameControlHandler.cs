@@ -147,7 +147,7 @@ public class GameControlHandler : GameControlListener
                     _scene.GameEndDialog.gameObject.SetActive(false);
                     _scene.EndGame();
                 }
-                else if (arg.CloseType == GameEndDialog.CloseType.Resume)
+                else if (arg.CloseType == GameEndDialog.CloseType.Continue)
                 {
                     // Time must be restored before continuing, otherwise the resumed game stays
                     // frozen.

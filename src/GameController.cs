@@ -45,6 +45,11 @@ public class GameController : MonoBehaviour
 		get { return IsPlayingGame && _isInput && !Player.IsStartAdvantage && !Player.IsDash; }
 	}
 
+	/// <summary>
+	/// The main camera's local position when the game was set up, where it returns after a shake.
+	/// </summary>
+	public Vector3 DefaultCameraPosition { get; private set; }
+
 	public bool IsPlayingGame
 	{
 		// Also false while Time.timeScale is 0, so pausing stops both the HP drain and PlayTime.
@@ -81,6 +86,7 @@ public class GameController : MonoBehaviour
 		// Reset here because an earlier pause may have left timeScale at 0, which would also keep
 		// IsPlayingGame false.
 		Time.timeScale = 1.0f;
+		DefaultCameraPosition = Camera.main != null ? Camera.main.transform.localPosition : Vector3.zero;
 
 		Debug.Log("GameInit:: Contoller Object Create: " + Time.realtimeSinceStartup);
 

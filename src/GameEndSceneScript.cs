@@ -676,7 +676,7 @@ public class GameEndSceneScript : MonoBehaviour
 			if ( G.PlayerDataInfo.JackpotValue >= 100 )
 			{
 				G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>()
-						.InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_RouletteGaugeIsFull_SpinIt), null, false);
+						.InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_RouletteGaugeIsFull_SpinIt), (System.Action)null, false);
 			}
 		}
 	}

@@ -14,6 +14,7 @@ public class GameItem : MonoBehaviour
 		Heart,
 		Dash,
 		Magnetic,
+		GoldParty,
 	}
 
 	public GameItemData Data { get; private set; }

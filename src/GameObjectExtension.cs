@@ -163,3 +163,74 @@ public class WallFollowBehaviour : MonoBehaviour
         }
     }
 }
+
+/// <summary>
+/// Helpers on game objects and vectors that the scripts use.
+/// </summary>
+public static class GameObjectExtension
+{
+    public static T GetOrAddComponent<T>(this GameObject go) where T : Component
+    {
+        var component = go.GetComponent<T>();
+        return component != null ? component : go.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// A new empty child at the parent's origin, on the parent's layer.
+    /// </summary>
+    public static GameObject AddChild(this GameObject parent)
+    {
+        var go = new GameObject();
+        go.layer = parent.layer;
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    /// <summary>
+    /// A copy of the prefab as a child at the parent's origin, on the parent's layer.
+    /// </summary>
+    public static GameObject AddChild(this GameObject parent, GameObject prefab)
+    {
+        var go = Object.Instantiate(prefab, parent.transform, false);
+        go.name = prefab.name;
+        go.layer = parent.layer;
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localRotation = Quaternion.identity;
+        go.transform.localScale = Vector3.one;
+        return go;
+    }
+
+    /// <summary>
+    /// Looks each material's shader up again by name, as assets from bundles need.
+    /// </summary>
+    public static void ReApplyShader(this GameObject go)
+    {
+        foreach (var renderer in go.GetComponentsInChildren<Renderer>(true))
+        {
+            foreach (var material in renderer.sharedMaterials)
+            {
+                if (material != null && material.shader != null)
+                    material.shader = Shader.Find(material.shader.name);
+            }
+        }
+    }
+
+    public static void SetSpriteLayer(this GameObject go, string sortingLayerName, int sortingOrder)
+    {
+        foreach (var renderer in go.GetComponentsInChildren<Renderer>(true))
+        {
+            renderer.sortingLayerName = sortingLayerName;
+            renderer.sortingOrder = sortingOrder;
+        }
+    }
+
+    public static Vector3 ToVector3(this Vector2 v)
+    {
+        return new Vector3(v.x, v.y, 0f);
+    }
+
+    public static Vector2 ToVector2(this Vector3 v)
+    {
+        return new Vector2(v.x, v.y);
+    }
+}

@@ -26,7 +26,7 @@ public class GamePauseDialog : MonoBehaviour
 	{
 		_argument = new Argument();
 		// Restart is offered only after the tutorial has finished and only while online.
-		RetryButton.SetActive(G.TutorialState == TutorialState.End && !G.IsOfflineMode);
+		RetryButton.SetActive(G.TutorialState == TutorialType.None && !G.IsOfflineMode);
 		_closeCallback = closeCallback;
 	}
 
@@ -68,7 +68,7 @@ public class GamePauseDialog : MonoBehaviour
 				{
 					G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_EggShop).GetComponent<ShopPopupBase>().InitShopPopup(2);
 				}
-			}, isTrue: false);
+			}, false);
 		}
 		else
 		{

@@ -300,7 +300,7 @@ public class GameScene : SceneObject
 
         UiCanvasGroup.alpha = 0f;
 
-        Controller.Background.Move(0, -backgroundMoveY / G.GameSettings.WallSpeed.y);
+        Controller.Background.Move(0, -backgroundMoveY / G.GameSettings.WallSpeed.y, backgroundMoveDuration);
         Controller.FeedbackLine.transform.SetLocalPositionY(-backgroundMoveY);
         Controller.Player.transform.SetLocalPositionY(-backgroundMoveY);
         Controller.GhostPlayer.transform.SetLocalPositionY(-backgroundMoveY);

@@ -47,7 +47,7 @@ public class GameStringSetter : MonoBehaviour
 	{
         // NotInit and str_EnumTableMax are markers and are never looked up.
         if ( TextObject == null                   || 
-             TargetStr == GameStringEnum.NotInit ||
+             TargetStr == GameStringEnum.str_None ||
              TargetStr == GameStringEnum.str_EnumTableMax )
         {
             return;

@@ -223,7 +223,7 @@ public class ItemController : GameControlObject {
         item.Initialize(_itemDataMap[item.Name]);
 
         // The item is tilted to match the camera's X rotation, so sprites face the camera.
-        item.transform.SetLocalRotation(Camera.main.transform.localRotation.eulerAngles.x);
+        item.transform.SetLocalRotationX(Camera.main.transform.localRotation.eulerAngles.x);
 
         // 오브젝 팔로우 모듈 구현
         // 타겟 오브젝트를 중심으로 팔로잉 

@@ -50,7 +50,7 @@ public class LandingDownObstacleBehaviour : ObstacleBehaviour {
 
 		if (!string.IsNullOrEmpty(_desc.LandingEffectName)) {
 			var sortingLayer = SortingLayer.ObstacleNear.GetName();
-			var effect = Controller.Effect.SpawnEffect(_desc.LandingEffectName, .5f, sortingLayer,  scale: Obstacle.ScaleMultiplier);
+			var effect = Controller.Effect.SpawnEffect(_desc.LandingEffectName, .5f, sortingLayer,  scaleMultiplier: Obstacle.ScaleMultiplier);
 			ObjectFollowBehaviour.Initialize(effect.gameObject, Obstacle.transform, effect.Offset - Obstacle.Data.CenterOffset);
 		}
 	}

@@ -182,11 +182,11 @@ public class LoginScene : SceneObject
 			while (true)
 			{
 				bool isClosed = false;
-				G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_Update) + "\n" + info.ServerVersion, delegate
+				G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_Update) + "\n" + info.ServerVersion, delegate()
 				{
 					Application.OpenURL(info.StoreUrl);
 					isClosed = true;
-				}, isTrue: false);
+				}, false);
 				while (!isClosed)
 				{
 					yield return null;
@@ -298,11 +298,11 @@ public class LoginScene : SceneObject
 						}
 					}
 					newSomeThingText += GameStringManager.GetString(GameStringEnum.str_RetryLater);
-					G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(newSomeThingText, delegate
+					G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(newSomeThingText, delegate()
 					{
 						SetAllLoginButton(true);
 						autoLoginCutButton.interactable = false;
-					}, isTrue: false);
+					}, false);
 				}
 				if (resultCallback != null)
 				{

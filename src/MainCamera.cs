@@ -20,6 +20,6 @@ public class MainCamera : MonoBehaviour
 	{
 		// Turns the drag threshold from centimetres into pixels using the screen DPI, so the drag
 		// distance feels the same on any screen size.
-		FindObjectOfType<EventSystem>( ).pixelDragThreshold = ( int )( G.g_DragThresholdCM * Screen.dpi / G.g_InchToCm );
+		FindObjectOfType<UnityEngine.EventSystems.EventSystem>( ).pixelDragThreshold = ( int )( G.g_DragThresholdCM * Screen.dpi / G.g_InchToCm );
 	}
 }

@@ -92,12 +92,12 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
             IsNetworkWaiting = true;
             while (true)
             {
-                if (Net_ST.I.Get_State() == Net_ST.ST_STATE.IDLE)
+                if (Net_ST.I.Get_State() == SOCKET_STATE.DISCONNECT)
                     Net_ST.I.Connect();
                 float endTime = Time.unscaledTime + 1f;
-                while (Net_ST.I.Get_State() == Net_ST.ST_STATE.IDLE && endTime > Time.unscaledTime)
+                while (Net_ST.I.Get_State() == SOCKET_STATE.DISCONNECT && endTime > Time.unscaledTime)
                     yield return null;
-                if (Net_ST.I.Get_State() != Net_ST.ST_STATE.IDLE)
+                if (Net_ST.I.Get_State() != SOCKET_STATE.DISCONNECT)
                 {
                     callAction();
                     IsNetworkWaiting = false;
@@ -168,14 +168,14 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
         IsNetworkWaiting = true;
         while (true)
         {
-            if (Net_ST.I.Get_State() == Net_ST.ST_STATE.IDLE)
+            if (Net_ST.I.Get_State() == SOCKET_STATE.DISCONNECT)
                 Net_ST.I.Connect();
             float endTime = Time.unscaledTime + 1f;
-            while (Net_ST.I.Get_State() == Net_ST.ST_STATE.IDLE && endTime > Time.unscaledTime)
+            while (Net_ST.I.Get_State() == SOCKET_STATE.DISCONNECT && endTime > Time.unscaledTime)
                 yield return null;
             // If the connection never comes up, reply keeps its previous Type, which may still
             // match passTypes.
-            if (Net_ST.I.Get_State() != Net_ST.ST_STATE.IDLE)
+            if (Net_ST.I.Get_State() != SOCKET_STATE.DISCONNECT)
                 yield return StartCoroutine(ProcessWaitForServerCall(reply, callAction));
             foreach (MSG_TYPE type in passTypes)
             {

@@ -112,7 +112,7 @@ public class Net_ST {
 	public void SYSTEM_MESSAGE(MSG_TYPE _type, string _msg) {
 		// 서버의 시스템 알람 요청 (호출자가 셋팅되지 않아도 발동 됨)
 		if (_type == MSG_TYPE.SERVER_ALERT && m_alert_receiver != null) { // 출처 없는 메세지 처리
-			m_alert_receiver.Event(_type, new MSG_paser(_msg));
+			m_alert_receiver.Event(_type, new MSG_paser(_msg, 0));
 		}
 
 		// 서버록인 시도 (재로그인 자동시도)
@@ -132,7 +132,7 @@ public class Net_ST {
 		if (m_last_sender == null)
 			return;
 
-		m_last_sender.Event(_type, new MSG_paser(_msg));
+		m_last_sender.Event(_type, new MSG_paser(_msg, 0));
 	}
 
 	public void SOCKET_MESSAGE(SOCKET_STATE _state) {
@@ -585,7 +585,7 @@ public class Net_ST {
 			// With nothing pending, only unsolicited "MSG" replies are handled, routed to G.Net
 			// with code offset 1000.
 			if (m_msgQueue.Count < 1) {
-				MSG_paser parser_e = new MSG_paser(_msg);
+				MSG_paser parser_e = new MSG_paser(_msg, 0);
 				string isType_e = parser_e.NextToken();
 				if (isType_e == "MSG") {
 					G.Net.Event((MSG_TYPE)(1000 + int.Parse(parser_e.NextToken())), parser_e);
@@ -600,7 +600,7 @@ public class Net_ST {
 			obj.m_msg_receive = _msg;
 			m_msgQueue.RemoveAt(0);
 
-			MSG_paser parser = new MSG_paser(_msg);
+			MSG_paser parser = new MSG_paser(_msg, 0);
 			string isType = parser.NextToken();
 			//==============================================
 			MonoBehaviour_Event receiver = obj.m_sender;
@@ -658,11 +658,11 @@ public class Net_ST {
 			case MSG_TYPE.LOGIN_LOSTPASS:
 				// Only a confirmed login becomes the auto-relogin message.
 				m_Q_LoginMsg = m_login_msg;
-				MSG_paser parser_i = new MSG_paser(parser.GetText());
+				MSG_paser parser_i = new MSG_paser(parser.GetText(), 0);
 				// Login replies carry gem, gold and heart fields from the seventh token on; they
 				// are repacked in the layout Inven_DataUpdate expects.
 				parser_i.Skip(6);
-				Inven_DataUpdate(new MSG_paser(parser_i.NextToken() + "|" + parser_i.NextToken() + "|" + parser_i.NextToken()));
+				Inven_DataUpdate(new MSG_paser(parser_i.NextToken() + "|" + parser_i.NextToken() + "|" + parser_i.NextToken(), 0));
 				if (null != receiver)
 					receiver.Event(obj.m_netType, parser);
 				break;

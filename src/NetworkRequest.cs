@@ -208,7 +208,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
                         SceneManager.LoadScene("LoginScene");
                     }
                     IsConnectWaiting = false;
-                }, isCancelButtonActive: true);
+                }, true);
                 return true;
             }
             else
@@ -239,7 +239,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
                     popupEndCallback(true);
 
                 IsConnectWaiting = false;
-            }, isCancelButtonActive: true);
+            }, true);
         }
 
         return true;
@@ -291,23 +291,23 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
         }
         else if (item.Type == ItemType.InvenItem)
         {
-            if (item.SubType == (int)Item.InvenItemSubType.GoldBooster30)
+            if (item.SubType == (int)ItemSubType.GoldBooster2X30)
             {
                 yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.GoldBooster, (int)item.SubType, 30 * 60, isFromPost, item.Value));
             }
-            else if (item.SubType == (int)Item.InvenItemSubType.GoldBooster60)
+            else if (item.SubType == (int)ItemSubType.GoldBooster2X60)
             {
                 yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.GoldBooster, (int)item.SubType, 60 * 60, isFromPost, item.Value));
             }
-            else if (item.SubType == (int)Item.InvenItemSubType.ExpBooster30)
+            else if (item.SubType == (int)ItemSubType.ExpBooster2X30)
             {
                 yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.ExpBooster, (int)item.SubType, 30 * 60, isFromPost, item.Value));
             }
-            else if (item.SubType == (int)Item.InvenItemSubType.ExpBooster60)
+            else if (item.SubType == (int)ItemSubType.ExpBooster2X60)
             {
                 yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.ExpBooster, (int)item.SubType, 60 * 60, isFromPost, item.Value));
             }
-            else if (item.SubType >= (int)Item.InvenItemSubType.Char_B && item.SubType < ((int)Item.InvenItemSubType.Char_B) + Character.Table.Count)
+            else if (item.SubType >= (int)ItemSubType.CharacterStartIndex && item.SubType < ((int)ItemSubType.CharacterStartIndex) + Character.Table.Count)
             {
                 yield return StartCoroutine(G.Net.ProcessUseCharacter(reply, item, isFromPost));
             }
@@ -707,7 +707,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
             while (time > Time.realtimeSinceStartup)
             {
                 // 네트워크가 끊어졌다면 네트워크 체크로 넘어감
-                if (Net_ST.I.Get_State() == Net_ST.State.DISCONNECT)
+                if (Net_ST.I.Get_State() == SOCKET_STATE.DISCONNECT)
                 {
                     SendEnd(reply, false);
                     yield break;
@@ -1449,9 +1449,9 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
             for (var i = 0; i < rewards.Length; i++)
             {
                 var item = rewards[i];
-                if (item.Type == ItemType.InvenItem && item.SubType >= (int)Item.InvenItemSubType.Char_B && item.SubType < (int)Item.InvenItemSubType.Char_B + Character.Table.Count)
+                if (item.Type == ItemType.InvenItem && item.SubType >= (int)ItemSubType.CharacterStartIndex && item.SubType < (int)ItemSubType.CharacterStartIndex + Character.Table.Count)
                 {
-                    var characterId = item.SubType - (int)Item.InvenItemSubType.Char_B + 1;
+                    var characterId = item.SubType - (int)ItemSubType.CharacterStartIndex + 1;
                     var character = Character.Table[characterId];
 
                     // 500렙 초과할 경우에는 다른 아이템으로 대체한다.
@@ -1496,13 +1496,13 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
         var spendEgg = -1;
 
         // HP 아이템 유무 적용
-        G.GameStartInfo.IsHpBooster = Net_ST.I.GetInvenItemCount((int)Item.InvenItemSubType.HpBooster) > 0;
+        G.GameStartInfo.IsHpBooster = Net_ST.I.GetInvenItemCount((int)ItemSubType.GameHp20) > 0;
 
         // 게임 컨티뉴 유무 적용
-        G.GameStartInfo.IsGameContinue = Net_ST.I.GetInvenItemCount((int)Item.InvenItemSubType.GameContinue) > 0;
+        G.GameStartInfo.IsGameContinue = Net_ST.I.GetInvenItemCount((int)ItemSubType.GameContinue) > 0;
 
         // 패스트 스타트
-        G.GameStartInfo.IsFastStart = Net_ST.I.GetInvenItemCount((int)Item.InvenItemSubType.FastStart) > 0;
+        G.GameStartInfo.IsFastStart = Net_ST.I.GetInvenItemCount((int)ItemSubType.GameFastStart) > 0;
 
         if (!IsSKipNetwork())
         {
@@ -1525,7 +1525,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
             {
                 var reply2 = new NetReply();
                 reply.CopyOptions(reply2);
-                yield return StartCoroutine(G.Net.ProcessUseInvenItem(reply2, (int)Item.InvenItemSubType.HpBooster));
+                yield return StartCoroutine(G.Net.ProcessUseInvenItem(reply2, (int)ItemSubType.GameHp20));
                 if (reply2.IsSuccess == false)
                 {
                     SendEnd(reply, false);
@@ -1579,8 +1579,8 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
         // 업적
         if (endData.GainedItems != null)
         {
-            achivements.Add((int)Achievement.AchivementId.GainBlock, endData.GainedItems[(int)GoodsType.Block]);
-            achivements.Add((int)Achievement.AchivementId.GainCoin, endData.GainedItems[(int)GoodsType.Coin]);
+            achivements.Add((int)Achievement.AchivementId.GainBlock, endData.GainedItems[(int)GameItem.Type.BigGold]);
+            achivements.Add((int)Achievement.AchivementId.GainCoin, endData.GainedItems[(int)GameItem.Type.Gold]);
         }
         achivements.Add((int)Achievement.AchivementId.GetCombo, (int)endData.DoubleBlocks);
         achivements.Add((int)Achievement.AchivementId.UseContinue, endData.IsUseGameContinue ? 1 : 0);
@@ -1740,7 +1740,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
 
         var reply2 = new NetReply();
         reply.CopyOptions(reply2);
-        yield return StartCoroutine(G.Net.ProcessUseInvenItem(reply2, (int)Item.InvenItemSubType.GameContinue));
+        yield return StartCoroutine(G.Net.ProcessUseInvenItem(reply2, (int)ItemSubType.GameContinue));
         if (reply2.IsSuccess == false)
         {
             SendEnd(reply, false);
@@ -1764,7 +1764,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
 
         var reply2 = new NetReply();
         reply.CopyOptions(reply2);
-        yield return StartCoroutine(G.Net.ProcessUseInvenItem(reply2, (int)Item.InvenItemSubType.FastStart));
+        yield return StartCoroutine(G.Net.ProcessUseInvenItem(reply2, (int)ItemSubType.GameFastStart));
         if (reply2.IsSuccess == false)
         {
             SendEnd(reply, false);
@@ -2694,7 +2694,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
         // ServerSetMessageBuilder
         var serverSetString = new ServerSetMessageBuilder();
 
-        var prevIndex = G.PlayerDataInfo.EquipedTreasureIDArray.IndexOf(x => x == treasureId);
+        var prevIndex = Array.FindIndex(G.PlayerDataInfo.EquipedTreasureIDArray, x => x == treasureId);
         if (prevIndex != -1)
         {
             G.PlayerDataInfo.EquipedTreasureIDArray[prevIndex] = -1;
@@ -2839,7 +2839,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
         {
             // inven use
             var netData = new NetEventData();
-            yield return StartCoroutine(ProcessWaitForCall(netData, () => Net_ST.I.Call_InvenUse(this, string.Format("{0}:{1}", (int)Item.InvenItemSubType.RandomBox, count)), new[] { MSG_TYPE.INVEN_USE }, false));
+            yield return StartCoroutine(ProcessWaitForCall(netData, () => Net_ST.I.Call_InvenUse(this, string.Format("{0}:{1}", (int)ItemSubType.GachaTicket, count)), new[] { MSG_TYPE.INVEN_USE }, false));
             if (netData.Type != MSG_TYPE.INVEN_USE)
             {
                 reply.CustomData = new NetBuyGacha { ResultType = NetBuyGacha.Type.UseFail };
@@ -3705,7 +3705,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
 
         var serverSetString = new ServerSetMessageBuilder();
 
-        var characterId = item.SubType - (int)Item.InvenItemSubType.Char_B + 1;
+        var characterId = item.SubType - (int)ItemSubType.CharacterStartIndex + 1;
         var character = Character.Table[characterId];
         var userCharacter = character.ToUserCharacter();
         var userAchivements = AchievementData.GetUserAchivements();

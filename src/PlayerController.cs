@@ -653,7 +653,7 @@ public class PlayerController : GameControlObject
             // A miss still advances RowIndex and blocks input. The drowning path in OnMoveEnd
             // undoes the distance that was added.
             this.RowIndex += y;
-            Controller.Obstacle.VisitObstacles(this.RowIndex);
+            Controller.Obstacle.VisitObstacles(this.RowIndex, true);
 
             Controller.OnJumpFailed();
 
@@ -839,7 +839,7 @@ public class PlayerController : GameControlObject
         }
         else
         {
-            Controller.OnDrowning(Controller.Map.LakeDamage, Controller.Map.LakeDelay);
+            Controller.OnDrowning(Controller.Map.LakeDamage, Controller.Map.LakeDelay, true);
             this.MoveBack(addedDistance);
         }
 
@@ -855,7 +855,7 @@ public class PlayerController : GameControlObject
         {
             this._distance -= addedDistance;
             Controller.OnDistanceChanged(this._distance);
-            Controller.OnDistanceAdded(this._distance, -addedDistance);
+            Controller.OnDistanceAdded(this._distance, -addedDistance, false);
         }
         else
         {
@@ -1077,7 +1077,7 @@ public class PlayerController : GameControlObject
         float jumpDistance = 1;
 
         jumpDistance *= this.GameCharacter.Data.GetJumpDistanceBonus((int)G.GameStartInfo.CharacterLevel);
-        jumpDistance *= Controller.DayPostProcessing.GetDayValue(DayType.Night) > 0 ? 1 + G.GameStartInfo.GetTreasureValue(TreasureType.NightJumpDistanceBonusRate) * 0.01f : 1;
+        jumpDistance *= Controller.DayPostProcessing.GetDayValue(DayType.NIGHT) > 0 ? 1 + G.GameStartInfo.GetTreasureValue(TreasureType.NightJumpDistanceBonusRate) * 0.01f : 1;
         jumpDistance *= 1 + G.GameStartInfo.GetTreasureValue(TreasureType.JumpDistanceBonusRate) * 0.01f;
 
         if (G.GameSettings.GameMode == 0)

@@ -49,7 +49,7 @@ public class QuestPopup : PopupBase
         if (!gameObject.activeSelf)
             gameObject.SetActive(true);
 
-        QuestManager.LoadCurrentQuestInfo(loadExplainOnly:false);
+        QuestManager.LoadCurrentQuestInfo(false);
         SetQuestData();
     }
 

@@ -194,19 +194,19 @@ public class RandomBox : MonoBehaviour
 
             if (string.Compare(itemType, "Goldx30") == 0)
             {
-                item = new Item(ItemType.InvenItem, (int)INVEN_ITEM.T_1, lastCalcReward);
+                item = new Item(ItemType.InvenItem, (int)ItemSubType.GoldBooster2X30, lastCalcReward);
             }
             else if (string.Compare(itemType, "Goldx60") == 0)
             {
-                item = new Item(ItemType.InvenItem, (int)INVEN_ITEM.T_2, lastCalcReward);
+                item = new Item(ItemType.InvenItem, (int)ItemSubType.GoldBooster2X60, lastCalcReward);
             }
             else if (string.Compare(itemType, "Exx30") == 0)
             {
-                item = new Item(ItemType.InvenItem, (int)INVEN_ITEM.T_3, lastCalcReward);
+                item = new Item(ItemType.InvenItem, (int)ItemSubType.ExpBooster2X30, lastCalcReward);
             }
             else if (string.Compare(itemType, "Exx60") == 0)
             {
-                item = new Item(ItemType.InvenItem, (int)INVEN_ITEM.T_4, lastCalcReward);
+                item = new Item(ItemType.InvenItem, (int)ItemSubType.ExpBooster2X60, lastCalcReward);
             }
 
             yield return G.Net.StartCoroutine(G.Net.ProcessAddItems(new NetReply(), new Item[] { item }, "랜덤상자 결과", false));

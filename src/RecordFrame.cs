@@ -20,7 +20,7 @@ public class RecordFrame : MonoBehaviour
     /// </summary>
     public void Initialize(RankType type, Sprite sprite, string userName)
     {
-        if (type == RankType.Personal || type == RankType.Rank1 || type == RankType.Rank2 || type == RankType.Rank3 || type == RankType.WorldBest)
+        if (type == RankType.MyBest || type == RankType.Rank1 || type == RankType.Rank2 || type == RankType.Rank3 || type == RankType.WorldBest)
         {
             RecordTypeText.gameObject.SetActive(true);
             RecordTypeText.text = type.ToLocaleString();

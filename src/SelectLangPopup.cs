@@ -81,7 +81,7 @@ public class SelectLangPopup : PopupBase
         // The first-selection events are sent once, then the flag is saved as "0".
         if (IsFirst)
         {
-            IgawHelper.SetNewUserActivity(IgawHelper.IgawUserActivity.DETAIL_SELECT, "Language_Select", string.Empty);
+            IgawHelper.SetNewUserActivity((int)IGAW_ACTIVITY_TYPE.DETAIL_SELECT, "Language_Select", string.Empty);
             IgawHelper.SetInAppActivity("Language_Select", string.Empty);
 
             IsFirst = false;

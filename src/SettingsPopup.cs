@@ -303,7 +303,7 @@ public class SettingsPopup : PopupBase
         yield return new WaitForSeconds(1.0f);
 
         // isYes selects 1 with the beginner tutorial, otherwise 0 with the veteran tutorial.
-        GameStartInfo.Set(isYes ? 1 : 0, isYes ? TutorialType.BeginnerSpec : TutorialType.VeteranSpec);
+        GameStartInfo.Set(isYes ? 1 : 0, isYes ? TutorialType.ReplayEasy : TutorialType.ReplyHard);
         SceneManager.LoadScene("GameScene");
     }
 

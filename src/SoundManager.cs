@@ -149,7 +149,7 @@ public static class SoundManager
 
     private static void PlaySound(SoundList soundID, bool isLoop = false)
     {
-        if (soundID == SoundList.NONE)
+        if (soundID == SoundList.Sound_None)
         {
             return;
         }

@@ -197,7 +197,7 @@ public class TestScene : SceneObject
     {
         var character = Character.Table[_characterId];
 
-        if (character.SkillType != Character.SkillTypes.Passive)
+        if (character.SkillType != CharacterSkillType.Passive)
         {
             // Active skills put the current level's skill point into the {0} placeholder of the
             // description; passive text is shown unchanged.

@@ -207,10 +207,18 @@ namespace UnityEngine
             public int maxParticles { get { return m_System.m_MaxParticles; } set { m_System.m_MaxParticles = value; } }
             public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
             public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
-            public Color startColor { get; set; }
+            public MinMaxGradient startColor { get { return m_System.m_StartColor; } set { m_System.m_StartColor = value; } }
             public float simulationSpeed { get; set; }
         }
 
+        public struct MinMaxGradient
+        {
+            public Color color { get; set; }
+            public MinMaxGradient(Color color) : this() { this.color = color; }
+            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
+        }
+
+        internal MinMaxGradient m_StartColor = Color.white;
         internal int m_MaxParticles = 1000;
         internal float m_Duration = 5f;
         internal bool m_Loop = true;

@@ -1,0 +1,138 @@
+// Stand-in for the engine's scene files: which objects each scene holds (not the game's scenes
+// themselves, which are not written out). Each scene gets its root script and the other scene objects
+// that the scripts look for; their serialized fields are the engine stand-in's blank placeholders.
+using System;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Scenes
+    {
+        public const string FirstScene = "ShowCI";
+
+        /// <summary>The popup prefab of each PopupListEnum entry, as the scenes' PopupManagers list them.</summary>
+        static readonly (PopupListEnum Name, Type Script)[] Popups =
+        {
+            (PopupListEnum.Popup_Common, typeof(CommonPopup)),
+            (PopupListEnum.Popup_YesNo, typeof(YesNoPopup)),
+            (PopupListEnum.Popup_CharacterInfo, typeof(CharInfoPopup)),
+            (PopupListEnum.Popup_Achievement, typeof(AchievementPopup)),
+            (PopupListEnum.Popup_Quest, typeof(QuestPopup)),
+            (PopupListEnum.Popup_UserInfo, typeof(UserInfoPopup)),
+            (PopupListEnum.Popup_Settings, typeof(SettingsPopup)),
+            (PopupListEnum.Popup_TreasureInfo, typeof(TreasureInfoPopup)),
+            (PopupListEnum.Popup_NoticeAndMail, typeof(ETCPopup)),
+            (PopupListEnum.Popup_GameStart, typeof(GameStartPopup)),
+            (PopupListEnum.Popup_FriendInvite, typeof(FriendInvitePopup)),
+            (PopupListEnum.Popup_FatherGift, typeof(FatherGiftPopup)),
+            (PopupListEnum.Popup_EpisodeSelect, typeof(EpisodeSelectPopup)),
+            (PopupListEnum.Popup_Attend, typeof(AttendancePopup)),
+            (PopupListEnum.Popup_FullScreenNotice, typeof(FullScreenNoticePopup)),
+            (PopupListEnum.Popup_IsOpenedNewSomething, typeof(NewSomethingPopup)),
+            (PopupListEnum.Popup_JewelShop, typeof(ShopPopupBase)),
+            (PopupListEnum.Popup_GoldShop, typeof(ShopPopupBase)),
+            (PopupListEnum.Popup_EggShop, typeof(ShopPopupBase)),
+            (PopupListEnum.Popup_Coupon, typeof(CouponPopup)),
+            (PopupListEnum.Popup_Ranking, typeof(RankPopup)),
+            (PopupListEnum.Popup_LangSelect, typeof(SelectLangPopup)),
+            (PopupListEnum.Popup_TimeItemInfo, typeof(TimeItemInfoPopup)),
+            (PopupListEnum.Popup_Terms, typeof(TermsPopup)),
+            (PopupListEnum.Popup_AttendReward, typeof(AttendRewardPopup)),
+            (PopupListEnum.Popup_RoulettePopup, typeof(RoulettePopupScript)),
+            (PopupListEnum.Popup_TreasureEquip, typeof(TreasureEquipScreen)),
+        };
+
+        public static void Register()
+        {
+            // How many elements the scenes' serialized arrays hold where the scripts index them.
+            EngineSerializer.SetArrayLength(typeof(SelectLangPopup), "languages", 13);
+            EngineSerializer.SetArrayLength(typeof(LoginScene), "titleImgs", LocaleManager.LocaleCount + 1);
+            EngineSerializer.SetArrayLength(typeof(ShopPopupBase), "itemList", 6);
+            EngineSerializer.SetArrayLength(typeof(ShopPageScript), "jewelItemList", 6);
+            EngineSerializer.SetArrayLength(typeof(ShopPageScript), "goldItemList", 6);
+            EngineSerializer.SetArrayLength(typeof(ShopPageScript), "eggItemList", 6);
+            EngineSerializer.SetArrayLength(typeof(ShopPageScript), "titleList", 3);
+            EngineSerializer.SetArrayLength(typeof(TestScene), "TreasureDropdowns", 3);
+            EngineSerializer.SetArrayLength(typeof(TestScene), "TresureLevelDropdowns", 3);
+            EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "gachaSlotList", 2);
+            EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "equipSlotList", 3);
+            EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "episodeArrow", 2);
+            EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "textOutlines", 4);
+
+            Engine.RegisterScene(FirstScene, () =>
+            {
+                Root<ShowCI>();
+            });
+            Engine.RegisterScene("03_Intro", () =>
+            {
+                Common();
+                var intro = Root<IntroRunning>();
+                intro.gameObject.AddComponent<Animator>();
+                intro.gameObject.AddComponent<IntroEvents>();
+            });
+            Engine.RegisterScene("LoginScene", () =>
+            {
+                Common();
+                Root<LoginScene>().gameObject.AddComponent<LoginEvents>();
+            });
+            Engine.RegisterScene("01_MainMenuScene", () =>
+            {
+                Common();
+                Root<MainMenuSceneScript>();
+                Root<TopMenuScript>();
+                Root<FriendInviteBox>();
+                Root<TreasureScreenScript>();
+                Root<EpisodeInfoSettingScript>();
+                Root<MainEquipedSettingScript>();
+            });
+            Engine.RegisterScene("GameScene", () =>
+            {
+                Common();
+                Root<GameScene>();
+            });
+            Engine.RegisterScene("02_GameEndScene", () =>
+            {
+                Common();
+                Root<GameEndSceneScript>();
+                Root<TopMenuScript>();
+                Root<JackpotObjectScript>();
+            });
+            Engine.RegisterScene("TestScene", () =>
+            {
+                Common();
+                Root<TestScene>();
+            });
+        }
+
+        /// <summary>A root object of the scene with its script.</summary>
+        static T Root<T>() where T : Component
+        {
+            return EngineSerializer.CreatePlaceholder(typeof(T).Name, null).AddComponent<T>();
+        }
+
+        /// <summary>A popup prefab: its dimmed background is the popup's root, so closing the popup hides it.</summary>
+        static GameObject PopupPrefab(Type script, string name)
+        {
+            var popup = (Component)EngineSerializer.CreatePrefab(script, name);
+            EngineSerializer.SetField(popup, "alphaBackground", popup.gameObject);
+            return popup.gameObject;
+        }
+
+        /// <summary>What every scene holds: the camera, the UI event system and the popup manager.</summary>
+        static void Common()
+        {
+            var camera = EngineSerializer.CreatePlaceholder("Main Camera", null);
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            Root<UnityEngine.EventSystems.EventSystem>();
+            var popupManager = Root<PopupManager>();
+            var boxes = Popups.Select(p => new PopupManager.PopupObjectBox
+            {
+                PopupName = p.Name,
+                PopupObject = PopupPrefab(p.Script, p.Name.ToString()),
+            }).ToArray();
+            EngineSerializer.SetField(popupManager, "popupObjectList", boxes);
+        }
+    }
+}
