@@ -55,6 +55,8 @@ namespace Host
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "titleList", 3);
             EngineSerializer.SetArrayLength(typeof(TestScene), "TreasureDropdowns", 3);
             EngineSerializer.SetArrayLength(typeof(TestScene), "TresureLevelDropdowns", 3);
+            // Number labels show the number itself.
+            EngineSerializer.SetPlaceholderValue(typeof(NumberTextChanger), "formatString", "{0}");
             EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "gachaSlotList", 2);
             EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "equipSlotList", 3);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "episodeArrow", 2);
