@@ -169,6 +169,28 @@ namespace GameServer
             }
         }
 
+        /// <summary>A value the account of that login id holds (gold, gem, heart or a stored name), or null.</summary>
+        public string ReadValue(string loginId, string name)
+        {
+            lock (_lock)
+            {
+                var account = FindByName(loginId);
+                return account == null ? null : GetValue(account, name);
+            }
+        }
+
+        /// <summary>How many of an inventory item the account of that login id holds.</summary>
+        public int ReadItemCount(string loginId, int uid)
+        {
+            lock (_lock)
+            {
+                var account = FindByName(loginId);
+                int count = 0;
+                if (account != null) account.Inventory.TryGetValue(uid, out count);
+                return count;
+            }
+        }
+
         private static long GetNumber(Account a, string name)
         {
             long value;

@@ -35,6 +35,18 @@ namespace GameServer
             get { return _game.CopyLogs(); }
         }
 
+        /// <summary>A value the account of that login id holds (gold, gem, heart or a stored name), or null.</summary>
+        public string Value(string loginId, string name)
+        {
+            return _game.ReadValue(loginId, name);
+        }
+
+        /// <summary>How many of an inventory item the account of that login id holds.</summary>
+        public int ItemCount(string loginId, int uid)
+        {
+            return _game.ReadItemCount(loginId, uid);
+        }
+
         /// <summary>Starts listening on 127.0.0.1; port 0 picks a free port. Returns the port.</summary>
         public int Start(int port)
         {

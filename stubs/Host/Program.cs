@@ -1,8 +1,8 @@
 // Stand-in for the engine's player (not Unity): the program's start. It starts the stand-in game
 // server (unless GAME_SERVER_HOST names another), registers the scenes, loads the first scene and runs
 // frames at Application.targetFrameRate until Application.Quit. Each line typed (or piped) is a tap:
-// a handler name with its arguments (see Taps), "Escape", "wait <seconds>", "server stop|start" or
-// "quit".
+// a handler name with its arguments (see Taps), "Escape", "show" (the game's state), "wait <seconds>",
+// "server stop|start" or "quit".
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -49,6 +49,7 @@ namespace Host
                     var words = line.Trim().Split(' ');
                     if (words[0] == "quit") Application.Quit();
                     else if (words[0] == "wait" && words.Length > 1) waitUntil = Time.unscaledTime + float.Parse(words[1], CultureInfo.InvariantCulture);
+                    else if (words[0] == "show") Console.WriteLine(Status.Show());
                     else if (words[0] == "server" && server != null && words.Length > 1)
                     {
                         if (words[1] == "stop") server.Stop(); else server.Start(int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT")));

@@ -2,6 +2,7 @@
 // themselves, which are not written out). Each scene gets its root script and the other scene objects
 // that the scripts look for; their serialized fields are the engine stand-in's blank placeholders.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -55,6 +56,24 @@ namespace Host
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "titleList", 3);
             EngineSerializer.SetArrayLength(typeof(TestScene), "TreasureDropdowns", 3);
             EngineSerializer.SetArrayLength(typeof(TestScene), "TresureLevelDropdowns", 3);
+            // The paths reward icons fly along: a start, a bend and an end.
+            EngineSerializer.SetArrayLength(typeof(DotPathArray), "dots", 3);
+            // The attendance map has a check point for each of the 15 days of login rewards.
+            EngineSerializer.SetChildCount(typeof(AttendancePopup), "checkPointList", 15);
+            // The game's day: day, evening, night and dawn over 100 seconds of play.
+            EngineSerializer.SetPlaceholderValue(typeof(DayPostProcessing), "DaySecond", 100f);
+            EngineSerializer.SetPlaceholderValue(typeof(DayPostProcessing), "Increase", 1f);
+            EngineSerializer.SetPlaceholderValue(typeof(DayPostProcessingData), "DayPhaseList", (Func<object>)(() => new List<DayPostProcessingPhase>
+            {
+                new DayPostProcessingPhase { Name = "_Day", IncreaseStart = -5, IncreaseEnd = 0, DecreaseStart = 25, DecreaseEnd = 30 },
+                new DayPostProcessingPhase { Name = "_Evening", IncreaseStart = 25, IncreaseEnd = 30, DecreaseStart = 40, DecreaseEnd = 45 },
+                new DayPostProcessingPhase { Name = "_Night", IncreaseStart = 40, IncreaseEnd = 45, DecreaseStart = 70, DecreaseEnd = 75 },
+                new DayPostProcessingPhase { Name = "_Dawn", IncreaseStart = 70, IncreaseEnd = 75, DecreaseStart = 90, DecreaseEnd = 95 },
+                new DayPostProcessingPhase { Name = "_Day", IncreaseStart = 90, IncreaseEnd = 95, DecreaseStart = 100, DecreaseEnd = 105 },
+            }));
+            // The game's effects are particle effects; item prefabs name their GameItem after themselves.
+            EngineSerializer.SetConcreteType(typeof(EffectBase), typeof(ParticleEffect));
+            EngineSerializer.SetPlaceholderValue(typeof(GameItem), "Name", (Func<GameObject, object>)(go => go.name));
             // Number labels show the number itself.
             EngineSerializer.SetPlaceholderValue(typeof(NumberTextChanger), "formatString", "{0}");
             EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "gachaSlotList", 2);

@@ -142,8 +142,8 @@ namespace UnityEngine
         {
             foreach (var c in m_Components)
                 if (type.IsInstanceOfType(c) && c.IsAlive) return c;
-            if (m_IsPlaceholder && EngineSerializer.CanCreate(type)) return AddComponent(type);
-            return null;
+            var creatable = m_IsPlaceholder ? EngineSerializer.Creatable(type) : null;
+            return creatable != null ? AddComponent(creatable) : null;
         }
         public Component GetComponent(string type)
         {
@@ -160,11 +160,9 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var found = Walk(includeInactive).SelectMany(g => g.m_Components).FirstOrDefault(type.IsInstanceOfType);
-            if (found == null && m_IsPlaceholder && EngineSerializer.CanCreate(type))
-            {
-                var child = EngineSerializer.CreatePlaceholder(type.Name, m_Transform);
-                found = child.AddComponent(type);
-            }
+            var creatable = found == null && m_IsPlaceholder ? EngineSerializer.Creatable(type) : null;
+            if (creatable != null)
+                found = EngineSerializer.CreatePlaceholder(type.Name, m_Transform).AddComponent(creatable);
             return found;
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }

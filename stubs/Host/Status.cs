@@ -1,0 +1,43 @@
+// Stand-in for the screen (not drawn): "show" prints what the player would see of the game's state.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    public static class Status
+    {
+        public static string Show()
+        {
+            var text = new StringBuilder();
+            text.Append("scene ").Append(SceneManager.GetActiveScene().name);
+            var manager = G.ActivePopupManager;
+            if (manager != null && manager.GetLastOpenPopup() != null)
+            {
+                var box = manager.GetLastOpenPopup().transform.parent;
+                var open = Enumerable.Range(0, box.childCount).Select(i => box.GetChild(i).gameObject).Where(g => g.activeSelf).Select(g => g.name);
+                text.Append(", popups: ").Append(string.Join(", ", open));
+            }
+            if (G.Tutorial != null) text.Append(", tutorial ").Append(G.Tutorial.TutorialState);
+            text.Append(", gold ").Append((int)G.PlayerDataInfo.Gold).Append(", jewels ").Append((int)G.PlayerDataInfo.Jewel)
+                .Append(", hearts ").Append(Net_ST.I.INVEN_HEART);
+            var scene = G.ActiveSceneObject as GameScene;
+            if (scene != null && scene.Controller != null && scene.Controller.IsInitialized)
+            {
+                var player = scene.Controller.Player;
+                text.AppendFormat("\nplayer row {0} column {1}, hp {2}/{3}, distance {4}, gold {5}, combo {6}{7}",
+                    player.RowIndex, player.ColumnIndex, player.Hp, (int)player.MaxHp, player.Distance, player.Gold, player.Combo,
+                    scene.Controller.IsGameEnd ? ", game over" : scene.Controller.IsPlayingGame ? "" : ", paused");
+                for (int row = player.RowIndex + 1; row <= player.RowIndex + 3; row++)
+                {
+                    var obstacles = scene.Controller.Obstacle.GetNextObstacles(row, false, false) ?? new List<ObstacleBase>();
+                    text.AppendFormat("\nrow {0}: {1}", row, string.Join(", ",
+                        obstacles.Where(o => o.RowIndex == row).Select(o => o.Id + " at column " + o.ColumnIndex + (o.IsSafe() ? "" : " (unsafe)"))));
+                }
+            }
+            return text.ToString();
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Game")]
+public class RunTests
+{
+    readonly GameSession _game;
+
+    public RunTests(GameSession game)
+    {
+        _game = game;
+    }
+
+    /// <summary>Taps the move button whose input reaches a safe block in the next row.</summary>
+    void JumpToNextBlock(GameScene scene)
+    {
+        var player = scene.Controller.Player;
+        var target = scene.Controller.Obstacle.GetNextObstacles(player.RowIndex + 1, false, true).First();
+        var input = G.GameSettings.GetNeedInputType(target, player.RowIndex, player.ColumnIndex);
+        string handler = input == G.GameSettings.InputLeft ? "OnMoveLeftButtonClick"
+            : input == G.GameSettings.InputRight ? "OnMoveRightButtonClick"
+            : input == G.GameSettings.InputCenterUp ? "OnMoveMiddleUpButtonClick" : "OnMoveMiddleButtonClick";
+        int row = player.RowIndex;
+        _game.Tap(handler);
+        _game.RunUntil(() => player.RowIndex > row, 5f);
+        _game.Run(0.5f);
+    }
+
+    [Fact]
+    public void RunFromTheMainMenuToTheResultStoresTheRecordOnTheServer()
+    {
+        _game.CloseAllPopups();
+        string loginId = G.PlayerDataInfo.LoginId;
+        int goldBefore = int.Parse(_game.Server.Value(loginId, "gold"));
+        int heartsBefore = int.Parse(_game.Server.Value(loginId, "heart"));
+
+        _game.Tap("OnGameStartButtonClick 1");
+        _game.Run(1f);
+        _game.Tap("GameStart 1");
+        _game.RunUntil(() => G.ActiveSceneObject is GameScene scene && scene.Controller.IsInitialized && scene.Controller.IsPlayingGame);
+        Assert.Equal(heartsBefore - 1, int.Parse(_game.Server.Value(loginId, "heart")));
+
+        var game = (GameScene)G.ActiveSceneObject;
+        int hp = game.Controller.Player.Hp;
+        for (int i = 0; i < 3; i++)
+            JumpToNextBlock(game);
+        Assert.Equal(3, game.Controller.Player.RowIndex);
+        int distance = game.Controller.Player.Distance;
+        Assert.True(distance > 0);
+
+        // Left alone, the player loses HP until the run ends in the result scene.
+        _game.RunUntil(() => G.ActiveSceneObject == null || !(G.ActiveSceneObject is GameScene), 150f);
+        _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null);
+        Assert.True(hp > 0);
+        _game.Run(3f);
+        Assert.Equal(distance.ToString(), _game.Server.Value(loginId, "best_score_01"));
+        Assert.True(int.Parse(_game.Server.Value(loginId, "gold")) >= goldBefore);
+
+        _game.CloseAllPopups();
+        _game.Tap("GotoMainScene");
+        _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && _game.Logged("Login:: MainScene StartScene"));
+        Assert.Empty(_game.Errors());
+    }
+}
