@@ -61,8 +61,7 @@ public class FacebookInviteInfo
 
     public void Add(string[] ids)
     {
-        // The first batch is stored as given, without removing duplicates or empty ids, and
-        // InviteCount is left unchanged.
+        // The first batch is stored as given, without removing duplicates or empty ids.
         if (Ids.Length == 0)
         {
             Ids = ids;
@@ -72,10 +71,10 @@ public class FacebookInviteInfo
             Ids = Ids.Concat(ids).Distinct().Where(p => {
                 return !string.IsNullOrEmpty(p);
             }).ToArray();
-
-            // After merging, InviteCount is the number of distinct non-empty ids.
-            InviteCount = Ids.Length;
         }
+
+        // InviteCount is the number of ids invited so far.
+        InviteCount = Ids.Length;
     }
 
     /// <summary>

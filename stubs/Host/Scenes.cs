@@ -60,6 +60,15 @@ namespace Host
             EngineSerializer.SetArrayLength(typeof(DotPathArray), "dots", 3);
             // The attendance map has a check point for each of the 15 days of login rewards.
             EngineSerializer.SetChildCount(typeof(AttendancePopup), "checkPointList", 15);
+            // The notice and mail popup: tab 0 notices, tab 1 the mailbox, each body hidden until its tab is chosen.
+            EngineSerializer.SetChildCount(typeof(ETCPopup), "TabListContent", 2);
+            EngineSerializer.SetPlaceholderValue(typeof(ETCPopup), "tabBodyList", (Func<GameObject, object>)(go => new List<ETCPopup.TabBodyContent>
+            {
+                TabBody<ETCPopup_Notice>(go), TabBody<ETCPopup_MailBox>(go),
+            }));
+            // The friend invite popup marks each of the four invite goals; the profile graph has two background colours.
+            EngineSerializer.SetArrayLength(typeof(FriendInvitePopup), "checkMarks", 4);
+            EngineSerializer.SetPlaceholderValue(typeof(UserInfoItem), "graphBackgroundColorList", (Func<object>)(() => new List<Color> { Color.white, Color.gray }));
             // The game's day: day, evening, night and dawn over 100 seconds of play.
             EngineSerializer.SetPlaceholderValue(typeof(DayPostProcessing), "DaySecond", 100f);
             EngineSerializer.SetPlaceholderValue(typeof(DayPostProcessing), "Increase", 1f);
@@ -80,6 +89,13 @@ namespace Host
             EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "equipSlotList", 3);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "episodeArrow", 2);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "textOutlines", 4);
+            // The combo bonus label of a run holds a second Text (its point text) as a child.
+            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "ComboBonusDistanceLabel", (Func<GameObject, object>)(go =>
+            {
+                var label = EngineSerializer.CreatePlaceholder("ComboBonusDistanceLabel", go.transform).AddComponent<UnityEngine.UI.Text>();
+                EngineSerializer.CreatePlaceholder("Point", label.transform).AddComponent<UnityEngine.UI.Text>();
+                return label;
+            }));
 
             Engine.RegisterScene(FirstScene, () =>
             {
@@ -132,11 +148,20 @@ namespace Host
             return EngineSerializer.CreatePlaceholder(typeof(T).Name, null).AddComponent<T>();
         }
 
+        /// <summary>A tab's body under the popup, hidden until its tab is chosen.</summary>
+        static T TabBody<T>(GameObject popup) where T : Component
+        {
+            var body = EngineSerializer.CreatePlaceholder(typeof(T).Name, popup.transform);
+            body.SetActive(false);
+            return body.AddComponent<T>();
+        }
+
         /// <summary>A popup prefab: its dimmed background is the popup's root, so closing the popup hides it.</summary>
         static GameObject PopupPrefab(Type script, string name)
         {
             var popup = (Component)EngineSerializer.CreatePrefab(script, name);
             EngineSerializer.SetField(popup, "alphaBackground", popup.gameObject);
+            if (script == typeof(FullScreenNoticePopup)) popup.gameObject.AddComponent<NoticeToggleWiring>();
             return popup.gameObject;
         }
 
@@ -154,6 +179,17 @@ namespace Host
                 PopupObject = PopupPrefab(p.Script, p.Name.ToString()),
             }).ToArray();
             EngineSerializer.SetField(popupManager, "popupObjectList", boxes);
+        }
+    }
+
+    /// <summary>The notice popup's "not today" toggle calls OnToggleButtonClicked when it changes, as the prefab wires it.</summary>
+    public class NoticeToggleWiring : MonoBehaviour
+    {
+        void Awake()
+        {
+            var popup = GetComponent<FullScreenNoticePopup>();
+            var toggle = (UnityEngine.UI.Toggle)typeof(FullScreenNoticePopup).GetField("NotShowingToggle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+            toggle.onValueChanged.AddListener(_ => popup.OnToggleButtonClicked());
         }
     }
 }

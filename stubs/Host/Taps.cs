@@ -1,6 +1,8 @@
 // Stand-in for the player's finger on the engine's UI: a typed line names a public handler method
 // (with its arguments), and it is invoked as a button's onClick would, on the open popup's script or
-// the active scene's script that has it. "Escape" presses the back key.
+// the active scene's script that has it. "Escape" presses the back key. "OnPointerClick Script [n]" (or
+// OnPointerEnter, ...) puts the finger on the n-th object holding that script, for the rows and toggles
+// whose buttons the code wires up itself.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,13 +24,16 @@ namespace Host
                 Input.PressKey(KeyCode.Escape);
                 return "Escape";
             }
+            if (parts[0].StartsWith("OnPointer", StringComparison.Ordinal) && parts.Length > 1)
+                return Pointer(parts[0], parts[1], parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : 0);
             var args = parts.Skip(1).ToArray();
             foreach (var target in Targets())
             {
                 var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                    .FirstOrDefault(m => m.Name == parts[0] && m.GetParameters().Length == args.Length);
+                    .FirstOrDefault(m => m.Name == parts[0] && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
                 if (method == null) continue;
-                var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+                // Parameters left out take their defaults, as a button's call in the scene does.
+                var values = method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
                 try
                 {
                     method.Invoke(target, values);
@@ -38,6 +43,32 @@ namespace Host
                     Debug.LogException(e.InnerException ?? e);
                 }
                 return target.GetType().Name + "." + method.Name;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// "OnPointerClick Script [n]" (or another pointer event): the finger on the n-th active object
+        /// holding that script; the event goes to the first part of it that handles it (its button,
+        /// toggle or the script itself), as the event system sends it.
+        /// </summary>
+        static string Pointer(string handler, string script, int index)
+        {
+            var target = Targets().Where(mb => mb.GetType().Name == script).Distinct().Skip(index).FirstOrDefault();
+            if (target == null) return null;
+            foreach (var mb in target.GetComponentsInChildren<MonoBehaviour>())
+            {
+                var method = mb.GetType().GetMethod(handler, new[] { typeof(UnityEngine.EventSystems.PointerEventData) });
+                if (method == null || !mb.isActiveAndEnabled) continue;
+                try
+                {
+                    method.Invoke(mb, new object[] { new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) });
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException ?? e);
+                }
+                return mb.GetType().Name + "." + handler + " on " + target.name;
             }
             return null;
         }

@@ -166,7 +166,8 @@ namespace UnityEngine
             return found;
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Walk(includeInactive).SelectMany(g => g.m_Components).OfType<T>().ToArray(); }
+        // The object it is called on is always searched; includeInactive decides only which children are.
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Walk(includeInactive, true).SelectMany(g => g.m_Components).OfType<T>().ToArray(); }
         public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
@@ -189,14 +190,14 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        internal IEnumerable<GameObject> Walk(bool includeInactive)
+        internal IEnumerable<GameObject> Walk(bool includeInactive, bool rootAlways = false)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            if (!includeInactive && !rootAlways && !activeInHierarchy) yield break;
             yield return this;
             foreach (var child in m_Transform.m_Children.ToArray())
             {
                 if (!includeInactive && !child.m_GameObject.m_ActiveSelf) continue;
-                foreach (var g in child.m_GameObject.Walk(includeInactive)) yield return g;
+                foreach (var g in child.m_GameObject.Walk(includeInactive, rootAlways)) yield return g;
             }
         }
 

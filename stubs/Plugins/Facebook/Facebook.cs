@@ -1,8 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity). Not the real plug-in: a plain .NET
 // replacement written from the game's calls. Nothing goes to Facebook. Signing in signs in the one
 // local player (an id kept on this machine, see LocalPlayer) and gives a fresh token; the Graph API
-// answers "me" with that player's own profile and the friend lists as empty; the invite dialog is
-// closed without sending. Callbacks come on the next frame of the engine loop, as the SDK's do.
+// answers "me" with that player's own profile; no friend plays the game, and the invite dialog goes to
+// the friends who do not play yet. Callbacks come on the next frame of the engine loop, as the SDK's do.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -126,11 +126,15 @@ namespace Facebook.Unity
             PluginLoop.NextFrame(() => callback?.Invoke(result));
         }
 
-        /// <summary>The request dialog: there is no one to invite, so it is closed without sending.</summary>
+        /// <summary>The request dialog: the player sends it to every friend who does not play yet and is
+        /// not excluded; with no one left it is closed without sending.</summary>
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            var result = new Result { Cancelled = true, RawResult = "{\"cancelled\":true}" };
+            var chosen = (to ?? LocalPlayer.InvitableFriendIds).Except(excludeIds ?? new string[0]).ToArray();
+            var result = chosen.Length == 0 || !IsLoggedIn
+                ? new Result { Cancelled = true, RawResult = "{\"cancelled\":true}" }
+                : new Result { RequestID = Guid.NewGuid().ToString("N"), To = chosen, RawResult = new JObject { ["request"] = "1", ["to"] = string.Join(",", chosen) }.ToString(Newtonsoft.Json.Formatting.None) };
             PluginLoop.NextFrame(() => callback?.Invoke(result));
         }
 
@@ -167,7 +171,7 @@ namespace Facebook.Unity
             JObject answer;
             if (path == "me" || path == LocalPlayer.Id) answer = Profile(fields);
             else if (path == "me/friends") answer = new JObject { ["data"] = new JArray(), ["summary"] = new JObject { ["total_count"] = 0 } };
-            else if (path == "me/invitable_friends") answer = new JObject { ["data"] = new JArray() };
+            else if (path == "me/invitable_friends") answer = new JObject { ["data"] = new JArray(LocalPlayer.InvitableFriendIds.Select(id => new JObject { ["id"] = id, ["name"] = "Friend " + id.Substring(id.Length - 2) })) };
             else if (path == "" && args.TryGetValue("ids", out string ids))
             {
                 answer = new JObject();

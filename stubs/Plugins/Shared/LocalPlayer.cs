@@ -4,6 +4,7 @@
 // with a blank profile picture beside it; each provider gives it in its own form.
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -39,6 +40,12 @@ namespace UnityStubs.Plugins
         /// <summary>The player's id: 16 digits, the same on every run on this machine.</summary>
         public static string Id { get { Load(); return s_Id; } }
         public static string Name { get { Load(); return s_Name; } }
+
+        /// <summary>The player's ten friends who do not play the game yet (ids made from the player's own).</summary>
+        public static string[] InvitableFriendIds
+        {
+            get { return Enumerable.Range(1, 10).Select(i => Id.Substring(0, Id.Length - 2) + (50 + i).ToString()).ToArray(); }
+        }
 
         /// <summary>A file:// address of the profile picture (a blank image written beside local-player.json).</summary>
         public static string PictureUrl

@@ -1,0 +1,161 @@
+using System;
+using System.Linq;
+using GooglePlayGames;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The progress and social jobs of the main menu, played in the shared game.</summary>
+[Collection("Game")]
+public class ProgressTests
+{
+    readonly GameSession _game;
+
+    public ProgressTests(GameSession game)
+    {
+        _game = game;
+    }
+
+    string LoginId { get { return G.PlayerDataInfo.LoginId; } }
+
+    int ServerGems()
+    {
+        return int.Parse(_game.Server.Value(LoginId, "gem"));
+    }
+
+    static string Text(object script, string field)
+    {
+        return GameSession.Field<Text>(script, field).text;
+    }
+
+    static bool Active(object script, string field)
+    {
+        return GameSession.Field<GameObject>(script, field).activeSelf;
+    }
+
+    /// <summary>Whether the last open popup is that one (asking a blank popup for another script would grow one).</summary>
+    static bool LastPopupIs(PopupListEnum popup)
+    {
+        var last = G.ActivePopupManager == null ? null : G.ActivePopupManager.GetLastOpenPopup();
+        return last != null && last.name == popup.ToString();
+    }
+
+    /// <summary>Answers the open yes/no or OK popup (1 = yes, 0 = OK).</summary>
+    void Answer(int button)
+    {
+        _game.RunUntil(() => LastPopupIs(PopupListEnum.Popup_IsOpenedNewSomething), 10f);
+        _game.Tap("OnButtonClicked " + button);
+        _game.Run(1f);
+    }
+
+    /// <summary>A run from the main menu: the player jumps to the next safe block until the condition holds, then
+    /// runs out of HP; the result scene's ranking popup is left open.</summary>
+    void PlayRun(Func<GameScene, bool> until)
+    {
+        _game.Tap("OnGameStartButtonClick 1");
+        _game.Run(1f);
+        _game.Tap("GameStart 1");
+        _game.RunUntil(() => G.ActiveSceneObject is GameScene s && s.Controller.IsInitialized && s.Controller.IsPlayingGame);
+        var scene = (GameScene)G.ActiveSceneObject;
+        var player = scene.Controller.Player;
+        while (!until(scene))
+        {
+            var target = scene.Controller.Obstacle.GetNextObstacles(player.RowIndex + 1, false, true).First();
+            var input = G.GameSettings.GetNeedInputType(target, player.RowIndex, player.ColumnIndex);
+            int row = player.RowIndex;
+            _game.Tap(input == G.GameSettings.InputLeft ? "OnMoveLeftButtonClick" : input == G.GameSettings.InputRight ? "OnMoveRightButtonClick"
+                : input == G.GameSettings.InputCenterUp ? "OnMoveMiddleUpButtonClick" : "OnMoveMiddleButtonClick");
+            _game.RunUntil(() => player.RowIndex > row, 5f);
+            _game.Run(0.3f);
+        }
+        _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null && LastPopupIs(PopupListEnum.Popup_Ranking), 200f);
+        _game.Run(2f);
+    }
+
+    /// <summary>The errors and exceptions logged since the given count of log lines.</summary>
+    string[] ErrorsSince(int logCount)
+    {
+        lock (_game.Logs) return _game.Logs.Skip(logCount).Where(l => l.StartsWith("Exception") || l.StartsWith("Error")).ToArray();
+    }
+
+    [Fact]
+    public void ARunClearsTheQuestAndShowsInTheRankingsAndTheProfile()
+    {
+        int logCount = _game.Logs.Count;
+        _game.CloseAllPopups();
+        _game.Tap("OpenQuestPopup");
+        var quest = _game.OpenPopup<QuestPopup>();
+        Assert.Equal(QuestManager.QuestType.RecordGoal, QuestManager.CurrentQuestType);
+        Assert.Equal("Run 4000 m in one game.", Text(quest, "explain"));
+        Assert.False(Active(quest, "getRewardButton_On"));
+        _game.CloseAllPopups();
+
+        // The run's quest panel fills up; the result scene shows the ranking, then the quest box full.
+        PlayRun(scene => scene.GameQuest.Count >= 4000);
+        int record = G.PlayerDataInfo.BestRecords[0];
+        Assert.True(record >= 4000);
+        var rankMine = GameSession.Field<RankPopupItem>(_game.OpenPopup<RankPopup>(), "myInfo");
+        Assert.Equal("1", Text(rankMine, "rankNumber"));
+        Assert.Equal(int.Parse(_game.Server.Value(LoginId, "accum_score_01")).ToString("N0"), Text(rankMine, "userPoint"));
+        _game.CloseAllPopups();
+        var questBox = GameSession.Field<QuestBox>(UnityEngine.Object.FindObjectOfType<GameEndSceneScript>(), "questObj");
+        Assert.Equal("4000/4000", questBox.CountText.text);
+
+        // Back in the menu the quest badge is on and the game offers the cleared quest's reward, once.
+        _game.Tap("GotoMainScene");
+        _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && LastPopupIs(PopupListEnum.Popup_IsOpenedNewSomething));
+        _game.Run(0.5f);
+        Assert.True(GameSession.Field<QuestNotiScript>(G.ActiveSceneObject, "QuestNoti").IsNotiActive);
+        Answer(1);
+        quest = _game.OpenPopup<QuestPopup>();
+        Assert.True(Active(quest, "getRewardButton_On"));
+        int gems = ServerGems();
+        _game.Tap("GetReward");
+        _game.Run(2f);
+        Assert.Equal(gems + 500, ServerGems());
+        Assert.Equal("1,2,0", _game.Server.Value(LoginId, "ch_01"));
+        Assert.Equal("Quest - Ari (02/3)", Text(quest, "questNumber"));
+        Assert.False(Active(quest, "getRewardButton_On"));
+        _game.CloseAllPopups();
+
+        // The ranking tabs: world best records, friends (a login button without Facebook), accumulated scores.
+        _game.Tap("OpenRankingPopup");
+        _game.Run(1f);
+        var ranking = _game.OpenPopup<RankPopup>();
+        _game.Tap("SetTabIndex 1");
+        _game.Run(1f);
+        var mine = GameSession.Field<RankPopupItem>(ranking, "myInfo");
+        Assert.Equal(record.ToString("N0"), Text(mine, "userPoint"));
+        Assert.Equal("1", Text(mine, "rankNumber"));
+        _game.Tap("SetTabIndex 2");
+        _game.Run(1f);
+        Assert.True(Active(ranking, "fbLoginObj"));
+
+        // The leaderboard button signs in to Google Play, which gets the best record.
+        _game.Tap("OnGoogleLeaderboardButtonClick");
+        Answer(0);
+        Assert.Contains(PlayGamesPlatform.ReportedScores, s => s.Key == GameRule.Data.ScoreLeaderboardIdGoogle && s.Value == record);
+        Assert.True(_game.Logged("PlayGamesPlatform.ShowLeaderboardUI"));
+        _game.CloseAllPopups();
+
+        // The profile: the records of the play logs and a bar per game that shows its value when touched.
+        _game.Tap("OpenUserInfo");
+        _game.Run(2f);
+        var item = _game.OpenPopup<UserInfoPopup>().GetComponentInChildren<UserInfoItem>();
+        Assert.Equal(record.ToString("N0"), Text(item, "bestRecordText"));
+        Assert.Equal("1", Text(item, "worldRankText"));
+        Assert.Equal("1", Text(_game.OpenPopup<UserInfoPopup>(), "questClearCount"));
+        _game.Tap("OnPointerEnter UserInfoGraphTouch 9");
+        Assert.Contains(item.GetComponentsInChildren<Text>(), t => t.text == record.ToString());
+        _game.CloseAllPopups();
+
+        // Google Play is signed out again from the settings (button 7).
+        _game.Tap("OpenSettings");
+        _game.Tap("OnButtonClicked 7");
+        Answer(1);
+        Answer(0);
+        Assert.False(G.Auth.IsLogined(AuthType.Google));
+        _game.CloseAllPopups();
+        Assert.Empty(ErrorsSince(logCount));
+    }
+}
