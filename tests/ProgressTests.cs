@@ -69,7 +69,6 @@ public class ProgressTests
             _game.Run(0.3f);
         }
         _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null && LastPopupIs(PopupListEnum.Popup_Ranking), 200f);
-        _game.Run(2f);
     }
 
     /// <summary>The errors and exceptions logged since the given count of log lines.</summary>
@@ -95,7 +94,7 @@ public class ProgressTests
         int record = G.PlayerDataInfo.BestRecords[0];
         Assert.True(record >= 4000);
         var rankMine = GameSession.Field<RankPopupItem>(_game.OpenPopup<RankPopup>(), "myInfo");
-        Assert.Equal("1", Text(rankMine, "rankNumber"));
+        _game.RunUntil(() => Text(rankMine, "rankNumber") == "1");
         Assert.Equal(int.Parse(_game.Server.Value(LoginId, "accum_score_01")).ToString("N0"), Text(rankMine, "userPoint"));
         _game.CloseAllPopups();
         var questBox = GameSession.Field<QuestBox>(UnityEngine.Object.FindObjectOfType<GameEndSceneScript>(), "questObj");
@@ -111,21 +110,19 @@ public class ProgressTests
         Assert.True(Active(quest, "getRewardButton_On"));
         int gems = ServerGems();
         _game.Tap("GetReward");
-        _game.Run(2f);
+        _game.RunUntil(() => Text(quest, "questNumber") == "Quest - Ari (02/3)");
         Assert.Equal(gems + 500, ServerGems());
         Assert.Equal("1,2,0", _game.Server.Value(LoginId, "ch_01"));
-        Assert.Equal("Quest - Ari (02/3)", Text(quest, "questNumber"));
         Assert.False(Active(quest, "getRewardButton_On"));
         _game.CloseAllPopups();
 
         // The ranking tabs: world best records, friends (a login button without Facebook), accumulated scores.
         _game.Tap("OpenRankingPopup");
-        _game.Run(1f);
         var ranking = _game.OpenPopup<RankPopup>();
-        _game.Tap("SetTabIndex 1");
         _game.Run(1f);
+        _game.Tap("SetTabIndex 1");
         var mine = GameSession.Field<RankPopupItem>(ranking, "myInfo");
-        Assert.Equal(record.ToString("N0"), Text(mine, "userPoint"));
+        _game.RunUntil(() => Text(mine, "userPoint") == record.ToString("N0"));
         Assert.Equal("1", Text(mine, "rankNumber"));
         _game.Tap("SetTabIndex 2");
         _game.Run(1f);
@@ -140,22 +137,97 @@ public class ProgressTests
 
         // The profile: the records of the play logs and a bar per game that shows its value when touched.
         _game.Tap("OpenUserInfo");
-        _game.Run(2f);
         var item = _game.OpenPopup<UserInfoPopup>().GetComponentInChildren<UserInfoItem>();
+        _game.RunUntil(() => Text(item, "worldRankText") == "1");
         Assert.Equal(record.ToString("N0"), Text(item, "bestRecordText"));
-        Assert.Equal("1", Text(item, "worldRankText"));
         Assert.Equal("1", Text(_game.OpenPopup<UserInfoPopup>(), "questClearCount"));
         _game.Tap("OnPointerEnter UserInfoGraphTouch 9");
         Assert.Contains(item.GetComponentsInChildren<Text>(), t => t.text == record.ToString());
         _game.CloseAllPopups();
 
-        // Google Play is signed out again from the settings (button 7).
+        SignOutInTheSettings(7, AuthType.Google);
+        Assert.Empty(ErrorsSince(logCount));
+    }
+
+    /// <summary>Signs out of Google Play (button 7) or Facebook (button 6) from the settings, as it was before the test.</summary>
+    void SignOutInTheSettings(int button, AuthType type)
+    {
         _game.Tap("OpenSettings");
-        _game.Tap("OnButtonClicked 7");
+        _game.Tap("OnButtonClicked " + button);
         Answer(1);
         Answer(0);
-        Assert.False(G.Auth.IsLogined(AuthType.Google));
+        Assert.False(G.Auth.IsLogined(type));
         _game.CloseAllPopups();
+    }
+
+    [Fact]
+    public void TheSocialLoginAchievementIsRewardedOnceAndReportedToGooglePlay()
+    {
+        int logCount = _game.Logs.Count;
+        _game.CloseAllPopups();
+        _game.Tap("ShowAchievementPopup");
+        // The Google Play button signs in (a social login counts for achievement 1), then shows Google's list.
+        _game.Tap("OnGoogleAchievementButtonClick");
+        Answer(0);
+        Assert.True(_game.Logged("PlayGamesPlatform.ShowAchievementsUI"));
+        var item = _game.OpenPopup<AchievementPopup>().GetComponentInChildren<AchievementPopupItem>();
+        Assert.Equal("1/1", Text(item, "gagueText"));
+        Assert.Equal("50", Text(item, "rewardText"));
+
+        int gems = ServerGems();
+        _game.Tap("GetReward");
+        _game.RunUntil(() => Active(item, "completeText"));
+        Assert.Equal(gems + 50, ServerGems());
+        Assert.Equal(100.0, PlayGamesPlatform.ReportedAchievements["achievement_01"]);
+        // Taken: the item shows it complete, without its reward button.
+        Assert.True(Active(item, "completeText"));
+        Assert.False(Active(item, "rewardButton"));
+        _game.CloseAllPopups();
+
+        SignOutInTheSettings(7, AuthType.Google);
+        Assert.Empty(ErrorsSince(logCount));
+    }
+
+    [Fact]
+    public void InvitingFacebookFriendsIsRewardedByMail()
+    {
+        int logCount = _game.Logs.Count;
+        _game.CloseAllPopups();
+        _game.Tap("OnButtonClicked");
+        var popup = _game.OpenPopup<FriendInvitePopup>();
+        Assert.False(GameSession.Field<Button>(popup, "inviteButton").gameObject.activeSelf);
+
+        // The popup's Facebook login links Facebook to the guest's account on the server.
+        _game.Tap("OnFacebookLoginButtonClicked");
+        Answer(0);
+        Assert.True(GameSession.Field<Button>(popup, "inviteButton").gameObject.activeSelf);
+        Assert.StartsWith("facebook:", _game.Server.Value(LoginId, "social_list").Split(',').Last());
+
+        // The ten friends who do not play yet reach the first goal (GameRule.FacebookFriendInviteCounts[0]).
+        _game.Tap("OnInviteButtonClicked");
+        _game.RunUntil(() => Text(popup, "inviteCount") == GameStringManager.GetString(GameStringEnum.str_InvitedFriends_Colon, "10"));
+        Assert.True(GameSession.Field<Image[]>(popup, "checkMarks")[0].gameObject.activeSelf);
+        string invites = _game.Server.Value(LoginId, "fb_invites");
+        Assert.StartsWith("1,10,", invites);
+        // Inviting again finds no one left to invite.
+        _game.Tap("OnInviteButtonClicked");
+        _game.Run(3f);
+        Assert.Equal(invites, _game.Server.Value(LoginId, "fb_invites"));
+        _game.CloseAllPopups();
+
+        // The reward (GameRule.FacebookFriendInviteRewards[0]) is taken from the mailbox.
+        _game.Tap("OpenMailBox");
+        _game.RunUntil(() => LastPopupIs(PopupListEnum.Popup_NoticeAndMail));
+        int row = G.PostList.FindIndex(p => p.Item.Type == ItemType.Gold && p.Item.Value == 10000);
+        Assert.True(row >= 0);
+        int gold = int.Parse(_game.Server.Value(LoginId, "gold"));
+        _game.Tap("OnPointerClick ETCPopupItem " + row);
+        _game.RunUntil(() => LastPopupIs(PopupListEnum.Popup_IsOpenedNewSomething));
+        Assert.Equal(gold + 10000, int.Parse(_game.Server.Value(LoginId, "gold")));
+        _game.CloseAllPopups();
+
+        SignOutInTheSettings(6, AuthType.Facebook);
+        Assert.Equal(string.Empty, _game.Server.Value(LoginId, "fb_id"));
         Assert.Empty(ErrorsSince(logCount));
     }
 }
