@@ -1584,6 +1584,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
         }
         achivements.Add((int)Achievement.AchivementId.GetCombo, (int)endData.DoubleBlocks);
         achivements.Add((int)Achievement.AchivementId.UseContinue, endData.IsUseGameContinue ? 1 : 0);
+        serverSetString.Append("achivements", JsonConvert.SerializeObject(achivements));
 
         // exp
         serverSetString.Append("exp", (G.PlayerDataInfo.Exp + exp).ToString());

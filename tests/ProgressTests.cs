@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using GooglePlayGames;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -93,6 +94,8 @@ public class ProgressTests
         PlayRun(scene => scene.GameQuest.Count >= 4000);
         int record = G.PlayerDataInfo.BestRecords[0];
         Assert.True(record >= 4000);
+        // The run's achievements are kept on the server too: achievement 16 counts the best run, up to its first goal.
+        Assert.Equal(1000, JsonConvert.DeserializeObject<UserAchievements>(_game.Server.Value(LoginId, "achivements")).GetCount(16));
         var rankMine = GameSession.Field<RankPopupItem>(_game.OpenPopup<RankPopup>(), "myInfo");
         _game.RunUntil(() => Text(rankMine, "rankNumber") == "1");
         Assert.Equal(int.Parse(_game.Server.Value(LoginId, "accum_score_01")).ToString("N0"), Text(rankMine, "userPoint"));

@@ -135,6 +135,8 @@ namespace GameServer
             catch (IOException) { }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            // Stop closed the connection before its thread began serving it.
+            catch (Exception) when (!_running) { }
             finally
             {
                 lock (_clients)
