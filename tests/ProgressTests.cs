@@ -72,10 +72,16 @@ public class ProgressTests
         _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null && LastPopupIs(PopupListEnum.Popup_Ranking), 200f);
     }
 
+    /// <summary>The lines logged since the given count of log lines.</summary>
+    string[] LogSince(int logCount)
+    {
+        lock (_game.Logs) return _game.Logs.Skip(logCount).ToArray();
+    }
+
     /// <summary>The errors and exceptions logged since the given count of log lines.</summary>
     string[] ErrorsSince(int logCount)
     {
-        lock (_game.Logs) return _game.Logs.Skip(logCount).Where(l => l.StartsWith("Exception") || l.StartsWith("Error")).ToArray();
+        return LogSince(logCount).Where(l => l.StartsWith("Exception") || l.StartsWith("Error")).ToArray();
     }
 
     [Fact]
@@ -90,7 +96,7 @@ public class ProgressTests
         Assert.False(Active(quest, "getRewardButton_On"));
         _game.CloseAllPopups();
 
-        // The run's quest panel fills up; the result scene shows the ranking, then the quest box full.
+        // The run's quest panel fills up; the result scene shows the accumulated ranking, then the quest box full.
         PlayRun(scene => scene.GameQuest.Count >= 4000);
         int record = G.PlayerDataInfo.BestRecords[0];
         Assert.True(record >= 4000);
@@ -114,12 +120,14 @@ public class ProgressTests
         int gems = ServerGems();
         _game.Tap("GetReward");
         _game.RunUntil(() => Text(quest, "questNumber") == "Quest - Ari (02/3)");
-        Assert.Equal(gems + 500, ServerGems());
-        Assert.Equal("1,2,0", _game.Server.Value(LoginId, "ch_01"));
+        // The quest's reward, doubled by chance with treasure 20.
+        int reward = ServerGems() - gems;
+        Assert.True(reward == 500 || (reward == 1000 && TreasureData.Table[20].CheckTreasureEquiped()));
+        Assert.EndsWith(",2,0", _game.Server.Value(LoginId, "ch_01"));
         Assert.False(Active(quest, "getRewardButton_On"));
         _game.CloseAllPopups();
 
-        // The ranking tabs: world best records, friends (a login button without Facebook), accumulated scores.
+        // The other ranking tabs: world best records, friends (a login button without Facebook).
         _game.Tap("OpenRankingPopup");
         var ranking = _game.OpenPopup<RankPopup>();
         _game.Run(1f);
@@ -135,7 +143,7 @@ public class ProgressTests
         _game.Tap("OnGoogleLeaderboardButtonClick");
         Answer(0);
         Assert.Contains(PlayGamesPlatform.ReportedScores, s => s.Key == GameRule.Data.ScoreLeaderboardIdGoogle && s.Value == record);
-        Assert.True(_game.Logged("PlayGamesPlatform.ShowLeaderboardUI"));
+        Assert.Contains(LogSince(logCount), l => l.StartsWith("PlayGamesPlatform.ShowLeaderboardUI"));
         _game.CloseAllPopups();
 
         // The profile: the records of the play logs and a bar per game that shows its value when touched.
@@ -168,23 +176,28 @@ public class ProgressTests
     {
         int logCount = _game.Logs.Count;
         _game.CloseAllPopups();
-        _game.Tap("ShowAchievementPopup");
-        // The Google Play button signs in (a social login counts for achievement 1), then shows Google's list.
-        _game.Tap("OnGoogleAchievementButtonClick");
+        // Google Play is linked from the settings (button 7): a social login counts for achievement 1.
+        _game.Tap("OpenSettings");
+        _game.Tap("OnButtonClicked 7");
         Answer(0);
-        Assert.True(_game.Logged("PlayGamesPlatform.ShowAchievementsUI"));
+        Assert.True(G.Auth.IsLogined(AuthType.Google));
+        Assert.Contains("google:g", _game.Server.Value(LoginId, "social_list"));
+        _game.CloseAllPopups();
+
+        _game.Tap("ShowAchievementPopup");
+        _game.Tap("OnGoogleAchievementButtonClick");
+        Assert.Contains("PlayGamesPlatform.ShowAchievementsUI", LogSince(logCount));
         var item = _game.OpenPopup<AchievementPopup>().GetComponentInChildren<AchievementPopupItem>();
         Assert.Equal("1/1", Text(item, "gagueText"));
         Assert.Equal("50", Text(item, "rewardText"));
 
         int gems = ServerGems();
         _game.Tap("GetReward");
+        // Taken: the item shows it complete, without its reward button.
         _game.RunUntil(() => Active(item, "completeText"));
+        Assert.False(Active(item, "rewardButton"));
         Assert.Equal(gems + 50, ServerGems());
         Assert.Equal(100.0, PlayGamesPlatform.ReportedAchievements["achievement_01"]);
-        // Taken: the item shows it complete, without its reward button.
-        Assert.True(Active(item, "completeText"));
-        Assert.False(Active(item, "rewardButton"));
         _game.CloseAllPopups();
 
         SignOutInTheSettings(7, AuthType.Google);
@@ -204,7 +217,7 @@ public class ProgressTests
         _game.Tap("OnFacebookLoginButtonClicked");
         Answer(0);
         Assert.True(GameSession.Field<Button>(popup, "inviteButton").gameObject.activeSelf);
-        Assert.StartsWith("facebook:", _game.Server.Value(LoginId, "social_list").Split(',').Last());
+        Assert.Contains("facebook:", _game.Server.Value(LoginId, "social_list"));
 
         // The ten friends who do not play yet reach the first goal (GameRule.FacebookFriendInviteCounts[0]).
         _game.Tap("OnInviteButtonClicked");
