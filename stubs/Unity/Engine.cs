@@ -618,8 +618,8 @@ namespace UnityEngine
                 return null;
             }
             var op = new AsyncOperation { m_SceneName = name, m_Mode = mode };
-            if (sync) { op.m_Progress = 0.9f; op.m_Sync = true; s_LoadQueue.Insert(0, op); }
-            else s_LoadQueue.Add(op);
+            if (sync) { op.m_Progress = 0.9f; op.m_Sync = true; }
+            s_LoadQueue.Add(op);
             return op;
         }
 
@@ -636,6 +636,15 @@ namespace UnityEngine
             {
                 s_UnloadQueue.Remove(op);
                 UnloadScene(op.m_UnloadScene);
+                op.Complete();
+            }
+            // LoadScene forces the operations queued before it to complete, even those held back by
+            // allowSceneActivation = false.
+            for (int forced = s_LoadQueue.FindIndex(o => o.m_Sync); forced >= 0; forced--)
+            {
+                var op = s_LoadQueue[0];
+                s_LoadQueue.RemoveAt(0);
+                BuildScene(op.m_SceneName, op.m_Mode);
                 op.Complete();
             }
             if (s_LoadQueue.Count == 0) return;
