@@ -379,6 +379,7 @@ public class TestScene : SceneObject
         G.GameStartInfo = new GameStartInfo
         {
             EpisodeIndex = _mapId - 10001,
+            GameMode = G.GameSettings.GameMode,
             CharacterId = _characterId,
             CharacterLevel  = _characterLevel + 1,
             FeedbackLineInfo = new FeedbackLineInfo()

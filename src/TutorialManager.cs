@@ -74,7 +74,8 @@ public class TutorialManager : MonoBehaviour
         }
 
         var player = scene.Controller.Player;
-        for (var jump = 0; jump < JumpCount; jump++)
+        var jumps = 0;
+        while (jumps < JumpCount)
         {
             var row = player.RowIndex;
             if (_isShowing)
@@ -83,6 +84,8 @@ public class TutorialManager : MonoBehaviour
                 yield return null;
             if (scene.Controller.IsGameEnd)
                 break;
+            // A jump into the lake is taken back when the player is put back a row.
+            jumps += player.RowIndex > row ? 1 : -1;
         }
 
         HideGuide();
@@ -110,6 +113,8 @@ public class TutorialManager : MonoBehaviour
 
     private void HideGuide()
     {
+        if (Black != null)
+            Black.gameObject.SetActive(false);
         if (Arrow != null)
             Arrow.Hide();
         if (Finger != null)

@@ -2,7 +2,7 @@
 // server (unless GAME_SERVER_HOST names another), registers the scenes, loads the first scene and runs
 // frames at Application.targetFrameRate until Application.Quit. Each line typed (or piped) is a tap:
 // a handler name with its arguments (see Taps), "Escape", "show" (the game's state), "wait <seconds>",
-// "server stop|start" or "quit".
+// "scene <name>", "server stop|start" or "quit".
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -50,6 +50,12 @@ namespace Host
                     if (words[0] == "quit") Application.Quit();
                     else if (words[0] == "wait" && words.Length > 1) waitUntil = Time.unscaledTime + float.Parse(words[1], CultureInfo.InvariantCulture);
                     else if (words[0] == "show") Console.WriteLine(Status.Show());
+                    else if (words[0] == "scene" && words.Length > 1)
+                    {
+                        // A scene by its name, as the build's scene list loads it (the developer scene TestScene).
+                        SceneManager.LoadScene(words[1]);
+                        Console.WriteLine("> scene " + words[1]);
+                    }
                     else if (words[0] == "server" && server != null && words.Length > 1)
                     {
                         if (words[1] == "stop") server.Stop(); else server.Start(int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT")));

@@ -56,6 +56,14 @@ namespace Host
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "titleList", 3);
             EngineSerializer.SetArrayLength(typeof(TestScene), "TreasureDropdowns", 3);
             EngineSerializer.SetArrayLength(typeof(TestScene), "TresureLevelDropdowns", 3);
+            // The developer scene's game mode group holds a toggle for each game mode.
+            EngineSerializer.SetPlaceholderValue(typeof(TestScene), "GameModeGroup", (Func<GameObject, object>)(go =>
+            {
+                var group = EngineSerializer.CreatePlaceholder("GameModeGroup", go.transform).AddComponent<UnityEngine.UI.ToggleGroup>();
+                for (int i = 0; i < 2; i++)
+                    EngineSerializer.CreatePlaceholder("GameMode" + i, group.transform).AddComponent<UnityEngine.UI.Toggle>().group = group;
+                return group;
+            }));
             // The paths reward icons fly along: a start, a bend and an end.
             EngineSerializer.SetArrayLength(typeof(DotPathArray), "dots", 3);
             // The attendance map has a check point for each of the 15 days of login rewards.
@@ -106,6 +114,10 @@ namespace Host
                 Root<TreasureScreenScript>();
                 Root<EpisodeInfoSettingScript>();
                 Root<MainEquipedSettingScript>();
+                // The offline menu's start and reconnect buttons.
+                Root<OfflineModeController>();
+                // The game start button carries the anchor that the menu tutorial points at.
+                Root<TutorialAnchor>().Name = "GameStart";
             });
             Engine.RegisterScene("GameScene", () =>
             {
@@ -122,7 +134,19 @@ namespace Host
             Engine.RegisterScene("TestScene", () =>
             {
                 Common();
-                Root<TestScene>();
+                // The developer scene's fields and dropdowns call its handlers, as the scene wires them.
+                var test = Root<TestScene>();
+                test.MapIdText.onEndEdit.AddListener(_ => test.OnMapIdChanged());
+                test.CharacterDropdown.onValueChanged.AddListener(_ => test.OnCharacterChanged());
+                test.CharacerLevelDropdown.onValueChanged.AddListener(_ => test.OnCharacterLevelChanged());
+                for (int i = 0; i < 3; i++)
+                {
+                    int slot = i;
+                    test.TreasureDropdowns[i].onValueChanged.AddListener(_ => test.OnTreasureChanged(slot));
+                    test.TresureLevelDropdowns[i].onValueChanged.AddListener(_ => test.OnTreasureLevelChanged(slot));
+                }
+                test.QuestDropdown.onValueChanged.AddListener(_ => test.OnQuestChanged());
+                test.QuestStartCountText.onEndEdit.AddListener(_ => test.OnQuestStartCountChanged());
             });
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the player's finger on the engine's UI: a typed line names a public handler method
 // (with its arguments), and it is invoked as a button's onClick would, on the open popup's script or
-// the active scene's script that has it. "Escape" presses the back key.
+// the active scene's script that has it; a script's dropdown, input field or toggle by its field
+// name with a value ("CharacterDropdown 2"). "Escape" presses the back key.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -38,6 +39,27 @@ namespace Host
                     Debug.LogException(e.InnerException ?? e);
                 }
                 return target.GetType().Name + "." + method.Name;
+            }
+            return Choose(parts[0], args);
+        }
+
+        /// <summary>"Field [index] value": picks an option of the dropdown, types into the field (ending the
+        /// edit) or switches the toggle that a script's field of that name holds.</summary>
+        static string Choose(string name, string[] args)
+        {
+            if (args.Length == 0) return null;
+            foreach (var target in Targets())
+            {
+                var field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field == null) continue;
+                object control = field.GetValue(target);
+                if (control is Array array && args.Length > 1) control = array.GetValue(int.Parse(args[0], CultureInfo.InvariantCulture));
+                string value = args[args.Length - 1];
+                if (control is UnityEngine.UI.Dropdown dropdown) dropdown.value = int.Parse(value, CultureInfo.InvariantCulture);
+                else if (control is UnityEngine.UI.InputField input) { input.text = value; input.DeactivateInputField(); }
+                else if (control is UnityEngine.UI.Toggle toggle) toggle.isOn = (bool)Convert(value, typeof(bool));
+                else continue;
+                return target.GetType().Name + "." + name + " " + string.Join(" ", args);
             }
             return null;
         }
