@@ -35,6 +35,7 @@ public class RunTests
         string loginId = G.PlayerDataInfo.LoginId;
         int goldBefore = int.Parse(_game.Server.Value(loginId, "gold"));
         int heartsBefore = int.Parse(_game.Server.Value(loginId, "heart"));
+        int.TryParse(_game.Server.Value(loginId, "best_score_01"), out int bestBefore);
 
         _game.Tap("OnGameStartButtonClick 1");
         _game.Run(1f);
@@ -55,7 +56,7 @@ public class RunTests
         _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null);
         Assert.True(hp > 0);
         _game.Run(3f);
-        Assert.Equal(distance.ToString(), _game.Server.Value(loginId, "best_score_01"));
+        Assert.Equal(Math.Max(bestBefore, distance).ToString(), _game.Server.Value(loginId, "best_score_01"));
         Assert.True(int.Parse(_game.Server.Value(loginId, "gold")) >= goldBefore);
 
         _game.CloseAllPopups();

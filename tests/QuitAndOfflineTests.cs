@@ -1,0 +1,83 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// Jobs that need a fresh game or the server down, run through the start program as a child process
+/// with its own server stand-in: quitting with the back key, and playing offline.
+/// </summary>
+public class QuitAndOfflineTests
+{
+    static string Run(string dataPath, string input, out int exitCode)
+    {
+        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " --speed 25")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        start.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataPath;
+        start.Environment.Remove("GAME_SERVER_HOST");
+        using (var process = Process.Start(start))
+        {
+            process.StandardInput.Write(input.Replace("|", "\n") + "\n");
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            Assert.True(process.WaitForExit(120000));
+            exitCode = process.ExitCode;
+            return output;
+        }
+    }
+
+    static string NewDataPath()
+    {
+        return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "files");
+    }
+
+    [Fact]
+    public void BackKeyAsksToQuitAndYesEndsTheProgramAtOnce()
+    {
+        string dataPath = NewDataPath();
+        // A first run in Korean: during the intro the back key asks to quit, the back key again closes
+        // the question, and "yes" ends the program before the lines after it.
+        string first = Run(dataPath, "wait 3|ChangeLang 1|wait 2|Escape|wait 1|show|Escape|wait 1|show|Escape|wait 1|OnButtonClicked 1|wait 5|show|quit", out int code);
+        Assert.Contains("scene 03_Intro, popups: Popup_IsOpenedNewSomething\n  예 | 아니오 | 게임을 끝낼까요?", first);
+        Assert.Contains("scene 03_Intro, gold", first);
+        Assert.DoesNotContain("Application.Quit", first);
+        Assert.NotEqual(0, code);
+
+        // The next run keeps the language chosen: no language popup, and in the login scene the
+        // question is Korean again; "no" keeps the game on.
+        string second = Run(dataPath, "wait 15|Escape|wait 1|show|OnButtonClicked 2|wait 1|show|quit", out code);
+        Assert.DoesNotContain("Popup_LangSelect", second);
+        Assert.Contains("scene LoginScene, popups: Popup_IsOpenedNewSomething\n  예 | 아니오 | 게임을 끝낼까요?", second);
+        Assert.Contains("scene LoginScene, gold", second);
+        Assert.Equal(0, code);
+    }
+
+    [Fact]
+    public void WithTheServerDownTheGameGoesOfflineAndReportsTheOfflinePlaysOnceBackOnline()
+    {
+        string output = Run(NewDataPath(),
+            "wait 3|ChangeLang 2|wait 10|OnGuestLoginButtonClick|wait 15|Escape|wait 1|Escape|wait 2|" +
+            // The server goes down; starting a run fails and the player chooses to play offline.
+            "server stop|OnGameStartButtonClick 1|wait 1|GameStart 1|wait 5|show|OnButtonClicked 2|wait 10|show|" +
+            "GameStart 1|wait 8|show|OnPauseButtonClick|OnExitButtonClick|wait 15|show|GotoMainScene|wait 10|" +
+            // Reconnecting while the server is still down fails and stays offline.
+            "ReConnect|OnButtonClicked 1|wait 3|show|OnButtonClicked 2|wait 1|" +
+            // Once the server is back (and the game's socket has found it again), reconnecting logs in.
+            "server start|wait 8|ReConnect|OnButtonClicked 1|wait 3|show|OnButtonClicked 0|wait 15|show|quit", out int code);
+        Assert.Equal(0, code);
+        Assert.Contains("The network is unstable. / Connect again? / Cancel to play offline.", output);
+        Assert.Contains("Login:: MainScene StartScene", output);
+        Assert.Contains("> OfflineModeController.GameStart", output);
+        Assert.Contains("scene 02_GameEndScene, gold", output);
+        Assert.Contains("Connected to the network.", output);
+        string reconnected = output.Substring(output.IndexOf("Connected to the network.", StringComparison.Ordinal));
+        Assert.Contains("log_add", reconnected);
+        Assert.Contains("플레이_오프라인|1", reconnected);
+        Assert.Contains("scene 01_MainMenuScene", reconnected);
+    }
+}
