@@ -246,12 +246,13 @@ public class SettingsPopup : PopupBase
                 SendEmailCS();
                 break;
             case 15: // tutorial           
-                // The callback rebinds G's active PopupManager to the one found after the intro,
-                // because the intro's scene changes which manager is live.
+                // The callback rebinds G's active PopupManager and scene object to the ones found
+                // after the intro, because the intro's scenes change which are live.
                 G.IntroReplayManager.StartPlayIntro(
                 () =>
                 {
                     G.SetActivePopupManager(FindObjectOfType<PopupManager>());
+                    G.SetActiveSceneObject(FindObjectOfType<SceneObject>());
                 });
 
                 OnClose();

@@ -124,6 +124,7 @@ public class SettingsTests
     {
         _game.CloseAllPopups();
         var menuPopups = G.ActivePopupManager;
+        var menu = G.ActiveSceneObject;
         _game.Tap("OpenSettings");
         _game.Tap("OnButtonClicked 15");
         _game.RunUntil(() => Object.FindObjectOfType<IntroRunning>() != null);
@@ -139,6 +140,7 @@ public class SettingsTests
         _game.RunUntil(() => !G.IntroReplayManager.IsReplaying, 10f);
         Assert.Equal(1, SceneManager.sceneCount);
         Assert.Same(menuPopups, G.ActivePopupManager);
+        Assert.Same(menu, G.ActiveSceneObject);
         _game.Run(1f);
         Assert.True(MenuMusicPlaying());
         Assert.Equal(0, G.ActivePopupManager.NowOpendPopupCount);
