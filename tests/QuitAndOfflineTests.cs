@@ -61,22 +61,25 @@ public class QuitAndOfflineTests
     public void WithTheServerDownTheGameGoesOfflineAndReportsTheOfflinePlaysOnceBackOnline()
     {
         string output = Run(NewDataPath(),
-            "wait 3|ChangeLang 2|wait 10|OnGuestLoginButtonClick|wait 15|Escape|wait 1|Escape|wait 2|" +
-            // The server goes down; starting a run fails and the player chooses to play offline.
-            "server stop|OnGameStartButtonClick 1|wait 1|GameStart 1|wait 5|show|OnButtonClicked 2|wait 10|show|" +
-            "GameStart 1|wait 8|show|OnPauseButtonClick|OnExitButtonClick|wait 15|show|GotoMainScene|wait 10|" +
+            // A first start with the server down: the login's version check fails and the player
+            // chooses to play offline; a run ends in the result scene.
+            "server stop|wait 3|ChangeLang 2|wait 12|show|OnButtonClicked 2|wait 10|show|" +
+            "GameStart 1|wait 8|OnPauseButtonClick|OnExitButtonClick|wait 15|show|GotoMainScene|wait 10|" +
             // Reconnecting while the server is still down fails and stays offline.
             "ReConnect|OnButtonClicked 1|wait 3|show|OnButtonClicked 2|wait 1|" +
-            // Once the server is back (and the game's socket has found it again), reconnecting logs in.
-            "server start|wait 8|ReConnect|OnButtonClicked 1|wait 3|show|OnButtonClicked 0|wait 15|show|quit", out int code);
+            // Once the server is back (and the game's socket has found it again), reconnecting goes to
+            // the login, and the guest login reports the offline play.
+            "server start|wait 8|ReConnect|OnButtonClicked 1|wait 5|show|OnButtonClicked 0|wait 5|" +
+            "OnGuestLoginButtonClick|wait 15|show|quit", out int code);
         Assert.Equal(0, code);
-        Assert.Contains("The network is unstable. / Connect again? / Cancel to play offline.", output);
+        Assert.Contains("scene LoginScene, popups: Popup_IsOpenedNewSomething\n  Yes | No | The network is unstable. / Connect again? / Cancel to play offline.", output);
         Assert.Contains("Login:: MainScene StartScene", output);
         Assert.Contains("> OfflineModeController.GameStart", output);
         Assert.Contains("scene 02_GameEndScene, gold", output);
-        Assert.Contains("Connected to the network.", output);
+        Assert.Contains("scene 01_MainMenuScene, popups: Popup_IsOpenedNewSomething\n  Yes | No | The network is unstable.", output);
+        Assert.DoesNotContain("Exception", output);
         string reconnected = output.Substring(output.IndexOf("Connected to the network.", StringComparison.Ordinal));
-        Assert.Contains("log_add", reconnected);
+        Assert.Contains("> LoginScene.OnGuestLoginButtonClick", reconnected);
         Assert.Contains("플레이_오프라인|1", reconnected);
         Assert.Contains("scene 01_MainMenuScene", reconnected);
     }

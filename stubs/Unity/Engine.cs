@@ -526,21 +526,25 @@ namespace UnityEngine
             {
                 if (c.m_Owner != (object)owner) continue;
                 if ((co != null && c == co) || (routine != null && c.m_Root == routine) || (methodName != null && c.m_MethodName == methodName))
-                    Finish(c);
+                    Finish(c, true);
             }
         }
 
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var c in s_Coroutines.ToArray())
-                if (c.m_Owner == (object)owner) Finish(c);
+                if (c.m_Owner == (object)owner) Finish(c, true);
         }
 
-        static void Finish(Coroutine co)
+        /// <summary>Ends a coroutine. One that ran to its end resumes the coroutines yielding it; one that was
+        /// stopped (or whose script went away) leaves them waiting for good, as the engine does.</summary>
+        static void Finish(Coroutine co, bool stopped = false)
         {
             if (co.m_Done) return;
             co.m_Done = true;
+            co.m_Stopped = stopped;
             s_Coroutines.Remove(co);
+            if (stopped) return;
             foreach (var waiter in s_Coroutines.ToArray())
                 if (!waiter.m_Done && waiter.m_Wait == co) { waiter.m_Wait = null; Advance(waiter); }
         }
@@ -553,7 +557,7 @@ namespace UnityEngine
             {
                 case WaitForFixedUpdate _: return phase == Phase.Fixed && Time.s_FixedSteps > co.m_WaitFixedStep;
                 case WaitForEndOfFrame _: return phase == Phase.EndOfFrame;
-                case Coroutine c: return c.m_Done;
+                case Coroutine c: return c.m_Done && !c.m_Stopped;
             }
             if (phase != Phase.Update || Time.frameCount <= co.m_WaitFrame) return false;
             switch (co.m_Wait)
@@ -569,7 +573,7 @@ namespace UnityEngine
             foreach (var co in s_Coroutines.ToArray())
             {
                 if (co.m_Done) continue;
-                if (co.m_Owner.m_Destroyed) { Finish(co); continue; }
+                if (co.m_Owner.m_Destroyed) { Finish(co, true); continue; }
                 if (!IsReady(co, phase)) continue;
                 co.m_Wait = null;
                 Advance(co);
@@ -699,6 +703,7 @@ namespace UnityEngine
         internal int m_WaitFrame;
         internal int m_WaitFixedStep;
         internal bool m_Done;
+        internal bool m_Stopped;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
