@@ -108,7 +108,7 @@ public class TutorialManager : MonoBehaviour
         var position = (Vector2)scene.MoveButtons[index].transform.position;
         Arrow.Show(position + new Vector2(0f, 120f), 0f);
         Finger.Show(position);
-        Debug.Log("Tutorial: jump with " + input);
+        Debug.Log("Tutorial: jump with " + input + " (" + scene.MoveButtons[index].name + ")");
     }
 
     private void HideGuide()

@@ -154,9 +154,9 @@ public class SettingsTests
         _game.RunUntil(() => { lock (_game.Logs) return _game.Logs.Count(l => l.StartsWith(Guide)) > jump; }, 5f);
         string guide;
         lock (_game.Logs) guide = _game.Logs.Last(l => l.StartsWith(Guide)).Substring(Guide.Length);
-        string handler = guide == G.GameSettings.InputLeft.ToString() ? "OnMoveLeftButtonClick"
-            : guide == G.GameSettings.InputRight.ToString() ? "OnMoveRightButtonClick"
-            : guide == G.GameSettings.InputCenterUp.ToString() ? "OnMoveMiddleUpButtonClick" : "OnMoveMiddleButtonClick";
+        string handler = guide.EndsWith("(MoveLeftButton)") ? "OnMoveLeftButtonClick"
+            : guide.EndsWith("(MoveRightButton)") ? "OnMoveRightButtonClick"
+            : guide.EndsWith("(MoveCenterUpButton)") ? "OnMoveMiddleUpButtonClick" : "OnMoveMiddleButtonClick";
         int row = player.RowIndex;
         _game.Tap(handler);
         _game.RunUntil(() => player.RowIndex > row, 5f);
