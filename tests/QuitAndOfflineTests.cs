@@ -43,7 +43,7 @@ public class QuitAndOfflineTests
         // A first run in Korean: during the intro the back key asks to quit, the back key again closes
         // the question, and "yes" ends the program before the lines after it.
         string first = Run(dataPath, "wait 3|ChangeLang 1|wait 2|Escape|wait 1|show|Escape|wait 1|show|Escape|wait 1|OnButtonClicked 1|wait 5|show|quit", out int code);
-        Assert.Contains("scene 03_Intro, popups: Popup_IsOpenedNewSomething\n  예 | 아니오 | 게임을 끝낼까요?", first);
+        Assert.Contains("scene 03_Intro, popups: Popup_IsOpenedNewSomething, gold 0, jewels 0, hearts 0\n  예 | 아니오 | 게임을 끝낼까요?", first);
         Assert.Contains("scene 03_Intro, gold", first);
         Assert.DoesNotContain("Application.Quit", first);
         Assert.NotEqual(0, code);
@@ -52,7 +52,7 @@ public class QuitAndOfflineTests
         // question is Korean again; "no" keeps the game on.
         string second = Run(dataPath, "wait 15|Escape|wait 1|show|OnButtonClicked 2|wait 1|show|quit", out code);
         Assert.DoesNotContain("Popup_LangSelect", second);
-        Assert.Contains("scene LoginScene, popups: Popup_IsOpenedNewSomething\n  예 | 아니오 | 게임을 끝낼까요?", second);
+        Assert.Contains("scene LoginScene, popups: Popup_IsOpenedNewSomething, gold 0, jewels 0, hearts 0\n  예 | 아니오 | 게임을 끝낼까요?", second);
         Assert.Contains("scene LoginScene, gold", second);
         Assert.Equal(0, code);
     }
@@ -72,11 +72,12 @@ public class QuitAndOfflineTests
             "server start|wait 8|ReConnect|OnButtonClicked 1|wait 5|show|OnButtonClicked 0|wait 5|" +
             "OnGuestLoginButtonClick|wait 15|show|quit", out int code);
         Assert.Equal(0, code);
-        Assert.Contains("scene LoginScene, popups: Popup_IsOpenedNewSomething\n  Yes | No | The network is unstable. / Connect again? / Cancel to play offline.", output);
+        Assert.Contains("scene LoginScene, popups: Popup_IsOpenedNewSomething, gold 0, jewels 0, hearts 0\n  Yes | No | The network is unstable. / Connect again? / Cancel to play offline.", output);
         Assert.Contains("Login:: MainScene StartScene", output);
         Assert.Contains("> OfflineModeController.GameStart", output);
         Assert.Contains("scene 02_GameEndScene, gold", output);
-        Assert.Contains("scene 01_MainMenuScene, popups: Popup_IsOpenedNewSomething\n  Yes | No | The network is unstable.", output);
+        string reconnecting = output.Substring(output.IndexOf("> OfflineModeController.ReConnect", StringComparison.Ordinal));
+        Assert.Contains("\n  Yes | No | The network is unstable. / Connect again? / Cancel to play offline.", reconnecting);
         Assert.DoesNotContain("Exception", output);
         string reconnected = output.Substring(output.IndexOf("Connected to the network.", StringComparison.Ordinal));
         Assert.Contains("> LoginScene.OnGuestLoginButtonClick", reconnected);

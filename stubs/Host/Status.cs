@@ -22,15 +22,18 @@ namespace Host
                 var box = manager.GetLastOpenPopup().transform.parent;
                 var open = Enumerable.Range(0, box.childCount).Select(i => box.GetChild(i).gameObject).Where(g => g.activeSelf).Select(g => g.name);
                 text.Append(", popups: ").Append(string.Join(", ", open));
+            }
+            if (G.Tutorial != null) text.Append(", tutorial ").Append(G.Tutorial.TutorialState);
+            text.Append(", gold ").Append((int)G.PlayerDataInfo.Gold).Append(", jewels ").Append((int)G.PlayerDataInfo.Jewel)
+                .Append(", hearts ").Append(Net_ST.I.INVEN_HEART);
+            if (manager != null && manager.GetLastOpenPopup() != null)
+            {
                 // What the last popup reads: its texts, each on one line and cut short.
                 var texts = manager.GetLastOpenPopup().GetComponentsInChildren<UnityEngine.UI.Text>()
                     .Select(t => t.text.Replace("\n", " / ").Trim()).Where(t => t.Length > 0)
                     .Select(t => t.Length > 80 ? t.Substring(0, 80) + "..." : t);
                 text.Append("\n  ").Append(string.Join(" | ", texts));
             }
-            if (G.Tutorial != null) text.Append(", tutorial ").Append(G.Tutorial.TutorialState);
-            text.Append(", gold ").Append((int)G.PlayerDataInfo.Gold).Append(", jewels ").Append((int)G.PlayerDataInfo.Jewel)
-                .Append(", hearts ").Append(Net_ST.I.INVEN_HEART);
             var test = G.ActiveSceneObject as TestScene;
             if (test != null && G.GameSettings != null)
                 text.AppendFormat("\nmap {0}, mode {1}, {2}, {3}, treasures {4}, quest {5} from {6}", test.MapIdText.text, G.GameSettings.GameMode,
