@@ -54,6 +54,13 @@ namespace Host
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "goldItemList", 6);
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "eggItemList", 6);
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "titleList", 3);
+            // The shops' free rows (jewels, gold, eggs): a button, its label and the name its view count is kept under.
+            EngineSerializer.SetArrayLength(typeof(ShopAdsChecker), "adButtons", 3);
+            EngineSerializer.SetArrayLength(typeof(ShopAdsChecker), "adButtonTexts", 3);
+            EngineSerializer.SetPlaceholderValue(typeof(ShopAdsChecker), "adNames", (Func<object>)(() => new[] { "ShopAdJewel", "ShopAdGold", "ShopAdEgg" }));
+            // A shop row's bonus label sits in a badge of its own, which the row hides when the item has no bonus.
+            EngineSerializer.SetPlaceholderValue(typeof(ShopItemScript), "bonusText", (Func<GameObject, object>)(row =>
+                EngineSerializer.CreatePlaceholder("bonusText", EngineSerializer.CreatePlaceholder("bonusBadge", row.transform).transform).AddComponent<UnityEngine.UI.Text>()));
             EngineSerializer.SetArrayLength(typeof(TestScene), "TreasureDropdowns", 3);
             EngineSerializer.SetArrayLength(typeof(TestScene), "TresureLevelDropdowns", 3);
             // The paths reward icons fly along: a start, a bend and an end.
@@ -78,6 +85,8 @@ namespace Host
             EngineSerializer.SetPlaceholderValue(typeof(NumberTextChanger), "formatString", "{0}");
             EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "gachaSlotList", 2);
             EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "equipSlotList", 3);
+            EngineSerializer.SetArrayLength(typeof(TreasureEquipScreen), "targetIconPosList", 3);
+            EngineSerializer.SetArrayLength(typeof(MainEquipedSettingScript), "equipTreaureList", 3);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "episodeArrow", 2);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "textOutlines", 4);
 

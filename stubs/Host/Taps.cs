@@ -1,6 +1,6 @@
 // Stand-in for the player's finger on the engine's UI: a typed line names a public handler method
 // (with its arguments), and it is invoked as a button's onClick would, on the open popup's script or
-// the active scene's script that has it. "Escape" presses the back key.
+// the active scene's script that has it. "Escape" presses the back key; "type text" types into the last popup's input field.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,12 +22,19 @@ namespace Host
                 Input.PressKey(KeyCode.Escape);
                 return "Escape";
             }
+            if (parts[0].Equals("type", StringComparison.OrdinalIgnoreCase))
+                return Type(line.Trim().Substring(4).Trim());
             var args = parts.Skip(1).ToArray();
-            foreach (var target in Targets())
+            // "Handler#N": the N-th (from 1) of the scripts that have it, in the order they sit in the
+            // scene, e.g. one of a list's rows that all have the same button.
+            var name = parts[0].Split('#');
+            int skip = name.Length > 1 ? int.Parse(name[1], CultureInfo.InvariantCulture) - 1 : 0;
+            var targets = Targets().Distinct().ToList();
+            foreach (var target in name.Length > 1 ? targets.OrderBy(t => targets.FindIndex(o => o.transform.root == t.transform.root)).ThenBy(Place, new PlaceOrder()).ToList() : targets)
             {
                 var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                    .FirstOrDefault(m => m.Name == parts[0] && m.GetParameters().Length == args.Length);
-                if (method == null) continue;
+                    .FirstOrDefault(m => m.Name == name[0] && m.GetParameters().Length == args.Length);
+                if (method == null || skip-- > 0) continue;
                 var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
                 try
                 {
@@ -59,6 +66,34 @@ namespace Host
             if (G.Tutorial != null) yield return G.Tutorial;
             foreach (var mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
                 if (mb.isActiveAndEnabled) yield return mb;
+        }
+
+        /// <summary>"type text": the player types the text into the input field of the last open popup.</summary>
+        static string Type(string text)
+        {
+            var popup = G.ActivePopupManager == null ? null : G.ActivePopupManager.GetLastOpenPopup();
+            var field = popup == null ? null : popup.GetComponentsInChildren<UnityEngine.UI.InputField>().FirstOrDefault();
+            if (field == null) return null;
+            field.text = text;
+            return "InputField.text";
+        }
+
+        /// <summary>The sibling indices from the script's root down to it.</summary>
+        static int[] Place(MonoBehaviour script)
+        {
+            var place = new List<int>();
+            for (var t = script.transform; t.parent != null; t = t.parent) place.Insert(0, t.GetSiblingIndex());
+            return place.ToArray();
+        }
+
+        sealed class PlaceOrder : IComparer<int[]>
+        {
+            public int Compare(int[] a, int[] b)
+            {
+                for (int i = 0; i < a.Length && i < b.Length; i++)
+                    if (a[i] != b[i]) return a[i].CompareTo(b[i]);
+                return a.Length.CompareTo(b.Length);
+            }
         }
 
         static object Convert(string text, Type type)
