@@ -118,6 +118,8 @@ namespace GameServer
                 Hearts = Config.StartHearts,
                 HeartClock = DateTime.UtcNow,
             };
+            foreach (var item in Config.StartItems)
+                account.Inventory[item.Key] = item.Value;
             _byUid.Add(account.Uid, account);
             _byLoginId.Add(account.LoginId, account);
             return account;

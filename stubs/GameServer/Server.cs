@@ -135,6 +135,7 @@ namespace GameServer
             catch (IOException) { }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            catch (NullReferenceException) { } // Stop closed the connection before it was served
             finally
             {
                 lock (_clients)

@@ -115,6 +115,7 @@ namespace Host
                 Root<TreasureScreenScript>();
                 Root<EpisodeInfoSettingScript>();
                 Root<MainEquipedSettingScript>();
+                Root<FreeGachaTicketController>();
             });
             Engine.RegisterScene("GameScene", () =>
             {

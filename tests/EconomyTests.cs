@@ -1,0 +1,286 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The main menu's economy: shops, coupon, characters and episodes, treasures, free boxes and gifts,
+/// boosters. Each test taps the game's handlers from the main menu and reads what the player sees and
+/// what the server stand-in holds.
+/// </summary>
+[Collection("Game")]
+public class EconomyTests
+{
+    readonly GameSession _game;
+
+    public EconomyTests(GameSession game)
+    {
+        _game = game;
+        // In the main menu, its start done, with no popup open.
+        _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && !SceneLoadingObj.GetLoadingObj().IsShowing);
+        _game.Run(3f);
+        _game.CloseAllPopups();
+    }
+
+    int ServerValue(string name)
+    {
+        return int.Parse(_game.Server.Value(G.PlayerDataInfo.LoginId, name));
+    }
+
+    /// <summary>The top menu's gold, jewels or eggs as shown.</summary>
+    string TopMenu(string valueObject)
+    {
+        var top = Object.FindObjectOfType<TopMenuScript>();
+        var changer = GameSession.Field<GameObject>(top, valueObject).transform.Find("Text").GetComponent<NumberTextChanger>();
+        return GameSession.Field<Text>(changer, "outputText").text;
+    }
+
+    /// <summary>The script of the last open popup, or null (without growing one on a placeholder).</summary>
+    static T Popup<T>() where T : Component
+    {
+        var popup = G.ActivePopupManager.GetLastOpenPopup();
+        return popup == null ? null : popup.GetComponents<T>().FirstOrDefault();
+    }
+
+    /// <summary>The message of the last open popup.</summary>
+    static string PopupText()
+    {
+        return GameSession.Field<Text>(Popup<PopupBase>(), "popupBodyText").text;
+    }
+
+    /// <summary>Waits for the game's message popup and answers it: 0 OK, 1 yes, 2 no.</summary>
+    string Answer(int button)
+    {
+        _game.RunUntil(() => Popup<NewSomethingPopup>() != null, 20f);
+        string text = PopupText();
+        _game.Tap("OnButtonClicked " + button);
+        _game.Run(1f);
+        return text;
+    }
+
+    /// <summary>Buys the largest jewel pack in the main menu's shop with the billing stand-in set paid.</summary>
+    void BuyJewels()
+    {
+        GooglePurchaseStore(true);
+        _game.Tap("OnBuy#6");
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), Answer(0));
+        GooglePurchaseStore(false);
+    }
+
+    /// <summary>Buys jewels, then gold for jewels in the main menu's shop, until the player has that much.</summary>
+    void HaveMoney(int gold, int jewels)
+    {
+        while (ServerValue("gem") < jewels + (ServerValue("gold") < gold ? 200 : 0))
+            BuyJewels();
+        while (ServerValue("gold") < gold)
+        {
+            _game.Tap("OnBuy#11");
+            Answer(1);
+            Answer(0);
+        }
+    }
+
+    static void GooglePurchaseStore(bool paid)
+    {
+        GoogleIAB.TestSetPaid(paid);
+    }
+
+    [Fact]
+    public void ShopSellsJewelsOnlyWhenPaidAndGoldAndEggsForJewels()
+    {
+        int jewels = ServerValue("gem");
+
+        // The store answers unpaid: the purchase fails and no jewels arrive.
+        _game.Tap("OnBuy#2");
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_FailBuy), Answer(0));
+        Assert.Equal(jewels, ServerValue("gem"));
+
+        // Paid, the 55000 pack brings its 4000 + 1000 jewels.
+        BuyJewels();
+        jewels += 5000;
+        Assert.Equal(jewels, ServerValue("gem"));
+        _game.Run(2f);
+        Assert.Equal(jewels.ToString(), TopMenu("JewelValueObject"));
+
+        // 1000 gold for 10 jewels, 3 eggs for 30 jewels.
+        int gold = ServerValue("gold"), hearts = ServerValue("heart");
+        _game.Tap("OnBuy#8");
+        Assert.Equal("Buy 1000 gold for 10 jewels?", Answer(1));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), Answer(0));
+        _game.Tap("OnBuy#15");
+        Answer(1);
+        Answer(0);
+        Assert.Equal(gold + 1000, ServerValue("gold"));
+        Assert.Equal(hearts + 3, ServerValue("heart"));
+        Assert.Equal(jewels - 40, ServerValue("gem"));
+        _game.Run(2f);
+        Assert.Equal((gold + 1000).ToString(), TopMenu("GoldValueObject"));
+
+        // A rewarded video for 500 gold: the ad stand-in reports it watched.
+        _game.Tap("OnBuy#7");
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_VideoRewardSent), Answer(0));
+        Assert.Equal(gold + 1500, ServerValue("gold"));
+        Assert.Empty(_game.Errors());
+    }
+
+    [Fact]
+    public void CouponAnswersAreShown()
+    {
+        _game.Tap("OpenSettings");
+        _game.Run(1f);
+        _game.Tap("OnButtonClicked 11");
+        _game.Run(1f);
+        Assert.NotNull(Popup<CouponPopup>());
+
+        // An empty field is refused before anything is sent.
+        _game.Tap("OnOkButtonClick");
+        Assert.Equal("Enter the coupon code.", Answer(0));
+        _game.Tap("type NOSUCHCODE");
+        _game.Tap("OnOkButtonClick");
+        Assert.Equal("Wrong coupon number.", Answer(0));
+        _game.Tap("type WELCOME");
+        _game.Tap("OnOkButtonClick");
+        Assert.Equal("Coupon used. Check your mailbox.", Answer(0));
+        Assert.Null(Popup<CouponPopup>());
+
+        // The server keeps the code as used by this account.
+        _game.Tap("OnButtonClicked 11");
+        _game.Run(1f);
+        _game.Tap("type WELCOME");
+        _game.Tap("OnOkButtonClick");
+        Assert.Equal("This coupon was already used.", Answer(0));
+        _game.CloseAllPopups();
+        Assert.Empty(_game.Errors());
+    }
+
+    [Fact]
+    public void CharactersAndEpisodesAreBoughtUpgradedAndSelected()
+    {
+        HaveMoney(1000 + 7000, 150 + 60 + 70 + 80);
+        int gold = ServerValue("gold"), jewels = ServerValue("gem");
+
+        // The first character, upgraded from level 1 to 2 for the table's 1000 gold.
+        _game.Tap("OnCharClicked 1");
+        _game.Run(1f);
+        var info = Popup<CharInfoPopup>();
+        Assert.Equal("Lv. 1", GameSession.Field<Text>(info, "charLevel").text);
+        Assert.Equal("1,000", GameSession.Field<Text>(info, "levelUpGold").text);
+        _game.Tap("OnButtonDown 0");
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_AskLevelUp), Answer(1));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_LevelUpSucc), Answer(0));
+        Assert.Equal("Lv. 2", GameSession.Field<Text>(info, "charLevel").text);
+        Assert.Equal("105", GameSession.Field<Text>(info, "charHPText").text);
+        Assert.Equal(gold - 1000, ServerValue("gold"));
+        Assert.StartsWith("2,", _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_01"));
+        _game.CloseAllPopups();
+
+        // Episode 2 bought with jewels.
+        _game.Tap("OpenEpisodePopup");
+        _game.Run(1f);
+        _game.Tap("EpisodeOpenButtonClicked#2");
+        Assert.Equal("Buy episode 2?", Answer(1));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), Answer(0));
+        Answer(0);
+        Assert.Equal(jewels - 150, ServerValue("gem"));
+        _game.CloseAllPopups();
+
+        // The other characters of episode 1 bought with jewels.
+        for (int id = 2; id <= 4; id++)
+        {
+            _game.Tap("OnCharClicked " + id);
+            _game.Run(1f);
+            _game.Tap("OnButtonDown 1");
+            Answer(1);
+            _game.Run(1f);
+            _game.CloseAllPopups();
+            Assert.StartsWith("1,", _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_0" + id));
+        }
+        Assert.Equal(jewels - 150 - 60 - 70 - 80, ServerValue("gem"));
+
+
+        // Episode 2 open and every episode-1 character owned: the fifth character opens for gold.
+        _game.RunUntil(() => _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_05").StartsWith("0,"));
+        _game.Run(2f);
+        _game.CloseAllPopups();
+        gold = ServerValue("gold");
+        _game.Tap("OnCharClicked 5");
+        _game.Run(1f);
+        _game.Tap("OnButtonDown 2");
+        Answer(1);
+        _game.Run(1f);
+        Assert.Equal(gold - 7000, ServerValue("gold"));
+        Assert.StartsWith("1,", _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_05"));
+
+        // Selected: the server keeps the choice.
+        _game.Tap("OnButtonDown 3");
+        _game.Run(1f);
+        Assert.Equal("5", _game.Server.Value(G.PlayerDataInfo.LoginId, "sel_char_id"));
+        _game.CloseAllPopups();
+        _game.Tap("OpenEpisodePopup");
+        _game.Run(1f);
+        _game.Tap("EpisodeSelectButtonClicked#2");
+        _game.Run(1f);
+        Assert.Equal("1", _game.Server.Value(G.PlayerDataInfo.LoginId, "ep_index"));
+        Assert.Empty(_game.Errors());
+    }
+
+    [Fact]
+    public void TreasuresAreDrawnShownAndEquipped()
+    {
+        var screen = Object.FindObjectOfType<TreasureScreenScript>();
+        var ticket = Object.FindObjectOfType<FreeGachaTicketController>();
+        string loginId = G.PlayerDataInfo.LoginId;
+
+        // A new account's treasure ticket opens one box without jewels.
+        Assert.Equal(1, _game.Server.ItemCount(loginId, 8));
+        Assert.True(GameSession.Field<Button>(ticket, "ticketButton").gameObject.activeSelf);
+        int jewels = ServerValue("gem");
+        _game.Tap("OnGachaPopupOn 0");
+        _game.Run(3f);
+        _game.Tap("Close");
+        _game.Run(1f);
+        Assert.Equal(0, _game.Server.ItemCount(loginId, 8));
+        Assert.Equal(jewels, ServerValue("gem"));
+        Assert.False(GameSession.Field<Button>(ticket, "ticketButton").gameObject.activeSelf);
+
+        HaveMoney(0, 130);
+        jewels = ServerValue("gem");
+
+        // Five boxes for 130 jewels, opened one after another.
+        UnityEngine.Random.InitState(7);
+        _game.Tap("OnGachaPopupOn 1");
+        Assert.Equal("Open the box for 130 jewels?", Answer(1));
+        var box = Object.FindObjectOfType<OpenGachaObject>();
+        for (int i = 0; i < 4; i++)
+        {
+            _game.Run(3f);
+            _game.Tap("NextGacha");
+        }
+        _game.Run(3f);
+        Assert.Equal("×0", GameSession.Field<Text>(box, "treasureCounter").text);
+        _game.Tap("Close");
+        _game.Run(1f);
+        Assert.Equal(jewels - 130, ServerValue("gem"));
+        var levels = _game.Server.Value(G.PlayerDataInfo.LoginId, "treasures").Split(',');
+        int owned = levels.Count(l => l != "-1");
+        Assert.Equal(string.Format("({0:D2}/30)", owned), GameSession.Field<Text>(screen, "treasureListTitleText").text);
+
+        // One of them: its information, then equipped in the second slot.
+        int id = Enumerable.Range(1, 30).First(i => levels[i - 1] != "-1" && TreasureData.IsCanEquip(i));
+        _game.Tap("OnTreasureItemClicked " + id);
+        _game.Tap("SelectObjectButtonClicked 0");
+        _game.Run(1f);
+        var info = Popup<TreasureInfoPopup>();
+        Assert.Equal(TreasureData.Table[id].Name, GameSession.Field<Text>(info, "title").text);
+        Assert.Equal(TreasureData.Table[id].FullExplainString(true, -1), GameSession.Field<Text>(info, "explain").text);
+        _game.CloseAllPopups();
+        _game.Tap("OnTreasureItemClicked " + id);
+        _game.Tap("SelectObjectButtonClicked 1");
+        _game.Run(1f);
+        _game.Tap("OnEquipSlotClicked 1");
+        _game.Run(2f);
+        Assert.Equal(id.ToString(), _game.Server.Value(G.PlayerDataInfo.LoginId, "sel_treasures").Split(',')[1]);
+        Assert.Null(G.ActivePopupManager.GetLastOpenPopup());
+        Assert.Empty(_game.Errors());
+    }
+}
