@@ -266,7 +266,7 @@ public class EconomyTests
         Assert.Equal(string.Format("({0:D2}/30)", owned), GameSession.Field<Text>(screen, "treasureListTitleText").text);
 
         // One of them: its information, then equipped in the second slot.
-        int id = Enumerable.Range(1, 30).First(i => levels[i - 1] != "-1" && TreasureData.IsCanEquip(i));
+        int id = GameSession.Field<D_Int32[]>(box, "treasureIds").Select(t => (int)t).First(TreasureData.IsCanEquip);
         _game.Tap("OnTreasureItemClicked " + id);
         _game.Tap("SelectObjectButtonClicked 0");
         _game.Run(1f);
@@ -281,6 +281,136 @@ public class EconomyTests
         _game.Run(2f);
         Assert.Equal(id.ToString(), _game.Server.Value(G.PlayerDataInfo.LoginId, "sel_treasures").Split(',')[1]);
         Assert.Null(G.ActivePopupManager.GetLastOpenPopup());
+        Assert.Empty(_game.Errors());
+    }
+
+    /// <summary>The number a result-screen label counted up to.</summary>
+    static string Counted(Text label)
+    {
+        return GameSession.Field<Text>(label.GetComponent<NumberTextChanger>(), "outputText").text;
+    }
+
+    [Fact]
+    public void FreeBoxBoostersAndBoughtBoostersWorkInARunThatEndsWithTheRoulette()
+    {
+        string loginId = G.PlayerDataInfo.LoginId;
+        var freeBox = Object.FindObjectOfType<FreeRandomBoxController>();
+        var box = GameSession.Field<RandomBox>(freeBox, "randomBoxObj");
+        Assert.True(freeBox.IsCanOpenBox);
+
+        // The free box holds five rewards; with this seed: gold x2 and EXP x2 for 60 minutes, 5 jewels,
+        // 1000 and 500 gold. Each is sent to the server when the player touches it.
+        int gold = ServerValue("gold"), jewels = ServerValue("gem");
+        int shown = _game.Logs.Count(l => l.StartsWith("RandomBox Item : "));
+        UnityEngine.Random.InitState(4);
+        _game.Tap("OpenBox");
+        var items = new System.Collections.Generic.List<int>();
+        for (int i = 1; i <= 5; i++)
+        {
+            _game.RunUntil(() => _game.Logs.Count(l => l.StartsWith("RandomBox Item : ")) >= shown + i);
+            int item = GameSession.Field<int>(box, "lastItemID"), reward = GameSession.Field<int>(box, "lastCalcReward");
+            items.Add(item);
+            if (item <= 2) gold += reward;
+            if (item == 3) jewels += reward;
+            _game.Tap("blockObjTouched");
+            _game.Run(1f);
+        }
+        Assert.Equal(new[] { 6, 8, 3, 2, 1 }, items);
+        Assert.Equal(gold, ServerValue("gold"));
+        Assert.Equal(jewels, ServerValue("gem"));
+        _game.Run(1f);
+        Assert.False(freeBox.IsCanOpenBox);
+        Assert.StartsWith("9:59:", GameSession.Field<Text>(freeBox, "countText").text);
+
+        // The boosters run from now for an hour, kept on the server as start and end; the buff box shows them.
+        foreach (var booster in new[] { "used_item_01", "used_item_02" })
+        {
+            var times = _game.Server.Value(loginId, booster).Split(',').Select(t => System.DateTime.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(System.TimeSpan.FromHours(1), times[1] - times[0]);
+        }
+        _game.Tap("ItemClicked 0");
+        _game.Run(1f);
+        var info = Popup<TimeItemInfoPopup>();
+        Assert.Equal(string.Format(TimeItemData.Table[4].Name, 59), GameSession.Field<Text>(info, "title").text);
+        Assert.StartsWith(string.Format(TimeItemData.Table[4].Explain, 59) + "\n\n0:59:", GameSession.Field<Text>(info, "explain").text);
+        _game.CloseAllPopups();
+
+        // HP booster, fast start and continue bought before a run.
+        HaveMoney(500 + 1000 + 1500, 0);
+        gold = ServerValue("gold");
+        _game.Tap("OnGameStartButtonClick 1");
+        _game.Run(1f);
+        for (int i = 0; i < 3; i++)
+        {
+            _game.Tap("OnBoostItemClicked " + i);
+            _game.Tap("OnBuyButtonClicked");
+            _game.Run(1f);
+            Assert.Equal(1, _game.Server.ItemCount(loginId, 11 + i));
+        }
+        Assert.Equal(gold - 3000, ServerValue("gold"));
+
+        // The roulette gauge filled by earlier runs.
+        G.PlayerDataInfo.JackpotValue = 100;
+        int starts = _game.Logs.Count(l => l.StartsWith("GameInit:: Start Game"));
+        _game.Tap("GameStart 1");
+        _game.RunUntil(() => _game.Logs.Count(l => l.StartsWith("GameInit:: Start Game")) > starts);
+        var run = (GameScene)G.ActiveSceneObject;
+        var player = run.Controller.Player;
+
+        // The HP booster is used at the start; the fast start is offered and taken.
+        Assert.Equal(0, _game.Server.ItemCount(loginId, 11));
+        Assert.Equal(GameRule.Data.GameHpItemBonus, GameSession.Field<float>(player, "_additionalHp"));
+        _game.RunUntil(() => run.GameAdvantageDialog.gameObject.activeInHierarchy);
+        _game.Tap("OnContinueButtonClick");
+        _game.RunUntil(() => player.Distance >= G.GameStartInfo.Character.FastStartPoint, 30f);
+
+        // At the end the continue is offered and taken: the run goes on.
+        _game.RunUntil(() => run.GameEndDialog.gameObject.activeInHierarchy, 200f);
+        _game.Tap("OnContinueButtonClick");
+        _game.RunUntil(() => player.Hp > 0 && !run.Controller.IsGameEnd);
+        _game.RunUntil(() => Object.FindObjectOfType<GameEndSceneScript>() != null, 200f);
+        _game.Run(5f);
+        Assert.Equal(0, _game.Server.ItemCount(loginId, 12));
+        Assert.Equal(0, _game.Server.ItemCount(loginId, 13));
+
+        // The result, after the ranking and any level-up: the gold booster doubles the run's gold.
+        _game.RunUntil(() => Popup<RankPopup>() != null);
+        _game.Tap("Escape");
+        _game.Run(1f);
+        var result = Object.FindObjectOfType<GameEndSceneScript>();
+        var levelUp = GameSession.Field<GameObject>(result, "LevelUpPopupObject");
+        while (Popup<NewSomethingPopup>() == null)
+        {
+            _game.RunUntil(() => levelUp.activeSelf || Popup<NewSomethingPopup>() != null);
+            if (levelUp.activeSelf)
+            {
+                _game.Tap("Close");
+                _game.Run(1f);
+            }
+        }
+        int runGold = 2 * G.GameEndDataInfo.Gold;
+        Assert.True(GameSession.Field<Image>(result, "goldBonusObj").gameObject.activeSelf);
+        Assert.Equal(runGold.ToString("N0"), Counted(GameSession.Field<Text>(result, "goldText")));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_RouletteGaugeIsFull_SpinIt), Answer(0));
+
+        // The roulette multiplies the run's gold by one of the table's rewards.
+        gold = ServerValue("gold");
+        _game.Tap("OpenJackpotPopup");
+        _game.Run(1f);
+        var roulette = Popup<RoulettePopupScript>();
+        _game.Tap("TurnRouletteButton");
+        _game.Run(8f);
+        int multiplier = int.Parse(GameSession.Field<Text>(roulette, "TargetGold").text);
+        Assert.Contains(multiplier, new[] { 1, 2, 3, 4, 5, 10 });
+        Assert.Equal((runGold * multiplier).ToString(), GameSession.Field<Text>(roulette, "ResultGold").text);
+        Assert.Equal(gold + runGold * (multiplier - 1), ServerValue("gold"));
+        Assert.Equal("0", _game.Server.Value(loginId, "jackpot_value"));
+
+        _game.CloseAllPopups();
+        _game.Tap("GotoMainScene");
+        _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && Object.FindObjectOfType<GameEndSceneScript>() == null);
+        _game.Run(3f);
+        _game.CloseAllPopups();
         Assert.Empty(_game.Errors());
     }
 }

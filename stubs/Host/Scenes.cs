@@ -78,6 +78,13 @@ namespace Host
                 new DayPostProcessingPhase { Name = "_Dawn", IncreaseStart = 70, IncreaseEnd = 75, DecreaseStart = 90, DecreaseEnd = 95 },
                 new DayPostProcessingPhase { Name = "_Day", IncreaseStart = 90, IncreaseEnd = 95, DecreaseStart = 100, DecreaseEnd = 105 },
             }));
+            // The fast-start and continue offers of a run are hidden until the run shows them; they wait five seconds for a tap.
+            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameAdvantageDialog", (Func<GameObject, object>)(scene => Hidden<GameAdvantageDialog>(scene, "GameAdvantageDialog")));
+            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameEndDialog", (Func<GameObject, object>)(scene => Hidden<GameEndDialog>(scene, "GameEndDialog")));
+            // The result screen's level-up panel is hidden until a level-up shows it.
+            EngineSerializer.SetPlaceholderValue(typeof(GameEndSceneScript), "LevelUpPopupObject", (Func<GameObject, object>)(result => Hidden<Transform>(result, "LevelUpPopupObject").gameObject));
+            EngineSerializer.SetPlaceholderValue(typeof(GameAdvantageDialog), "ExitDelayTime", 5f);
+            EngineSerializer.SetPlaceholderValue(typeof(GameEndDialog), "ExitDelayTime", 5f);
             // The game's effects are particle effects; item prefabs name their GameItem after themselves.
             EngineSerializer.SetConcreteType(typeof(EffectBase), typeof(ParticleEffect));
             EngineSerializer.SetPlaceholderValue(typeof(GameItem), "Name", (Func<GameObject, object>)(go => go.name));
@@ -140,6 +147,14 @@ namespace Host
         static T Root<T>() where T : Component
         {
             return EngineSerializer.CreatePlaceholder(typeof(T).Name, null).AddComponent<T>();
+        }
+
+        /// <summary>A scene object with its script, hidden until the game shows it.</summary>
+        static T Hidden<T>(GameObject owner, string name) where T : Component
+        {
+            var go = EngineSerializer.CreatePlaceholder(name, owner.transform);
+            go.SetActive(false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
 
         /// <summary>A popup prefab: its dimmed background is the popup's root, so closing the popup hides it.</summary>
