@@ -413,4 +413,38 @@ public class EconomyTests
         _game.CloseAllPopups();
         Assert.Empty(_game.Errors());
     }
+
+    [Fact]
+    public void FatherGiftMailsABoosterAndFreeChargingEarnsNothing()
+    {
+        var menu = Object.FindObjectOfType<MainMenuSceneScript>();
+        var giftButton = GameSession.Field<GameObject>(menu, "papaObj");
+
+        // Fifteen runs today: the menu's check shows the gift.
+        G.todayGameCount = 15;
+        menu.CheckShowPapaPopup();
+        Assert.True(giftButton.activeSelf);
+        _game.Tap("OnFatherGiftOpen");
+        _game.Run(1f);
+        Assert.Equal(string.Format(TimeItemData.Table[4].Name, 60), GameSession.Field<Text>(Popup<FatherGiftPopup>(), "itemName").text);
+
+        // The video is watched: a 60-minute gold booster goes to the mailbox.
+        int mails = G.PostList.Count(p => p.Item != null && p.Item.SubType == (int)ItemSubType.GoldBooster2X60);
+        _game.Tap("SeeMovie");
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_VideoRewardSent), Answer(0));
+        Assert.Equal(mails + 1, G.PostList.Count(p => p.Item != null && p.Item.SubType == (int)ItemSubType.GoldBooster2X60));
+        var mailCount = GameSession.Field<GameObject>(Object.FindObjectOfType<TopMenuScript>(), "MailNotice").transform.GetChild(0).GetComponent<Text>();
+        Assert.Equal(G.PostList.Count.ToString(), mailCount.text);
+        Assert.Equal(0, G.todayGameCount);
+        Assert.False(giftButton.activeSelf);
+        Assert.Null(G.ActivePopupManager.GetLastOpenPopup());
+
+        // The free charging offer wall (Tapjoy stand-in) earns nothing.
+        int jewels = ServerValue("gem");
+        _game.Tap("OnFreeChargingButtonClick");
+        _game.Run(2f);
+        Assert.Equal(jewels, ServerValue("gem"));
+        Assert.False(G.Net.BlockObject.IsEnabled);
+        Assert.Empty(_game.Errors());
+    }
 }
