@@ -61,10 +61,10 @@ public class EconomyTests
     /// <summary>Buys the largest jewel pack in the main menu's shop with the billing stand-in set paid.</summary>
     void BuyJewels()
     {
-        GooglePurchaseStore(true);
+        GoogleIAB.TestSetPaid(true);
         _game.Tap("OnBuy#6");
         Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), Answer(0));
-        GooglePurchaseStore(false);
+        GoogleIAB.TestSetPaid(false);
     }
 
     /// <summary>Buys jewels, then gold for jewels in the main menu's shop, until the player has that much.</summary>
@@ -78,11 +78,6 @@ public class EconomyTests
             Answer(1);
             Answer(0);
         }
-    }
-
-    static void GooglePurchaseStore(bool paid)
-    {
-        GoogleIAB.TestSetPaid(paid);
     }
 
     [Fact]
@@ -196,7 +191,6 @@ public class EconomyTests
             Assert.StartsWith("1,", _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_0" + id));
         }
         Assert.Equal(jewels - 150 - 60 - 70 - 80, ServerValue("gem"));
-
 
         // Episode 2 open and every episode-1 character owned: the fifth character opens for gold.
         _game.RunUntil(() => _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_05").StartsWith("0,"));

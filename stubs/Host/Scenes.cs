@@ -79,10 +79,10 @@ namespace Host
                 new DayPostProcessingPhase { Name = "_Day", IncreaseStart = 90, IncreaseEnd = 95, DecreaseStart = 100, DecreaseEnd = 105 },
             }));
             // The fast-start and continue offers of a run are hidden until the run shows them; they wait five seconds for a tap.
-            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameAdvantageDialog", (Func<GameObject, object>)(scene => Hidden<GameAdvantageDialog>(scene, "GameAdvantageDialog")));
-            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameEndDialog", (Func<GameObject, object>)(scene => Hidden<GameEndDialog>(scene, "GameEndDialog")));
+            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameAdvantageDialog", (Func<GameObject, object>)(scene => Hidden(scene, "GameAdvantageDialog").AddComponent<GameAdvantageDialog>()));
+            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameEndDialog", (Func<GameObject, object>)(scene => Hidden(scene, "GameEndDialog").AddComponent<GameEndDialog>()));
             // The result screen's level-up panel is hidden until a level-up shows it.
-            EngineSerializer.SetPlaceholderValue(typeof(GameEndSceneScript), "LevelUpPopupObject", (Func<GameObject, object>)(result => Hidden<Transform>(result, "LevelUpPopupObject").gameObject));
+            EngineSerializer.SetPlaceholderValue(typeof(GameEndSceneScript), "LevelUpPopupObject", (Func<GameObject, object>)(result => Hidden(result, "LevelUpPopupObject")));
             EngineSerializer.SetPlaceholderValue(typeof(GameAdvantageDialog), "ExitDelayTime", 5f);
             EngineSerializer.SetPlaceholderValue(typeof(GameEndDialog), "ExitDelayTime", 5f);
             // The game's effects are particle effects; item prefabs name their GameItem after themselves.
@@ -149,12 +149,12 @@ namespace Host
             return EngineSerializer.CreatePlaceholder(typeof(T).Name, null).AddComponent<T>();
         }
 
-        /// <summary>A scene object with its script, hidden until the game shows it.</summary>
-        static T Hidden<T>(GameObject owner, string name) where T : Component
+        /// <summary>A scene object that stays hidden until the game shows it.</summary>
+        static GameObject Hidden(GameObject owner, string name)
         {
             var go = EngineSerializer.CreatePlaceholder(name, owner.transform);
             go.SetActive(false);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
+            return go;
         }
 
         /// <summary>A popup prefab: its dimmed background is the popup's root, so closing the popup hides it.</summary>

@@ -20,7 +20,7 @@ namespace Host
                 var open = Enumerable.Range(0, box.childCount).Select(i => box.GetChild(i).gameObject).Where(g => g.activeSelf).Select(g => g.name);
                 text.Append(", popups: ").Append(string.Join(", ", open));
                 // The last popup's message, as the player reads it.
-                var last = manager.GetLastOpenPopup().GetComponent<PopupBase>();
+                var last = manager.GetLastOpenPopup().GetComponents<PopupBase>().FirstOrDefault();
                 var body = last == null ? null : typeof(PopupBase).GetField("popupBodyText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(last) as UnityEngine.UI.Text;
                 if (body != null && !string.IsNullOrEmpty(body.text)) text.Append(" \"").Append(body.text).Append('"');
             }
