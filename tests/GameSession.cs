@@ -72,7 +72,8 @@ public sealed class GameSession : IDisposable
         var manager = G.ActivePopupManager;
         if (manager == null) return null;
         var popup = manager.GetLastOpenPopup();
-        return popup == null ? null : popup.GetComponent<T>();
+        // GetComponents: a blank popup asked by GetComponent for a script it lacks would grow one.
+        return popup == null ? null : popup.GetComponents<T>().FirstOrDefault();
     }
 
     /// <summary>Closes the open popups with the back key, as the player would.</summary>

@@ -54,6 +54,13 @@ namespace Host
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "goldItemList", 6);
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "eggItemList", 6);
             EngineSerializer.SetArrayLength(typeof(ShopPageScript), "titleList", 3);
+            // The shops' free rows (jewels, gold, eggs): a button, its label and the name its view count is kept under.
+            EngineSerializer.SetArrayLength(typeof(ShopAdsChecker), "adButtons", 3);
+            EngineSerializer.SetArrayLength(typeof(ShopAdsChecker), "adButtonTexts", 3);
+            EngineSerializer.SetPlaceholderValue(typeof(ShopAdsChecker), "adNames", (Func<object>)(() => new[] { "ShopAdJewel", "ShopAdGold", "ShopAdEgg" }));
+            // A shop row's bonus label sits in a badge of its own, which the row hides when the item has no bonus.
+            EngineSerializer.SetPlaceholderValue(typeof(ShopItemScript), "bonusText", (Func<GameObject, object>)(row =>
+                EngineSerializer.CreatePlaceholder("bonusText", EngineSerializer.CreatePlaceholder("bonusBadge", row.transform).transform).AddComponent<UnityEngine.UI.Text>()));
             EngineSerializer.SetArrayLength(typeof(TestScene), "TreasureDropdowns", 3);
             EngineSerializer.SetArrayLength(typeof(TestScene), "TresureLevelDropdowns", 3);
             // The developer scene's game mode group holds a toggle for each game mode.
@@ -88,6 +95,13 @@ namespace Host
                 new DayPostProcessingPhase { Name = "_Dawn", IncreaseStart = 70, IncreaseEnd = 75, DecreaseStart = 90, DecreaseEnd = 95 },
                 new DayPostProcessingPhase { Name = "_Day", IncreaseStart = 90, IncreaseEnd = 95, DecreaseStart = 100, DecreaseEnd = 105 },
             }));
+            // The fast-start and continue offers of a run are hidden until the run shows them; they wait five seconds for a tap.
+            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameAdvantageDialog", (Func<GameObject, object>)(scene => Hidden(scene, "GameAdvantageDialog").AddComponent<GameAdvantageDialog>()));
+            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameEndDialog", (Func<GameObject, object>)(scene => Hidden(scene, "GameEndDialog").AddComponent<GameEndDialog>()));
+            // The result screen's level-up panel is hidden until a level-up shows it.
+            EngineSerializer.SetPlaceholderValue(typeof(GameEndSceneScript), "LevelUpPopupObject", (Func<GameObject, object>)(result => Hidden(result, "LevelUpPopupObject")));
+            EngineSerializer.SetPlaceholderValue(typeof(GameAdvantageDialog), "ExitDelayTime", 5f);
+            EngineSerializer.SetPlaceholderValue(typeof(GameEndDialog), "ExitDelayTime", 5f);
             // The game's effects are particle effects; item prefabs name their GameItem after themselves.
             EngineSerializer.SetConcreteType(typeof(EffectBase), typeof(ParticleEffect));
             EngineSerializer.SetPlaceholderValue(typeof(GameItem), "Name", (Func<GameObject, object>)(go => go.name));
@@ -95,6 +109,8 @@ namespace Host
             EngineSerializer.SetPlaceholderValue(typeof(NumberTextChanger), "formatString", "{0}");
             EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "gachaSlotList", 2);
             EngineSerializer.SetArrayLength(typeof(TreasureScreenScript), "equipSlotList", 3);
+            EngineSerializer.SetArrayLength(typeof(TreasureEquipScreen), "targetIconPosList", 3);
+            EngineSerializer.SetArrayLength(typeof(MainEquipedSettingScript), "equipTreaureList", 3);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "episodeArrow", 2);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "textOutlines", 4);
             // The combo bonus label of a run holds a second Text (its point text) as a child.
@@ -134,6 +150,7 @@ namespace Host
                 Root<OfflineModeController>();
                 // The game start button carries the anchor that the menu tutorial points at.
                 Root<TutorialAnchor>().Name = "GameStart";
+                Root<FreeGachaTicketController>();
             });
             Engine.RegisterScene("GameScene", () =>
             {
@@ -178,6 +195,14 @@ namespace Host
             var body = EngineSerializer.CreatePlaceholder(typeof(T).Name, popup.transform);
             body.SetActive(false);
             return body.AddComponent<T>();
+        }
+
+        /// <summary>A scene object that stays hidden until the game shows it.</summary>
+        static GameObject Hidden(GameObject owner, string name)
+        {
+            var go = EngineSerializer.CreatePlaceholder(name, owner.transform);
+            go.SetActive(false);
+            return go;
         }
 
         /// <summary>A popup prefab: its dimmed background is the popup's root, so closing the popup hides it.</summary>
