@@ -42,8 +42,9 @@ public class EconomyHostTests
                 Assert.True(process.WaitForExit(120000));
             }
 
-            Assert.Contains("\"Not enough gold. Go to the shop?\", tutorial None, gold 0, jewels 50", output);
-            Assert.Contains("\"Not enough jewels. Go to the shop?\", tutorial None, gold 0, jewels 50", output);
+            Assert.Contains("Not enough gold. Go to the shop?", output);
+            Assert.Contains("Not enough jewels. Go to the shop?", output);
+            Assert.Contains("popups: Popup_CharacterInfo, Popup_IsOpenedNewSomething, tutorial None, gold 0, jewels 50", output);
             Assert.Contains("popups: Popup_CharacterInfo, Popup_JewelShop, tutorial None, gold 0, jewels 50", output);
             Assert.DoesNotContain("[Exception]", output);
             Assert.Equal("0", server.Value("guest10001", "gold"));

@@ -22,10 +22,6 @@ namespace Host
                 var box = manager.GetLastOpenPopup().transform.parent;
                 var open = Enumerable.Range(0, box.childCount).Select(i => box.GetChild(i).gameObject).Where(g => g.activeSelf).Select(g => g.name);
                 text.Append(", popups: ").Append(string.Join(", ", open));
-                // The last popup's message, as the player reads it.
-                var last = manager.GetLastOpenPopup().GetComponents<PopupBase>().FirstOrDefault();
-                var body = last == null ? null : typeof(PopupBase).GetField("popupBodyText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(last) as UnityEngine.UI.Text;
-                if (body != null && !string.IsNullOrEmpty(body.text)) text.Append(" \"").Append(body.text).Append('"');
             }
             if (G.Tutorial != null) text.Append(", tutorial ").Append(G.Tutorial.TutorialState);
             text.Append(", gold ").Append((int)G.PlayerDataInfo.Gold).Append(", jewels ").Append((int)G.PlayerDataInfo.Jewel)
