@@ -362,13 +362,11 @@ public class EconomyTests
         _game.RunUntil(() => run.GameEndDialog.gameObject.activeInHierarchy, 200f);
         _game.Tap("OnContinueButtonClick");
         _game.RunUntil(() => player.Hp > 0 && !run.Controller.IsGameEnd);
-        _game.RunUntil(() => Object.FindObjectOfType<GameEndSceneScript>() != null, 200f);
-        _game.Run(5f);
+        _game.RunUntilTheRanking();
         Assert.Equal(0, _game.Server.ItemCount(loginId, 12));
         Assert.Equal(0, _game.Server.ItemCount(loginId, 13));
 
         // The result, after the ranking and any level-up: the gold booster doubles the run's gold.
-        _game.RunUntil(() => Popup<RankPopup>() != null);
         _game.Tap("Escape");
         _game.Run(1f);
         var result = Object.FindObjectOfType<GameEndSceneScript>();

@@ -52,7 +52,7 @@ public sealed class GameSession : IDisposable
     public void RunUntil(Func<bool> condition, float seconds = 60f)
     {
         if (!Engine.RunUntil(condition, seconds))
-            lock (Logs) Assert.Fail("timed out at " + Time.unscaledTime + "; last log lines:\n" + string.Join("\n", Logs.Skip(Math.Max(0, Logs.Count - 15))));
+            lock (Logs) Assert.Fail("timed out at " + Time.unscaledTime + " in " + Host.Status.Show() + "\nlast log lines:\n" + string.Join("\n", Logs.Skip(Math.Max(0, Logs.Count - 15))));
     }
 
     public void Run(float seconds)
@@ -84,6 +84,26 @@ public sealed class GameSession : IDisposable
             Input.PressKey(KeyCode.Escape);
             Run(1f);
         }
+    }
+
+    /// <summary>Runs until the result scene shows its ranking, tapping open on the way each random box
+    /// the run picked up, as the player does.</summary>
+    public void RunUntilTheRanking(float seconds = 200f)
+    {
+        Func<bool> boxWaits = () =>
+        {
+            var box = UnityEngine.Object.FindObjectOfType<RandomBox>();
+            return box != null && Field<int>(box, "lastItemID") > 0 && Field<GameObject>(box, "blockObject").activeSelf;
+        };
+        Func<bool> ranking = () => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null && OpenPopup<RankPopup>() != null;
+        RunUntil(() => boxWaits() || ranking(), seconds);
+        while (boxWaits())
+        {
+            Tap("blockObjTouched");
+            RunUntil(() => !boxWaits() || ranking());
+            RunUntil(() => boxWaits() || ranking());
+        }
+        Run(2f);
     }
 
     /// <summary>A serialized field of a script (what the scene wires up).</summary>

@@ -69,7 +69,7 @@ public class ProgressTests
             _game.RunUntil(() => player.RowIndex > row, 5f);
             _game.Run(0.3f);
         }
-        _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null && LastPopupIs(PopupListEnum.Popup_Ranking), 200f);
+        _game.RunUntilTheRanking();
     }
 
     /// <summary>The lines logged since the given count of log lines.</summary>

@@ -71,6 +71,8 @@ namespace Host
                     EngineSerializer.CreatePlaceholder("GameMode" + i, group.transform).AddComponent<UnityEngine.UI.Toggle>().group = group;
                 return group;
             }));
+            // The camera that a dash pushes forward.
+            EngineSerializer.SetArrayLength(typeof(GameScene), "MainCameraTransforms", 1);
             // The paths reward icons fly along: a start, a bend and an end.
             EngineSerializer.SetArrayLength(typeof(DotPathArray), "dots", 3);
             // The attendance map has a check point for each of the 15 days of login rewards.
