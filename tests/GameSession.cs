@@ -86,6 +86,19 @@ public sealed class GameSession : IDisposable
         }
     }
 
+    /// <summary>Leaves the run from the pause menu, waits for the result and goes back to the main menu.</summary>
+    public void LeaveRunToTheMainMenu()
+    {
+        Tap("OnPauseButtonClick");
+        Tap("OnExitButtonClick");
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null);
+        Run(3f);
+        CloseAllPopups();
+        Tap("GotoMainScene");
+        RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript);
+        CloseAllPopups();
+    }
+
     /// <summary>Runs until the result scene shows its ranking, tapping open on the way each random box
     /// the run picked up, as the player does.</summary>
     public void RunUntilTheRanking(float seconds = 200f)

@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using Xunit;
 
 /// <summary>
@@ -9,40 +7,13 @@ using Xunit;
 /// </summary>
 public class QuitAndOfflineTests
 {
-    static string Run(string dataPath, string input, out int exitCode)
-    {
-        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " --speed 25")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false,
-            WorkingDirectory = AppContext.BaseDirectory,
-        };
-        start.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataPath;
-        start.Environment.Remove("GAME_SERVER_HOST");
-        using (var process = Process.Start(start))
-        {
-            process.StandardInput.Write(input.Replace("|", "\n") + "\n");
-            process.StandardInput.Close();
-            string output = process.StandardOutput.ReadToEnd();
-            Assert.True(process.WaitForExit(120000));
-            exitCode = process.ExitCode;
-            return output;
-        }
-    }
-
-    static string NewDataPath()
-    {
-        return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "files");
-    }
-
     [Fact]
     public void BackKeyAsksToQuitAndYesEndsTheProgramAtOnce()
     {
-        string dataPath = NewDataPath();
+        string dataPath = HostProcess.NewDataPath();
         // A first run in Korean: during the intro the back key asks to quit, the back key again closes
         // the question, and "yes" ends the program before the lines after it.
-        string first = Run(dataPath, "wait 3|ChangeLang 1|wait 2|Escape|wait 1|show|Escape|wait 1|show|Escape|wait 1|OnButtonClicked 1|wait 5|show|quit", out int code);
+        string first = HostProcess.Run(dataPath, 0, "wait 3|ChangeLang 1|wait 2|Escape|wait 1|show|Escape|wait 1|show|Escape|wait 1|OnButtonClicked 1|wait 5|show|quit", out int code);
         Assert.Contains("scene 03_Intro, popups: Popup_IsOpenedNewSomething, gold 0, jewels 0, hearts 0\n  예 | 아니오 | 게임을 끝낼까요?", first);
         Assert.Contains("scene 03_Intro, gold", first);
         Assert.DoesNotContain("Application.Quit", first);
@@ -50,7 +21,7 @@ public class QuitAndOfflineTests
 
         // The next run keeps the language chosen: no language popup, and in the login scene the
         // question is Korean again; "no" keeps the game on.
-        string second = Run(dataPath, "wait 15|Escape|wait 1|show|OnButtonClicked 2|wait 1|show|quit", out code);
+        string second = HostProcess.Run(dataPath, 0, "wait 15|Escape|wait 1|show|OnButtonClicked 2|wait 1|show|quit", out code);
         Assert.DoesNotContain("Popup_LangSelect", second);
         Assert.Contains("scene LoginScene, popups: Popup_IsOpenedNewSomething, gold 0, jewels 0, hearts 0\n  예 | 아니오 | 게임을 끝낼까요?", second);
         Assert.Contains("scene LoginScene, gold", second);
@@ -60,7 +31,7 @@ public class QuitAndOfflineTests
     [Fact]
     public void WithTheServerDownTheGameGoesOfflineAndReportsTheOfflinePlaysOnceBackOnline()
     {
-        string output = Run(NewDataPath(),
+        string output = HostProcess.Run(HostProcess.NewDataPath(), 0,
             // A first start with the server down: the login's version check fails and the player
             // chooses to play offline; a run ends in the result scene.
             "server stop|wait 3|ChangeLang 2|wait 12|show|OnButtonClicked 2|wait 10|show|" +

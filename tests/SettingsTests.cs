@@ -186,14 +186,7 @@ public class SettingsTests
         Assert.Equal(((int)TutorialType.HardReady).ToString(), _game.Server.Value(loginId, "tutorial_state"));
 
         // After the tutorial the run goes on as a normal one; leaving it shows the result.
-        _game.Tap("OnPauseButtonClick");
-        _game.Tap("OnExitButtonClick");
-        _game.RunUntil(() => Object.FindObjectOfType<GameEndSceneScript>() != null);
-        _game.Run(3f);
-        _game.CloseAllPopups();
-        _game.Tap("GotoMainScene");
-        _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript);
-        _game.CloseAllPopups();
+        _game.LeaveRunToTheMainMenu();
 
         // The settings' replay: leaving it from the pause menu skips the tutorial for good.
         _game.Tap("OpenSettings");
@@ -237,13 +230,6 @@ public class SettingsTests
         Assert.Equal(7, start.Quest.Count);
         Assert.Equal(Character.Table[3].GetMaxHp(2), (int)((GameScene)G.ActiveSceneObject).Controller.Player.MaxHp);
 
-        _game.Tap("OnPauseButtonClick");
-        _game.Tap("OnExitButtonClick");
-        _game.RunUntil(() => Object.FindObjectOfType<GameEndSceneScript>() != null);
-        _game.Run(3f);
-        _game.CloseAllPopups();
-        _game.Tap("GotoMainScene");
-        _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript);
-        _game.CloseAllPopups();
+        _game.LeaveRunToTheMainMenu();
     }
 }
