@@ -439,4 +439,45 @@ public class EconomyTests
         Assert.False(G.Net.BlockObject.IsEnabled);
         Assert.Empty(_game.Errors());
     }
+
+    [Fact]
+    public void ARandomBoxPickedUpInALongRunIsOpenedAtTheResult()
+    {
+        _game.CloseAllPopups();
+        string loginId = G.PlayerDataInfo.LoginId;
+        _game.Tap("OnGameStartButtonClick 1");
+        _game.Run(1f);
+        _game.Tap("GameStart 1");
+        _game.RunUntil(() => G.ActiveSceneObject is GameScene scene && scene.Controller.IsInitialized && scene.Controller.IsPlayingGame);
+        var game = (GameScene)G.ActiveSceneObject;
+        // The first box shows up 20 to 35 rows into the run.
+        for (int i = 0; i < 40 && (int)G.GamePlayData.RandomBox == 0; i++)
+            _game.JumpToNextBlock(game);
+        Assert.Equal(1, (int)G.GamePlayData.RandomBox);
+
+        _game.Tap("OnPauseButtonClick");
+        _game.Run(0.5f);
+        _game.Tap("OnExitButtonClick");
+        _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<RandomBox>() != null
+            && GameSession.Field<int>(UnityEngine.Object.FindObjectOfType<RandomBox>(), "lastItemID") > 0
+            && GameSession.Field<GameObject>(UnityEngine.Object.FindObjectOfType<RandomBox>(), "blockObject").activeSelf);
+        var box = UnityEngine.Object.FindObjectOfType<RandomBox>();
+        var reward = RandomBoxData.Table[GameSession.Field<int>(box, "lastItemID")];
+        // The reward lands on the server: money, or a time booster's start and end.
+        string[] values = { "gold", "gem", "heart", "used_item_01", "used_item_02" };
+        var before = values.Select(v => _game.Server.Value(loginId, v)).ToArray();
+        _game.RunUntilTheRanking();
+        var after = values.Select(v => _game.Server.Value(loginId, v)).ToArray();
+        int slot = reward.Type == "Gold" ? 0 : reward.Type == "Jewelry" ? 1 : reward.Type == "Egg" ? 2 : reward.Type.StartsWith("Gold") ? 3 : 4;
+        if (slot < 3)
+            Assert.Equal(int.Parse(before[slot]) + GameSession.Field<int>(box, "lastCalcReward"), int.Parse(after[slot]));
+        else
+            Assert.NotEqual(before[slot], after[slot]);
+
+        _game.CloseAllPopups();
+        _game.Tap("GotoMainScene");
+        _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && _game.Logged("Login:: MainScene StartScene"));
+        _game.CloseAllPopups();
+        Assert.Empty(_game.Errors());
+    }
 }

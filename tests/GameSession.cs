@@ -86,6 +86,21 @@ public sealed class GameSession : IDisposable
         }
     }
 
+    /// <summary>Taps the move button whose input reaches a safe block in the next row.</summary>
+    public void JumpToNextBlock(GameScene scene)
+    {
+        var player = scene.Controller.Player;
+        var target = scene.Controller.Obstacle.GetNextObstacles(player.RowIndex + 1, false, true).First();
+        var input = G.GameSettings.GetNeedInputType(target, player.RowIndex, player.ColumnIndex);
+        string handler = input == G.GameSettings.InputLeft ? "OnMoveLeftButtonClick"
+            : input == G.GameSettings.InputRight ? "OnMoveRightButtonClick"
+            : input == G.GameSettings.InputCenterUp ? "OnMoveMiddleUpButtonClick" : "OnMoveMiddleButtonClick";
+        int row = player.RowIndex;
+        Tap(handler);
+        RunUntil(() => player.RowIndex > row, 5f);
+        Run(0.5f);
+    }
+
     /// <summary>Leaves the run from the pause menu, waits for the result and goes back to the main menu.</summary>
     public void LeaveRunToTheMainMenu()
     {

@@ -58,17 +58,8 @@ public class ProgressTests
         _game.Tap("GameStart 1");
         _game.RunUntil(() => G.ActiveSceneObject is GameScene s && s.Controller.IsInitialized && s.Controller.IsPlayingGame);
         var scene = (GameScene)G.ActiveSceneObject;
-        var player = scene.Controller.Player;
         while (!until(scene))
-        {
-            var target = scene.Controller.Obstacle.GetNextObstacles(player.RowIndex + 1, false, true).First();
-            var input = G.GameSettings.GetNeedInputType(target, player.RowIndex, player.ColumnIndex);
-            int row = player.RowIndex;
-            _game.Tap(input == G.GameSettings.InputLeft ? "OnMoveLeftButtonClick" : input == G.GameSettings.InputRight ? "OnMoveRightButtonClick"
-                : input == G.GameSettings.InputCenterUp ? "OnMoveMiddleUpButtonClick" : "OnMoveMiddleButtonClick");
-            _game.RunUntil(() => player.RowIndex > row, 5f);
-            _game.Run(0.3f);
-        }
+            _game.JumpToNextBlock(scene);
         _game.RunUntilTheRanking();
     }
 

@@ -13,21 +13,6 @@ public class RunTests
         _game = game;
     }
 
-    /// <summary>Taps the move button whose input reaches a safe block in the next row.</summary>
-    void JumpToNextBlock(GameScene scene)
-    {
-        var player = scene.Controller.Player;
-        var target = scene.Controller.Obstacle.GetNextObstacles(player.RowIndex + 1, false, true).First();
-        var input = G.GameSettings.GetNeedInputType(target, player.RowIndex, player.ColumnIndex);
-        string handler = input == G.GameSettings.InputLeft ? "OnMoveLeftButtonClick"
-            : input == G.GameSettings.InputRight ? "OnMoveRightButtonClick"
-            : input == G.GameSettings.InputCenterUp ? "OnMoveMiddleUpButtonClick" : "OnMoveMiddleButtonClick";
-        int row = player.RowIndex;
-        _game.Tap(handler);
-        _game.RunUntil(() => player.RowIndex > row, 5f);
-        _game.Run(0.5f);
-    }
-
     [Fact]
     public void RunFromTheMainMenuToTheResultStoresTheRecordOnTheServer()
     {
@@ -46,10 +31,27 @@ public class RunTests
         var game = (GameScene)G.ActiveSceneObject;
         int hp = game.Controller.Player.Hp;
         for (int i = 0; i < 3; i++)
-            JumpToNextBlock(game);
+            _game.JumpToNextBlock(game);
         Assert.Equal(3, game.Controller.Player.RowIndex);
         int distance = game.Controller.Player.Distance;
         Assert.True(distance > 0);
+
+        // A move to a column of the next row that holds no block falls into the lake and costs the
+        // map's lake damage; out of it the player is back on the block it left, without the distance of the miss.
+        var player = game.Controller.Player;
+        var next = game.Controller.Obstacle.GetNextObstacles(player.RowIndex + 1, false);
+        Assert.Equal(player.RowIndex + 1, next[0].RowIndex);
+        int offset = new[] { -1, 0, 1 }.First(d => next.All(o => o.ColumnIndex != player.ColumnIndex + d));
+        int drownings = G.GamePlayData.DrowningCount;
+        hp = player.Hp;
+        _game.Tap(offset < 0 ? "OnMoveLeftButtonClick" : offset > 0 ? "OnMoveRightButtonClick" : "OnMoveMiddleButtonClick");
+        _game.RunUntil(() => G.GamePlayData.DrowningCount == drownings + 1, 5f);
+        Assert.True(hp - player.Hp >= game.Controller.Map.LakeDamage);
+        Assert.Equal(4, player.RowIndex);
+        Assert.False(game.Controller.IsInputEnable);
+        _game.RunUntil(() => game.Controller.IsInputEnable, 10f);
+        Assert.Equal(3, player.RowIndex);
+        Assert.Equal(distance, player.Distance);
 
         // Left alone, the player loses HP until the run ends in the result scene.
         _game.RunUntil(() => G.ActiveSceneObject == null || !(G.ActiveSceneObject is GameScene), 150f);
@@ -62,47 +64,6 @@ public class RunTests
         _game.CloseAllPopups();
         _game.Tap("GotoMainScene");
         _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && _game.Logged("Login:: MainScene StartScene"));
-        Assert.Empty(_game.Errors());
-    }
-
-    [Fact]
-    public void ARandomBoxPickedUpInALongRunIsOpenedAtTheResult()
-    {
-        _game.CloseAllPopups();
-        string loginId = G.PlayerDataInfo.LoginId;
-        _game.Tap("OnGameStartButtonClick 1");
-        _game.Run(1f);
-        _game.Tap("GameStart 1");
-        _game.RunUntil(() => G.ActiveSceneObject is GameScene scene && scene.Controller.IsInitialized && scene.Controller.IsPlayingGame);
-        var game = (GameScene)G.ActiveSceneObject;
-        // The first box shows up 20 to 35 rows into the run.
-        for (int i = 0; i < 40 && (int)G.GamePlayData.RandomBox == 0; i++)
-            JumpToNextBlock(game);
-        Assert.Equal(1, (int)G.GamePlayData.RandomBox);
-
-        _game.Tap("OnPauseButtonClick");
-        _game.Run(0.5f);
-        _game.Tap("OnExitButtonClick");
-        _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<RandomBox>() != null
-            && GameSession.Field<int>(UnityEngine.Object.FindObjectOfType<RandomBox>(), "lastItemID") > 0
-            && GameSession.Field<GameObject>(UnityEngine.Object.FindObjectOfType<RandomBox>(), "blockObject").activeSelf);
-        var box = UnityEngine.Object.FindObjectOfType<RandomBox>();
-        var reward = RandomBoxData.Table[GameSession.Field<int>(box, "lastItemID")];
-        // The reward lands on the server: money, or a time booster's start and end.
-        string[] values = { "gold", "gem", "heart", "used_item_01", "used_item_02" };
-        var before = values.Select(v => _game.Server.Value(loginId, v)).ToArray();
-        _game.RunUntilTheRanking();
-        var after = values.Select(v => _game.Server.Value(loginId, v)).ToArray();
-        int slot = reward.Type == "Gold" ? 0 : reward.Type == "Jewelry" ? 1 : reward.Type == "Egg" ? 2 : reward.Type.StartsWith("Gold") ? 3 : 4;
-        if (slot < 3)
-            Assert.Equal(int.Parse(before[slot]) + GameSession.Field<int>(box, "lastCalcReward"), int.Parse(after[slot]));
-        else
-            Assert.NotEqual(before[slot], after[slot]);
-
-        _game.CloseAllPopups();
-        _game.Tap("GotoMainScene");
-        _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && _game.Logged("Login:: MainScene StartScene"));
-        _game.CloseAllPopups();
         Assert.Empty(_game.Errors());
     }
 }
