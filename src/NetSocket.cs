@@ -343,7 +343,8 @@ public class NetSocket : MonoBehaviour
         }
 
         if (Net_ST.I.VIEW()) Debug.Log("서버:" + _msg);
-        m_MSG.Add(_msg);
+        // Called on the socket's callback thread while Update reads the list on the main thread.
+        lock (m_MSG) m_MSG.Add(_msg);
     }
     public bool Receive()
     {
@@ -359,9 +360,12 @@ public class NetSocket : MonoBehaviour
             }
         }
 
-        if (m_MSG.Count == 0) return false;
-
-        string msg = m_MSG[00];
+        string msg;
+        lock (m_MSG)
+        {
+            if (m_MSG.Count == 0) return false;
+            msg = m_MSG[00];
+        }
 
         // "CHUNK|n" sets the checksum key and marks the link ready; the server must send it before
         // other replies.
@@ -387,7 +391,7 @@ public class NetSocket : MonoBehaviour
             Net_ST.I.Receive_Parse(msg);
         }
 
-        m_MSG.RemoveAt(0);
+        lock (m_MSG) m_MSG.RemoveAt(0);
         return true;
     }
 
