@@ -10,8 +10,6 @@ public class GhostPlayerController : GameControlObject
     private readonly List<GhostCharacter> _ghosts = new List<GhostCharacter>();
     private float _playTime;
 
-    public IList<GhostCharacter> Ghosts { get { return _ghosts; } }
-
     public void Initialize()
     {
         Unload();

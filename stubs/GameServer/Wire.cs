@@ -19,7 +19,7 @@ namespace GameServer
     }
 
     /// <summary>
-    /// One answer: either a body sent as "tag|chk|body", or an error line "MSG|n" / "ERR|n".
+    /// One answer: either a body sent as "tag|chk|body", or an error line "MSG|n".
     /// </summary>
     internal sealed class Reply
     {
@@ -52,12 +52,6 @@ namespace GameServer
         public static Reply Msg(int code)
         {
             return new Reply(null, "MSG|" + code);
-        }
-
-        /// <summary>A protocol failure; the client closes the socket and reconnects.</summary>
-        public static Reply Err(int code)
-        {
-            return new Reply(null, "ERR|" + code);
         }
 
         public string Format(string tag, ushort key)

@@ -63,11 +63,6 @@ namespace UnityEngine
                 s_Assets[key] = asset = EngineSerializer.CreatePrefab(systemTypeInstance, Path.GetFileName(path));
             return asset;
         }
-        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load<T>(path)); }
-        public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 
     public class ResourceRequest : AsyncOperation
@@ -82,7 +77,6 @@ namespace UnityEngine
         readonly Object m_Asset;
         internal AssetBundleRequest(Object asset) { m_Asset = asset; Complete(); }
         public Object asset { get { return m_Asset; } }
-        public Object[] allAssets { get { return m_Asset == null ? new Object[0] : new[] { m_Asset }; } }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -94,7 +88,6 @@ namespace UnityEngine
     public class AssetBundleManifest : Object
     {
         public string[] GetAllAssetBundles() { return new string[0]; }
-        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
     }
 
     /// <summary>A bundle read from a placeholder file: every asset asked of it is a blank of the type asked for
@@ -107,10 +100,7 @@ namespace UnityEngine
         {
             return File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null;
         }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest(LoadFromFile(path)); }
-        public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null ? null : new AssetBundle(); }
 
-        public bool isStreamedSceneAssetBundle { get { return false; } }
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(GameObject)); }
         public Object LoadAsset(string name, Type type)
@@ -123,8 +113,6 @@ namespace UnityEngine
         }
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest(LoadAsset(name, typeof(T))); }
         public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(LoadAsset(name, type)); }
-        public Object[] LoadAllAssets() { return m_Assets.Values.ToArray(); }
-        public string[] GetAllAssetNames() { return new string[0]; }
         public bool Contains(string name) { return true; }
         public void Unload(bool unloadAllLoadedObjects)
         {
@@ -187,10 +175,8 @@ namespace UnityEngine
                 return m_Texture;
             }
         }
-        public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
         public void Dispose() { }
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? string.Empty).Replace("%20", "+"); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? string.Empty).Replace("+", " ")); }
     }
 
     public class WWWForm
@@ -202,14 +188,12 @@ namespace UnityEngine
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
     }
 
@@ -221,10 +205,6 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
         public bool Resize(int w, int h) { width = w; height = h; m_Pixels = new Color[Math.Max(0, w * h)]; return true; }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? m_Pixels[y * width + x] : Color.clear; }
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         /// <summary>Nothing is drawn on the stand-in: the screen reads as black.</summary>
@@ -234,7 +214,6 @@ namespace UnityEngine
         byte[] m_Encoded;
         public byte[] EncodeToJPG() { return EncodeToJPG(75); }
         public byte[] EncodeToJPG(int quality) { return m_Encoded ?? new byte[0]; }
-        public byte[] EncodeToPNG() { return m_Encoded ?? new byte[0]; }
     }
 
     public class RenderTexture : Texture
@@ -283,8 +262,6 @@ namespace UnityEngine
         public Color GetColor(string name) { return m_Colors.TryGetValue(name, out var c) ? c : Color.white; }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { return m_Floats.TryGetValue(name, out var f) ? f : 0f; }
-        public bool HasProperty(string name) { return true; }
-        public void SetTexture(string name, Texture value) { mainTexture = value; }
     }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -308,8 +285,6 @@ namespace UnityEngine
             return true;
         }
         public bool GetCharacterInfo(char ch, out CharacterInfo info) { return GetCharacterInfo(ch, out info, fontSize); }
-        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
-        public void RequestCharactersInTexture(string characters, int size) { }
     }
 
     public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }

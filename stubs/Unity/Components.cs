@@ -14,8 +14,6 @@ namespace UnityEngine
         public float length { get; internal set; }
         public float speed { get; internal set; }
         public bool loop { get; internal set; }
-        public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
-        public int fullPathHash { get { return Animator.StringToHash("Base Layer." + (m_Name ?? "")); } }
         public bool IsName(string name) { return name == m_Name || name == "Base Layer." + m_Name; }
     }
 
@@ -28,10 +26,7 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
-        public bool applyRootMotion { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
-
-        public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name) h = h * 31 + c; return h; } }
 
         AnimationClip Clip(string state)
         {
@@ -58,8 +53,6 @@ namespace UnityEngine
         public void PlayInFixedTime(string stateName) { Play(stateName); }
         public void PlayInFixedTime(string stateName, int layer) { Play(stateName); }
         public void PlayInFixedTime(string stateName, int layer, float fixedTime) { Play(stateName); m_StateStart = Now - fixedTime; }
-        public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void Rebind() { m_State = null; }
         public void Update(float deltaTime) { m_StateStart -= deltaTime; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -73,11 +66,8 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public bool GetBool(string name) { return m_Parameters.TryGetValue(name, out var v) && v is bool b && b; }
         public void SetInteger(string name, int value) { m_Parameters[name] = value; }
-        public int GetInteger(string name) { return m_Parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
         public void SetFloat(string name, float value) { m_Parameters[name] = value; }
         public float GetFloat(string name) { return m_Parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-        public void SetTrigger(string name) { m_Parameters[name] = true; }
-        public void ResetTrigger(string name) { m_Parameters.Remove(name); }
     }
 
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
@@ -105,7 +95,6 @@ namespace UnityEngine
         float m_Start;
 
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
         public AnimationState this[string name] { get { return State(name); } }
@@ -140,11 +129,6 @@ namespace UnityEngine
         public void Stop() { m_Playing = null; }
         public void Stop(string name) { if (m_Playing != null && m_Playing.name == name) m_Playing = null; }
         public void Rewind() { m_Start = Time.time; }
-        public void Sample() { }
-        public void AddClip(AnimationClip c, string newName) { m_States[newName] = new AnimationState { name = newName, clip = c }; }
-        public AnimationState PlayQueued(string animation) { Play(animation); return m_Playing; }
-        public void CrossFade(string animation) { Play(animation); }
-        public int GetClipCount() { return m_States.Count; }
     }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
@@ -159,10 +143,8 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float reverbZoneMix { get; set; } = 1f;
-        public float spatialBlend { get; set; }
         public int priority { get; set; } = 128;
         public float time { get { return m_Start < 0 ? 0 : Time.unscaledTime - m_Start; } set { m_Start = Time.unscaledTime - value; } }
         public bool isPlaying
@@ -179,7 +161,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { m_Start = -1f; m_PlayingClip = null; }
         public void Pause() { }
-        public void UnPause() { }
     }
 
     public class AudioListener : Behaviour
@@ -196,8 +177,6 @@ namespace UnityEngine
             public Vector3 velocity { get; set; }
             public Color32 startColor { get; set; }
             public float startSize { get; set; }
-            public float remainingLifetime { get; set; }
-            public float startLifetime { get; set; }
         }
 
         public struct MainModule
@@ -208,7 +187,6 @@ namespace UnityEngine
             public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
             public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
             public MinMaxGradient startColor { get { return m_System.m_StartColor; } set { m_System.m_StartColor = value; } }
-            public float simulationSpeed { get; set; }
         }
 
         public struct MinMaxGradient
@@ -228,7 +206,6 @@ namespace UnityEngine
         public MainModule main { get { return new MainModule(this); } }
         public int particleCount { get { return m_Particles.Length; } }
         public bool isPlaying { get { return m_Start >= 0 && (m_Loop || Time.time - m_Start < m_Duration); } }
-        public bool isStopped { get { return !isPlaying; } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public float duration { get { return m_Duration; } }
         public void Play() { Play(true); }
@@ -237,7 +214,6 @@ namespace UnityEngine
         public void Stop(bool withChildren) { m_Start = -1f; }
         public void Pause() { }
         public void Clear() { m_Particles = new Particle[0]; }
-        public void Emit(int count) { m_Particles = m_Particles.Concat(new Particle[Math.Min(count, m_MaxParticles)]).Take(m_MaxParticles).ToArray(); }
         public int GetParticles(Particle[] particles)
         {
             int n = Math.Min(particles.Length, m_Particles.Length);
@@ -246,8 +222,6 @@ namespace UnityEngine
         }
         public void SetParticles(Particle[] particles, int size) { m_Particles = particles.Take(size).ToArray(); }
     }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// <summary>Viewport and screen conversions for an orthographic camera; nothing is rendered.</summary>
     public class Camera : Behaviour
@@ -263,22 +237,16 @@ namespace UnityEngine
                 return s_Main;
             }
         }
-        public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
 
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 6.4f;
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
-        public RenderTexture targetTexture { get; set; }
 
         Vector2 HalfSize { get { return new Vector2(orthographicSize * aspect, orthographicSize); } }
 
@@ -299,24 +267,19 @@ namespace UnityEngine
             var v = WorldToViewportPoint(p);
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 p) { return new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z); }
         public void Render() { }
     }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public int sortingOrder { get; set; }
         public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public Material material { get; set; } = new Material();
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] materials { get { return new[] { material }; } set { material = value.FirstOrDefault(); } }
         public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
-        public bool receiveShadows { get; set; }
         public Rendering.LightProbeUsage lightProbeUsage { get; set; }
         public Rendering.ReflectionProbeUsage reflectionProbeUsage { get; set; }
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
@@ -328,8 +291,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
         public new Bounds bounds
         {
@@ -347,7 +308,6 @@ namespace UnityEngine
         public string text { get; set; } = string.Empty;
         public Color color { get; set; } = Color.white;
         public int fontSize { get; set; }
-        public float characterSize { get; set; } = 1f;
         public Font font { get; set; }
         public TextAnchor anchor { get; set; }
         public TextAlignment alignment { get; set; }
@@ -358,7 +318,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get; set; }
     }
 
     public struct LayerMask
@@ -369,7 +328,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_Names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : ""; }
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
@@ -397,7 +355,6 @@ namespace UnityEngine
         {
             return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) { return Linear(timeStart, valueStart, timeEnd, valueEnd); }
         public float Evaluate(float time)
         {
             if (keys.Length == 0) return 0f;

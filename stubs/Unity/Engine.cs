@@ -80,9 +80,7 @@ namespace UnityEngine
             s_SceneBuilders[name] = new KeyValuePair<int, Action>(s_SceneOrder.IndexOf(name), build);
         }
 
-        internal static bool HasScene(string name) { return s_SceneBuilders.ContainsKey(name); }
         internal static string SceneNameAt(int buildIndex) { return buildIndex >= 0 && buildIndex < s_SceneOrder.Count ? s_SceneOrder[buildIndex] : null; }
-        internal static int SceneIndexOf(string name) { return s_SceneOrder.IndexOf(name); }
 
         /// <summary>Runs one frame.</summary>
         public static void Step()

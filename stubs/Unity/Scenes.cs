@@ -19,9 +19,7 @@ namespace UnityEngine.SceneManagement
         public int handle { get { return m_Data?.handle ?? 0; } }
         public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
         public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
-        public int rootCount { get { return m_Data == null ? 0 : Engine.SceneRoots(m_Data).Count(); } }
         public bool IsValid() { return m_Data != null; }
-        public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : Engine.SceneRoots(m_Data).ToArray(); }
 
         internal Engine.SceneData Data { get { return m_Data; } }
 
@@ -35,20 +33,10 @@ namespace UnityEngine.SceneManagement
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount { get { return Engine.s_LoadedScenes.Count; } }
-        public static int sceneCountInBuildSettings { get { int i = 0; while (Engine.SceneNameAt(i) != null) i++; return i; } }
 
         public static Scene GetActiveScene() { return new Scene(Engine.s_ActiveScene); }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            Engine.s_ActiveScene = scene.Data;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
         public static Scene GetSceneAt(int index) { return new Scene(Engine.s_LoadedScenes[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.s_LoadedScenes.FirstOrDefault(s => s.name == name)); }
         public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(Engine.s_LoadedScenes.FirstOrDefault(s => s.buildIndex == buildIndex)); }
@@ -68,8 +56,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene) { return scene.IsValid() ? Engine.QueueUnload(scene.Data) : null; }
         public static bool UnloadScene(string sceneName) { return UnloadSceneAsync(sceneName) != null; }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) { Engine.ReparentScene(go, scene.Data); }
 
         internal static void RaiseLoaded(Engine.SceneData data, LoadSceneMode mode) { sceneLoaded?.Invoke(new Scene(data), mode); }
         internal static void RaiseUnloaded(Engine.SceneData data) { sceneUnloaded?.Invoke(new Scene(data)); }

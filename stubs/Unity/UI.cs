@@ -16,7 +16,6 @@ namespace UnityEngine.Events
     {
         public void RemoveAllListeners() { Clear(); }
         protected abstract void Clear();
-        public int GetPersistentEventCount() { return 0; }
     }
 
     [Serializable]
@@ -67,19 +66,13 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public bool sendNavigationEvents { get; set; } = true;
         public int pixelDragThreshold { get; set; } = 10;
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
-        public bool IsPointerOverGameObject() { return false; }
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
         protected override void OnEnable() { current = this; }
     }
 
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject { get; set; }
         public bool used { get; private set; }
         public void Use() { used = true; }
     }
@@ -90,7 +83,6 @@ namespace UnityEngine.EventSystems
         public float distance;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public class PointerEventData : BaseEventData
@@ -99,62 +91,28 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
-        public bool dragging { get; set; }
-        public bool eligibleForClick { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public Vector2 scrollDelta { get; set; }
-    }
-
-    public static class ExecuteEvents
-    {
-        /// <summary>Stand-in helper: calls the handlers of type T on the object, as the event system does.</summary>
-        public static bool Execute<T>(GameObject target, BaseEventData eventData, Action<T, BaseEventData> functor) where T : IEventSystemHandler
-        {
-            var handlers = target.GetComponents<T>();
-            foreach (var h in handlers) functor(h, eventData);
-            return handlers.Length > 0;
-        }
     }
 }
 
 namespace UnityEngine.UI
 {
-    public enum CanvasUpdate { Prelayout, Layout, PostLayout, PreRender, LatePreRender, MaxUpdateValue }
-
     public class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public bool raycastTarget { get; set; } = true;
         public virtual Material material { get; set; }
-        public Material materialForRendering { get { return material; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-        public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public Texture mainTexture { get { return null; } }
-        public virtual void SetAllDirty() { }
         public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
-        public virtual void SetLayoutDirty() { }
         public virtual void SetNativeSize() { }
-        public virtual void Rebuild(CanvasUpdate update) { }
-        /// <summary>Nothing fades on the stand-in: the end value is set at once.</summary>
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = m_Color; c.a = alpha; m_Color = c; }
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { m_Color = targetColor; }
     }
 
     public class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
         public virtual void RecalculateClipping() { }
         public virtual void RecalculateMasking() { }
     }
@@ -162,21 +120,11 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
-        public enum OriginVertical { Bottom, Top }
-        public enum Origin360 { Bottom, Right, Top, Left }
 
         [SerializeField] Sprite m_Sprite;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
         public float fillAmount { get; set; } = 1f;
-        public bool fillCenter { get; set; } = true;
-        public bool fillClockwise { get; set; } = true;
-        public int fillOrigin { get; set; }
-        public bool preserveAspect { get; set; }
         public override void SetNativeSize()
         {
             if (m_Sprite != null) rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width, m_Sprite.rect.height);
@@ -186,11 +134,7 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     }
-
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     public class Text : MaskableGraphic
     {
@@ -198,22 +142,13 @@ namespace UnityEngine.UI
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
-        public bool alignByGeometry { get; set; }
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; }
-        public int resizeTextMaxSize { get; set; }
         public float lineSpacing { get; set; } = 1f;
-        public bool supportRichText { get; set; } = true;
-        public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
         /// <summary>Nothing is laid out: a glyph counts as half the font size wide, a line as the font size high.</summary>
         public float preferredWidth { get { return text.Split('\n').Max(l => l.Length) * fontSize * 0.5f; } }
         public float preferredHeight { get { return text.Split('\n').Length * fontSize * lineSpacing; } }
         public float pixelsPerUnit { get { return 1f; } }
         public TextGenerator cachedTextGenerator { get { return new TextGenerator(this); } }
-        public TextGenerator cachedTextGeneratorForLayout { get { return cachedTextGenerator; } }
         public TextGenerationSettings GetGenerationSettings(Vector2 extents)
         {
             return new TextGenerationSettings { font = font, fontSize = fontSize, generationExtents = extents, textAnchor = alignment, lineSpacing = lineSpacing };
@@ -280,10 +215,6 @@ namespace UnityEngine.UI
                 if (t != toggle && t.isOn) { bool off = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = off; }
         }
         public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
-        public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
-        public void SetAllTogglesOff() { bool off = allowSwitchOff; allowSwitchOff = true; foreach (var t in m_Toggles.ToArray()) t.isOn = false; allowSwitchOff = off; }
-        public void RegisterToggle(Toggle t) { Register(t); }
-        public void UnregisterToggle(Toggle t) { Unregister(t); }
     }
 
     public class Slider : Selectable
@@ -292,7 +223,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
         public RectTransform fillRect;
-        public RectTransform handleRect;
         public float minValue { get; set; } = 0f;
         public float maxValue { get; set; } = 1f;
         public bool wholeNumbers { get; set; }
@@ -308,11 +238,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(minValue, maxValue) ? 0 : Mathf.InverseLerp(minValue, maxValue, value); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-        }
     }
 
     public class Scrollbar : Selectable
@@ -325,7 +250,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
         public RectTransform viewport;
@@ -333,7 +257,6 @@ namespace UnityEngine.UI
         public bool vertical = true;
         public bool inertia = true;
         public float decelerationRate = 0.135f;
-        public MovementType movementType = MovementType.Elastic;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 m_Normalized;
         public Vector2 velocity { get; set; }
@@ -342,9 +265,6 @@ namespace UnityEngine.UI
             get { return m_Normalized; }
             set { m_Normalized = value; onValueChanged.Invoke(value); }
         }
-        public float horizontalNormalizedPosition { get { return m_Normalized.x; } set { normalizedPosition = new Vector2(value, m_Normalized.y); } }
-        public float verticalNormalizedPosition { get { return m_Normalized.y; } set { normalizedPosition = new Vector2(m_Normalized.x, value); } }
-        public void StopMovement() { velocity = Vector2.zero; }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { if (content != null) content.anchoredPosition += new Vector2(horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0); }
         public virtual void OnEndDrag(PointerEventData eventData) { }
@@ -352,7 +272,6 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = string.Empty;
@@ -361,8 +280,6 @@ namespace UnityEngine.UI
         public Text textComponent;
         public Graphic placeholder;
         public int characterLimit { get; set; }
-        public ContentType contentType { get; set; }
-        public bool isFocused { get { return false; } }
         public string text
         {
             get { return m_Text; }
@@ -376,7 +293,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public void ActivateInputField() { }
         public void DeactivateInputField() { onEndEdit.Invoke(m_Text); }
     }
 
@@ -398,7 +314,6 @@ namespace UnityEngine.UI
         [SerializeField] int m_Value;
         public DropdownEvent onValueChanged = new DropdownEvent();
         public Text captionText;
-        public Image captionImage;
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
         public int value
         {
@@ -416,44 +331,19 @@ namespace UnityEngine.UI
         {
             if (captionText != null) captionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : string.Empty;
         }
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) { m_Options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { m_Options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
-    }
-
-    [Serializable]
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding { get; set; } = new RectOffset();
         public TextAnchor childAlignment { get; set; }
         public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
         public virtual void SetLayoutHorizontal() { }
-        public virtual void SetLayoutVertical() { }
         protected RectTransform rectTransform { get { return (RectTransform)transform; } }
-        protected List<RectTransform> rectChildren
-        {
-            get { return transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Cast<RectTransform>().ToList(); }
-        }
     }
 
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
-        public bool childControlWidth { get; set; }
-        public bool childControlHeight { get; set; }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
@@ -461,66 +351,42 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
         public enum Axis { Horizontal, Vertical }
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
-        public Corner startCorner { get; set; }
-        public Axis startAxis { get; set; }
         public Constraint constraint { get; set; }
-        public int constraintCount { get; set; } = 2;
     }
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit { get; set; }
-        public FitMode verticalFit { get; set; }
         public void SetLayoutHorizontal() { }
-        public void SetLayoutVertical() { }
     }
 
     public class LayoutElement : UIBehaviour
     {
-        public bool ignoreLayout { get; set; }
-        public float minWidth { get; set; } = -1;
-        public float minHeight { get; set; } = -1;
         public float preferredWidth { get; set; } = -1;
         public float preferredHeight { get; set; } = -1;
-        public float flexibleWidth { get; set; } = -1;
-        public float flexibleHeight { get; set; } = -1;
     }
 
     public static class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic { get; set; } = true;
     }
 
     public class RectMask2D : UIBehaviour { }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-        public ScaleMode uiScaleMode { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
-        public ScreenMatchMode screenMatchMode { get; set; }
-        public float matchWidthOrHeight { get; set; }
         public float scaleFactor { get; set; } = 1f;
     }
 
     public class GraphicRaycaster : UIBehaviour
     {
-        public bool ignoreReversedGraphics { get; set; } = true;
     }
-
 
     /// <summary>The pool that Unity's UI keeps for its lists (UnityEngine.UI.ObjectPool).</summary>
     public class ObjectPool<T> where T : new()
@@ -530,8 +396,6 @@ namespace UnityEngine.UI
         readonly UnityAction<T> m_ActionOnRelease;
 
         public int countAll { get; private set; }
-        public int countActive { get { return countAll - countInactive; } }
-        public int countInactive { get { return m_Stack.Count; } }
 
         public ObjectPool(UnityAction<T> actionOnGet, UnityAction<T> actionOnRelease)
         {
@@ -563,14 +427,7 @@ namespace UnityEngine.UI
         readonly List<int> m_Indices = new List<int>();
 
         public VertexHelper() { }
-        public int currentVertCount { get { return m_Vertices.Count; } }
-        public int currentIndexCount { get { return m_Indices.Count; } }
         public void Clear() { m_Vertices.Clear(); m_Indices.Clear(); }
-        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Vertices[i]; }
-        public void SetUIVertex(UIVertex vertex, int i) { m_Vertices[i] = vertex; }
-        public void AddVert(UIVertex v) { m_Vertices.Add(v); }
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0) { m_Vertices.Add(new UIVertex { position = position, color = color, uv0 = uv0 }); }
-        public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
         public void GetUIVertexStream(List<UIVertex> stream)
         {
             stream.Clear();
@@ -581,21 +438,10 @@ namespace UnityEngine.UI
             Clear();
             for (int i = 0; i < verts.Count; i++) { m_Vertices.Add(verts[i]); m_Indices.Add(i); }
         }
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            Clear();
-            m_Vertices.AddRange(verts);
-            m_Indices.AddRange(indices);
-        }
         public void Dispose() { }
     }
 
-    public interface IMeshModifier
-    {
-        void ModifyMesh(VertexHelper verts);
-    }
-
-    public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
+    public abstract class BaseMeshEffect : UIBehaviour
     {
         Graphic m_Graphic;
         protected Graphic graphic { get { return m_Graphic ?? (m_Graphic = GetComponent<Graphic>()); } }
@@ -610,7 +456,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_UseGraphicAlpha = true;
         public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; graphic?.SetVerticesDirty(); } }
         public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; graphic?.SetVerticesDirty(); } }
-        public bool useGraphicAlpha { get { return m_UseGraphicAlpha; } set { m_UseGraphicAlpha = value; graphic?.SetVerticesDirty(); } }
 
         /// <summary>Adds a copy of each vertex in [start, end), moved by (x, y) and tinted.</summary>
         protected void ApplyShadowZeroAlloc(List<UIVertex> verts, Color32 color, int start, int end, float x, float y)
@@ -677,11 +522,7 @@ namespace UnityEngine
     {
         public Vector3 position;
         public Vector3 normal;
-        public Vector4 tangent;
         public Color32 color;
-        public Vector2 uv0;
-        public Vector2 uv1;
-        public static UIVertex simpleVert { get { return new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back }; } }
     }
 
     public struct TextGenerationSettings
@@ -700,13 +541,8 @@ namespace UnityEngine
         readonly UI.Text m_Text;
         public TextGenerator() { }
         internal TextGenerator(UI.Text text) { m_Text = text; }
-        public int lineCount { get { return m_Text == null ? 0 : m_Text.text.Split('\n').Length; } }
-        public int characterCount { get { return m_Text == null ? 0 : m_Text.text.Length; } }
-        public float GetPreferredWidth(string str, TextGenerationSettings settings) { return (str ?? "").Split('\n').Max(l => l.Length) * settings.fontSize * 0.5f; }
         public float GetPreferredHeight(string str, TextGenerationSettings settings) { return (str ?? "").Split('\n').Length * settings.fontSize * Math.Max(1f, settings.lineSpacing); }
     }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
@@ -714,30 +550,21 @@ namespace UnityEngine
         public bool overrideSorting { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public int sortingLayerID { get; set; }
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-        public static void ForceUpdateCanvases() { }
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
 
     public class CanvasRenderer : Component
     {
         Color m_Color = Color.white;
-        public void SetAlpha(float alpha) { m_Color.a = alpha; }
-        public float GetAlpha() { return m_Color.a; }
         public void SetColor(Color color) { m_Color = color; }
         public Color GetColor() { return m_Color; }
-        public bool cull { get; set; }
     }
 
     public static class RectTransformUtility
@@ -751,11 +578,6 @@ namespace UnityEngine
             var corners = new Vector3[4];
             rect.GetWorldCorners(corners);
             return screenPoint.x >= corners[0].x && screenPoint.x <= corners[2].x && screenPoint.y >= corners[0].y && screenPoint.y <= corners[2].y;
-        }
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect.InverseTransformPoint(screenPoint);
-            return true;
         }
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint); }
     }

@@ -36,18 +36,11 @@ namespace SimpleJSON
             get { return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f; }
             set { Value = value.ToString("R", CultureInfo.InvariantCulture); }
         }
-        public virtual double AsDouble
-        {
-            get { return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0.0; }
-            set { Value = value.ToString("R", CultureInfo.InvariantCulture); }
-        }
         public virtual bool AsBool
         {
             get { return bool.TryParse(Value, out bool b) ? b : !string.IsNullOrEmpty(Value) && Value != "0"; }
             set { Value = value ? "true" : "false"; }
         }
-        public virtual JSONArray AsArray { get { return this as JSONArray; } }
-        public virtual JSONClass AsObject { get { return this as JSONClass; } }
 
         /// <summary>The node written as JSON text.</summary>
         public override string ToString() { return ToToken().ToString(Formatting.None); }
@@ -234,10 +227,7 @@ namespace SimpleJSON
         public override string Value { get { return ""; } set { Set(new JSONData(value)); } }
         public override int AsInt { get { return 0; } set { Set(new JSONData(value)); } }
         public override float AsFloat { get { return 0f; } set { Set(new JSONData(value)); } }
-        public override double AsDouble { get { return 0.0; } set { Set(new JSONData(value)); } }
         public override bool AsBool { get { return false; } set { Set(new JSONData(value)); } }
-        public override JSONArray AsArray { get { var tmp = new JSONArray(); Set(tmp); return tmp; } }
-        public override JSONClass AsObject { get { var tmp = new JSONClass(); Set(tmp); return tmp; } }
         public override string ToString() { return ""; }
         internal override JToken ToToken() { return JValue.CreateNull(); }
     }

@@ -28,7 +28,7 @@ namespace Spine
 
     public class Bone
     {
-        public float x, y, rotation, scaleX = 1f, scaleY = 1f;
+        public float x, y;
         public string Name { get; internal set; }
         public Bone Parent { get; internal set; }
         public float X { get { return x; } set { x = value; } }
@@ -57,9 +57,6 @@ namespace Spine
 
     public class TrackEntry
     {
-        internal TrackEntry m_Next;
-        internal float m_Delay;
-
         public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
         public bool Loop { get; set; }
@@ -105,18 +102,6 @@ namespace Spine
             return entry;
         }
 
-        /// <summary>Queues the animation after the last one on the track; a delay of 0 or less counts from its end.</summary>
-        public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
-        {
-            var last = GetCurrent(trackIndex);
-            if (last == null) return SetAnimation(trackIndex, animationName, loop);
-            while (last.m_Next != null) last = last.m_Next;
-            var entry = NewEntry(trackIndex, animationName, loop);
-            entry.m_Delay = delay <= 0f ? Math.Max(0f, delay + last.AnimationEnd - last.AnimationStart) : delay;
-            last.m_Next = entry;
-            return entry;
-        }
-
         public void ClearTracks()
         {
             for (int i = 0; i < m_Tracks.Count; i++)
@@ -146,16 +131,7 @@ namespace Spine
                 }
                 else if (before == 0f) Raise(entry, 2);
                 if (m_Tracks[i] != entry) continue;
-                var next = entry.m_Next;
-                if (next != null && entry.TrackTime - next.m_Delay >= 0f)
-                {
-                    float over = entry.TrackTime - next.m_Delay;
-                    m_Tracks[i] = null;
-                    EndEntry(entry);
-                    SetCurrent(i, next);
-                    next.TrackTime = over;
-                }
-                else if (entry.TrackTime >= entry.TrackEnd)
+                if (entry.TrackTime >= entry.TrackEnd)
                 {
                     m_Tracks[i] = null;
                     EndEntry(entry);
@@ -178,7 +154,6 @@ namespace Spine
         void EndEntry(TrackEntry entry)
         {
             Raise(entry, 1);
-            for (var next = entry.m_Next; next != null; next = next.m_Next) Raise(next, 1);
         }
 
         void Raise(TrackEntry entry, int kind)

@@ -57,7 +57,6 @@ namespace SA.Common.Models
 
         public Error Error { get; protected set; }
         public bool IsSucceeded { get { return Error == null; } }
-        public bool IsFailed { get { return Error != null; } }
     }
 }
 

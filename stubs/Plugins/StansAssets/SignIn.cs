@@ -63,12 +63,10 @@ public class GK_Player
 
     public string Id { get; private set; }
     public string Alias { get; private set; }
-    public string DisplayName { get { return Alias; } }
 }
 
 public class GK_Score
 {
-    public long LongScore { get; internal set; }
     public string PlayerId { get; internal set; }
 }
 
@@ -102,7 +100,6 @@ public static class GameCenterManager
 
     /// <summary>The signed-in player, or null before Init has finished.</summary>
     public static GK_Player Player { get; private set; }
-    public static bool IsPlayerAuthenticated { get { return Player != null; } }
 
     /// <summary>Signs in the local player; OnAuthFinished follows on the next frame.</summary>
     public static void Init()
