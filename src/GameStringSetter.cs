@@ -45,7 +45,7 @@ public class GameStringSetter : MonoBehaviour
 	/// </summary>
 	public void DoUpdateString( )
 	{
-        // NotInit and str_EnumTableMax are markers and are never looked up.
+        // str_None and str_EnumTableMax are markers and are never looked up.
         if ( TextObject == null                   || 
              TargetStr == GameStringEnum.str_None ||
              TargetStr == GameStringEnum.str_EnumTableMax )

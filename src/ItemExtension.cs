@@ -23,16 +23,19 @@ public static class ItemExtension
             case ItemType.Egg:
                 return GameStringManager.GetString(GameStringEnum.str_Egg);
         }
+        if (item.SubType == (int)ItemSubType.GachaTicket)
+            return GameStringManager.GetString(GameStringEnum.str_TreasureTicket);
         if (item.SubType >= (int)ItemSubType.CharacterStartIndex && item.SubType <= (int)ItemSubType.CharacterEndIndex
-            && Character.Table != null && Character.Table.ContainsKey(item.SubType - (int)ItemSubType.CharacterStartIndex + 1))
+            && Character.Table.ContainsKey(item.SubType - (int)ItemSubType.CharacterStartIndex + 1))
             return Character.Table[item.SubType - (int)ItemSubType.CharacterStartIndex + 1].Name;
         if (item.SubType >= (int)ItemSubType.TreasureStartIndex && item.SubType <= (int)ItemSubType.TreasureEndIndex
-            && TreasureData.Table != null && TreasureData.Table.ContainsKey(item.SubType - (int)ItemSubType.TreasureStartIndex + 1))
+            && TreasureData.Table.ContainsKey(item.SubType - (int)ItemSubType.TreasureStartIndex + 1))
             return TreasureData.Table[item.SubType - (int)ItemSubType.TreasureStartIndex + 1].Name;
-        if (InvenItem.Table != null && InvenItem.Table.ContainsKey(item.SubType))
+        if (InvenItem.Table.ContainsKey(item.SubType))
             return InvenItem.Table[item.SubType].Name;
-        if (TimeItemData.Table != null && TimeItemData.Table.ContainsKey(item.SubType))
-            return TimeItemData.Table[item.SubType].Name;
+        // A booster's name holds its minutes, as the father's gift fills them.
+        if (TimeItemData.Table.ContainsKey(item.SubType))
+            return string.Format(TimeItemData.Table[item.SubType].Name, item.SubType == (int)ItemSubType.GoldBooster2X30 || item.SubType == (int)ItemSubType.ExpBooster2X30 ? 30 : 60);
         return item.GetId();
     }
 

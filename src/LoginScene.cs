@@ -240,7 +240,8 @@ public class LoginScene : SceneObject
 	{
 		G.Auth.ClearLastAuth();
 		DataHelper.SetDefault(false);
-		LoadMainScene(AuthType.Guest);
+		G.SetOffline();
+		StartCoroutine(ProcessOffline());
 	}
 
 	public void OnGoogleLoginButtonClick()
@@ -323,7 +324,8 @@ public class LoginScene : SceneObject
 
 	private void LoadMainScene(AuthType authType)
 	{
-		StartCoroutine(ProcessLoadMainScene(authType));
+		coroutine = ProcessLoadMainScene(authType);
+		StartCoroutine(coroutine);
 	}
 
 	private IEnumerator ProcessLoadMainScene(AuthType authType)

@@ -97,7 +97,8 @@ namespace Host
                 new DayPostProcessingPhase { Name = "_Dawn", IncreaseStart = 70, IncreaseEnd = 75, DecreaseStart = 90, DecreaseEnd = 95 },
                 new DayPostProcessingPhase { Name = "_Day", IncreaseStart = 90, IncreaseEnd = 95, DecreaseStart = 100, DecreaseEnd = 105 },
             }));
-            // The fast-start and continue offers of a run are hidden until the run shows them; they wait five seconds for a tap.
+            // The pause dialog and the fast-start and continue offers of a run are hidden until the run shows them; the offers wait five seconds for a tap.
+            EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GamePauseDialog", (Func<GameObject, object>)(scene => Hidden(scene, "GamePauseDialog").AddComponent<GamePauseDialog>()));
             EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameAdvantageDialog", (Func<GameObject, object>)(scene => Hidden(scene, "GameAdvantageDialog").AddComponent<GameAdvantageDialog>()));
             EngineSerializer.SetPlaceholderValue(typeof(GameScene), "GameEndDialog", (Func<GameObject, object>)(scene => Hidden(scene, "GameEndDialog").AddComponent<GameEndDialog>()));
             // The result screen's level-up panel is hidden until a level-up shows it.
@@ -115,6 +116,8 @@ namespace Host
             EngineSerializer.SetArrayLength(typeof(MainEquipedSettingScript), "equipTreaureList", 3);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "episodeArrow", 2);
             EngineSerializer.SetArrayLength(typeof(EpisodeInfoSettingScript), "textOutlines", 4);
+            // An episode card has a portrait row for each of its characters (four at most).
+            EngineSerializer.SetChildCount(typeof(EpisodeItem), "charListContent", 4);
             // The combo bonus label of a run holds a second Text (its point text) as a child.
             EngineSerializer.SetPlaceholderValue(typeof(GameScene), "ComboBonusDistanceLabel", (Func<GameObject, object>)(go =>
             {

@@ -41,10 +41,10 @@ namespace UnityStubs.Plugins
         public static string Id { get { Load(); return s_Id; } }
         public static string Name { get { Load(); return s_Name; } }
 
-        /// <summary>The player's ten friends who do not play the game yet (ids made from the player's own).</summary>
+        /// <summary>The player's ten friends who do not play the game yet (ids made from the player's own, never it).</summary>
         public static string[] InvitableFriendIds
         {
-            get { return Enumerable.Range(1, 10).Select(i => Id.Substring(0, Id.Length - 2) + (50 + i).ToString()).ToArray(); }
+            get { return Enumerable.Range(1, 11).Select(i => Id.Substring(0, Id.Length - 2) + (50 + i).ToString()).Where(id => id != Id).Take(10).ToArray(); }
         }
 
         /// <summary>A file:// address of the profile picture (a blank image written beside local-player.json).</summary>
