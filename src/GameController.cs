@@ -86,7 +86,7 @@ public class GameController : MonoBehaviour
 		// Reset here because an earlier pause may have left timeScale at 0, which would also keep
 		// IsPlayingGame false.
 		Time.timeScale = 1.0f;
-		DefaultCameraPosition = Camera.main != null ? Camera.main.transform.localPosition : Vector3.zero;
+		DefaultCameraPosition = Camera.main.transform.localPosition;
 
 		Debug.Log("GameInit:: Contoller Object Create: " + Time.realtimeSinceStartup);
 

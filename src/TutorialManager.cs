@@ -103,7 +103,7 @@ public class TutorialManager : MonoBehaviour
         var input = G.GameSettings.GetNeedInputType(target, player.RowIndex, player.ColumnIndex, true);
         var inputs = new[] { G.GameSettings.InputLeft, G.GameSettings.InputCenter, G.GameSettings.InputCenterUp, G.GameSettings.InputRight };
         var index = System.Array.IndexOf(inputs, input);
-        if (index < 0 || scene.MoveButtons == null || scene.MoveButtons[index] == null)
+        if (index < 0)
             return;
         var position = (Vector2)scene.MoveButtons[index].transform.position;
         Arrow.Show(position + new Vector2(0f, 120f), 0f);
@@ -113,12 +113,9 @@ public class TutorialManager : MonoBehaviour
 
     private void HideGuide()
     {
-        if (Black != null)
-            Black.gameObject.SetActive(false);
-        if (Arrow != null)
-            Arrow.Hide();
-        if (Finger != null)
-            Finger.Hide();
+        Black.gameObject.SetActive(false);
+        Arrow.Hide();
+        Finger.Hide();
     }
 
     /// <summary>

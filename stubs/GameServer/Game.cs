@@ -14,9 +14,6 @@ namespace GameServer
         public string Password = string.Empty;
         public string Nick = string.Empty;
         public string PushType = string.Empty;
-        public string Lang = string.Empty;
-        public string StoreType = string.Empty;
-        public string PwQuestion = string.Empty;
         public string PwAnswer = string.Empty;
         public readonly List<string> Socials = new List<string>(); // "type:id"
         public readonly Dictionary<string, string> Values = new Dictionary<string, string>(StringComparer.Ordinal);
@@ -81,12 +78,6 @@ namespace GameServer
         private int _nextMail = 1;
 
         public TextWriter Output = Console.Out;
-
-        public List<string> CopyLogs()
-        {
-            lock (_lock)
-                return new List<string>(_logs);
-        }
 
         private void Log(string line)
         {

@@ -150,9 +150,7 @@ namespace GameServer
                 return Reply.Msg(ErrorCode.AlreadyUsed);
 
             Account a = CreateAccount(loginId, password);
-            a.PwQuestion = F(f, 4);
             a.PwAnswer = F(f, 5);
-            a.StoreType = F(f, 7);
             if (social)
                 a.Socials.Add(socialType + ":" + socialId);
             return Reply.Ok(a.Uid);
@@ -166,7 +164,7 @@ namespace GameServer
                 return Reply.Msg(ErrorCode.NotFoundId);
             if (a.Password != F(f, 1))
                 return Reply.Msg(ErrorCode.PasswordWrong);
-            return CompleteLogin(s, a, F(f, 2), F(f, 3));
+            return CompleteLogin(s, a, F(f, 3));
         }
 
         /// <summary>login_s type|id|token|lang|pushType. The stand-in cannot ask the provider, so the token is not checked.</summary>
@@ -175,7 +173,7 @@ namespace GameServer
             Account a = FindBySocial(F(f, 0), F(f, 1));
             if (a == null || F(f, 1).Length == 0)
                 return Reply.Msg(ErrorCode.NotFoundId);
-            return CompleteLogin(s, a, F(f, 3), F(f, 4));
+            return CompleteLogin(s, a, F(f, 4));
         }
 
         /// <summary>login_p loginId|token|lang|pushType; the token is the answer given at join.</summary>
@@ -186,12 +184,11 @@ namespace GameServer
                 return Reply.Msg(ErrorCode.NotFoundId);
             if (a.PwAnswer.Length == 0 || a.PwAnswer != F(f, 1))
                 return Reply.Msg(ErrorCode.PasswordWrong);
-            return CompleteLogin(s, a, F(f, 2), F(f, 3));
+            return CompleteLogin(s, a, F(f, 3));
         }
 
-        private Reply CompleteLogin(Session s, Account a, string lang, string pushType)
+        private Reply CompleteLogin(Session s, Account a, string pushType)
         {
-            a.Lang = lang;
             a.PushType = pushType;
             s.Account = a;
             s.Friends.Clear();

@@ -29,12 +29,6 @@ namespace GameServer
             set { _game.Output = value; }
         }
 
-        /// <summary>A copy of the log lines received so far (log_add, log_pattern, pay, mail to admin...).</summary>
-        public List<string> Logs
-        {
-            get { return _game.CopyLogs(); }
-        }
-
         /// <summary>A value the account of that login id holds (gold, gem, heart or a stored name), or null.</summary>
         public string Value(string loginId, string name)
         {

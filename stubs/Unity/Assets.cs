@@ -26,7 +26,6 @@ namespace UnityEngine
                 return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
             }
         }
-        public byte[] bytes { get { return m_Bytes; } }
     }
 
     public static class Resources
@@ -65,24 +64,11 @@ namespace UnityEngine
         }
     }
 
-    public class ResourceRequest : AsyncOperation
-    {
-        readonly Object m_Asset;
-        internal ResourceRequest(Object asset) { m_Asset = asset; Complete(); }
-        public Object asset { get { return m_Asset; } }
-    }
-
     public class AssetBundleRequest : AsyncOperation
     {
         readonly Object m_Asset;
         internal AssetBundleRequest(Object asset) { m_Asset = asset; Complete(); }
         public Object asset { get { return m_Asset; } }
-    }
-
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; Complete(); }
-        public AssetBundle assetBundle { get; private set; }
     }
 
     public class AssetBundleManifest : Object
@@ -112,8 +98,6 @@ namespace UnityEngine
             return asset;
         }
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest(LoadAsset(name, typeof(T))); }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(LoadAsset(name, type)); }
-        public bool Contains(string name) { return true; }
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects) foreach (var a in m_Assets.Values) Engine.DestroyImmediate(a);
@@ -137,7 +121,6 @@ namespace UnityEngine
             m_Url = url;
             m_Task = System.Threading.Tasks.Task.Run(() => Fetch(url, postData));
         }
-        public WWW(string url, WWWForm form) : this(url, form?.data) { }
 
         static byte[] Fetch(string url, byte[] post)
         {
@@ -151,9 +134,7 @@ namespace UnityEngine
             return File.ReadAllBytes(path);
         }
 
-        public string url { get { return m_Url; } }
         public bool isDone { get { return m_Task.IsCompleted; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public override bool keepWaiting { get { return !isDone; } }
         public string error
         {
@@ -179,22 +160,12 @@ namespace UnityEngine
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? string.Empty).Replace("%20", "+"); }
     }
 
-    public class WWWForm
-    {
-        readonly List<string> m_Fields = new List<string>();
-        public void AddField(string fieldName, string value) { m_Fields.Add(Uri.EscapeDataString(fieldName) + "=" + Uri.EscapeDataString(value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", m_Fields)); } }
-    }
-
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -202,11 +173,9 @@ namespace UnityEngine
         Color[] m_Pixels;
         public Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) { Resize(width, height); }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
-        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         public bool Resize(int w, int h) { width = w; height = h; m_Pixels = new Color[Math.Max(0, w * h)]; return true; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         /// <summary>Nothing is drawn on the stand-in: the screen reads as black.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Color.black; }
         /// <summary>Keeps the bytes as they are (no image decoding on the stand-in).</summary>
@@ -218,13 +187,10 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public static RenderTexture active { get; set; }
     }
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
@@ -232,14 +198,12 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Sprite() { texture = new Texture2D(100, 100); rect = new Rect(0, 0, 100, 100); pivot = new Vector2(50, 50); }
+        public Sprite() { texture = new Texture2D(100, 100); rect = new Rect(0, 0, 100, 100); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit };
         }
     }
 
@@ -254,23 +218,15 @@ namespace UnityEngine
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; }
         public Shader shader { get; set; }
-        public Texture mainTexture { get; set; }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(string name, Color value) { m_Colors[name] = value; }
-        public Color GetColor(string name) { return m_Colors.TryGetValue(name, out var c) ? c : Color.white; }
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public float GetFloat(string name) { return m_Floats.TryGetValue(name, out var f) ? f : 0f; }
     }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal }
 
     public struct CharacterInfo
     {
-        public int index;
-        public int size;
-        public FontStyle style;
         public int advance;
     }
 
@@ -281,32 +237,25 @@ namespace UnityEngine
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size) { return GetCharacterInfo(ch, out info, size, FontStyle.Normal); }
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
         {
-            info = new CharacterInfo { index = ch, size = size, style = style, advance = Math.Max(1, (size == 0 ? fontSize : size) / 2) };
+            info = new CharacterInfo { advance = Math.Max(1, (size == 0 ? fontSize : size) / 2) };
             return true;
         }
-        public bool GetCharacterInfo(char ch, out CharacterInfo info) { return GetCharacterInfo(ch, out info, fontSize); }
     }
-
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
 
     public class AudioClip : Object
     {
         public float length { get; set; } = 1f;
-        public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
-        public bool LoadAudioData() { loadState = AudioDataLoadState.Loaded; return true; }
-        public bool UnloadAudioData() { loadState = AudioDataLoadState.Unloaded; return true; }
+        public bool LoadAudioData() { return true; }
+        public bool UnloadAudioData() { return true; }
     }
 
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public bool legacy { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
-
-    public class Mesh : Object { }
 }

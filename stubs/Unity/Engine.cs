@@ -1,6 +1,6 @@
 // Stand-in for Unity (UnityEngine): the player loop. Not Unity itself; a plain .NET replacement that
 // runs the MonoBehaviour lifecycle (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable,
-// OnDestroy), coroutines, Invoke, deferred Destroy and scene loading, frame by frame.
+// OnDestroy), coroutines, deferred Destroy and scene loading, frame by frame.
 // Engine is the stand-in's own entry (not a Unity API) for the host program and the tests.
 using System;
 using System.Collections;
@@ -21,19 +21,10 @@ namespace UnityEngine
             public bool isLoaded = true;
         }
 
-        sealed class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Time;
-            public float Repeat;
-        }
-
         static readonly SortedDictionary<int, GameObject> s_Objects = new SortedDictionary<int, GameObject>();
         static readonly SortedDictionary<int, MonoBehaviour> s_Behaviours = new SortedDictionary<int, MonoBehaviour>();
         static readonly List<MonoBehaviour> s_PendingStart = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> s_DelayedDestroy = new List<KeyValuePair<Object, float>>();
         static readonly List<Object> s_DestroyQueue = new List<Object>();
         static readonly Dictionary<string, KeyValuePair<int, Action>> s_SceneBuilders = new Dictionary<string, KeyValuePair<int, Action>>();
@@ -105,7 +96,6 @@ namespace UnityEngine
             RunPendingStarts();
 
             foreach (var mb in LiveBehaviours()) if (mb.m_Started && Runs(mb)) Call(mb, "Update");
-            RunInvokes();
             ResumeCoroutines(Phase.Update);
             Raise(OnUpdate);
             foreach (var mb in LiveBehaviours()) if (mb.m_Started && Runs(mb)) Call(mb, "LateUpdate");
@@ -151,12 +141,6 @@ namespace UnityEngine
             else if (now - target > 0.5) s_WallStart += now - target - 0.5;
         }
 
-        /// <summary>Raises OnApplicationPause on every live script, as the device does.</summary>
-        public static void SetPaused(bool paused)
-        {
-            foreach (var mb in LiveBehaviours()) CallMessage(mb, "OnApplicationPause", paused);
-        }
-
         /// <summary>Ends the run as the player does at quit: OnApplicationQuit, then every object is destroyed.</summary>
         public static void Shutdown()
         {
@@ -177,7 +161,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in s_Objects.Values.Where(g => g.m_Transform.m_Parent == null).ToArray()) DestroyImmediate(go);
-            s_Objects.Clear(); s_Behaviours.Clear(); s_PendingStart.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
+            s_Objects.Clear(); s_Behaviours.Clear(); s_PendingStart.Clear(); s_Coroutines.Clear();
             s_DelayedDestroy.Clear(); s_DestroyQueue.Clear(); s_LoadQueue.Clear(); s_UnloadQueue.Clear();
             s_LoadedScenes.Clear();
             s_ActiveScene = new SceneData { name = "", handle = ++s_SceneHandle };
@@ -227,8 +211,7 @@ namespace UnityEngine
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
                 throw new ArgumentException("AddComponent asking for invalid type " + type);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && !go.m_Components.Any(t.IsInstanceOfType)) AddComponent(go, t);
+                if (!go.m_Components.Any(req.m_Type0.IsInstanceOfType)) AddComponent(go, req.m_Type0);
 
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = go;
@@ -365,7 +348,6 @@ namespace UnityEngine
             {
                 if (mb.m_OnEnableCalled) { mb.m_OnEnableCalled = false; Call(mb, "OnDisable"); }
                 StopAllCoroutines(mb);
-                CancelInvoke(mb, null);
                 if (mb.m_Awoken) Call(mb, "OnDestroy");
                 s_Behaviours.Remove(mb.m_InstanceID);
                 s_PendingStart.Remove(mb);
@@ -384,8 +366,7 @@ namespace UnityEngine
                 foreach (var mb in g.m_Components.OfType<MonoBehaviour>().ToArray())
                 {
                     StopAllCoroutines(mb);
-                    CancelInvoke(mb, null);
-                    if (mb.m_Awoken && !mb.m_Destroyed) Call(mb, "OnDestroy");
+                        if (mb.m_Awoken && !mb.m_Destroyed) Call(mb, "OnDestroy");
                 }
             if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
             foreach (var g in all)
@@ -441,15 +422,6 @@ namespace UnityEngine
             Invoke(mb, m, null);
         }
 
-        internal static bool CallMessage(MonoBehaviour mb, string name, object value)
-        {
-            var m = FindMethod(mb.GetType(), name, 1);
-            if (m != null) { Invoke(mb, m, new[] { value }); return true; }
-            m = FindMethod(mb.GetType(), name, 0);
-            if (m != null) { Invoke(mb, m, null); return true; }
-            return false;
-        }
-
         static void Invoke(MonoBehaviour mb, MethodInfo m, object[] args)
         {
             try
@@ -472,34 +444,6 @@ namespace UnityEngine
             if (hook == null) return;
             try { hook(); }
             catch (Exception e) { Debug.LogException(e); }
-        }
-
-        // ---- invoke ------------------------------------------------------------------------
-
-        internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat)
-        {
-            s_Invokes.Add(new InvokeEntry { Owner = mb, Method = method, Time = Time.time + time, Repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour mb, string method)
-        {
-            s_Invokes.RemoveAll(e => e.Owner == (object)mb && (method == null || e.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return s_Invokes.Any(e => e.Owner == (object)mb && (method == null || e.Method == method));
-        }
-
-        static void RunInvokes()
-        {
-            foreach (var e in s_Invokes.ToArray())
-            {
-                if (e.Owner.m_Destroyed) { s_Invokes.Remove(e); continue; }
-                if (e.Time > Time.time || !e.Owner.m_GameObject.activeInHierarchy) continue;
-                if (e.Repeat > 0) e.Time += e.Repeat; else s_Invokes.Remove(e);
-                Call(e.Owner, e.Method);
-            }
         }
 
         // ---- coroutines --------------------------------------------------------------------
@@ -745,20 +689,6 @@ namespace UnityEngine
                 return false;
             }
         }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
     }
 
     public class AsyncOperation : YieldInstruction

@@ -17,8 +17,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return m_Data?.name; } }
         public int buildIndex { get { return m_Data?.buildIndex ?? -1; } }
         public int handle { get { return m_Data?.handle ?? 0; } }
-        public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
-        public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
         public bool IsValid() { return m_Data != null; }
 
         internal Engine.SceneData Data { get { return m_Data; } }
@@ -39,23 +37,18 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return new Scene(Engine.s_ActiveScene); }
         public static Scene GetSceneAt(int index) { return new Scene(Engine.s_LoadedScenes[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.s_LoadedScenes.FirstOrDefault(s => s.name == name)); }
-        public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(Engine.s_LoadedScenes.FirstOrDefault(s => s.buildIndex == buildIndex)); }
 
         /// <summary>As in the engine, the scene is loaded at the end of the frame, not at once.</summary>
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.QueueLoad(sceneName, mode, true); }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(Engine.SceneNameAt(sceneBuildIndex), LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(Engine.SceneNameAt(sceneBuildIndex), mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.QueueLoad(sceneName, mode, false); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(Engine.SceneNameAt(sceneBuildIndex), LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(Engine.SceneNameAt(sceneBuildIndex), mode); }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene) { return scene.IsValid() ? Engine.QueueUnload(scene.Data) : null; }
-        public static bool UnloadScene(string sceneName) { return UnloadSceneAsync(sceneName) != null; }
 
         internal static void RaiseLoaded(Engine.SceneData data, LoadSceneMode mode) { sceneLoaded?.Invoke(new Scene(data), mode); }
         internal static void RaiseUnloaded(Engine.SceneData data) { sceneUnloaded?.Invoke(new Scene(data)); }

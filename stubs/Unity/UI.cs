@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase
     {
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> m_Listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { m_Listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
         protected override void Clear() { m_Listeners.Clear(); }
         public void Invoke() { foreach (var l in m_Listeners.ToArray()) l(); }
     }
@@ -33,7 +31,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
         protected override void Clear() { m_Listeners.Clear(); }
         public void Invoke(T0 arg0) { foreach (var l in m_Listeners.ToArray()) l(arg0); }
     }
@@ -42,16 +39,14 @@ namespace UnityEngine.Events
 namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { }
+    public interface IPointerUpHandler : IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler { }
+    public interface IPointerExitHandler : IEventSystemHandler { }
+    public interface IBeginDragHandler : IEventSystemHandler { }
+    public interface IDragHandler : IEventSystemHandler { }
+    public interface IEndDragHandler : IEventSystemHandler { }
 
     public class UIBehaviour : MonoBehaviour
     {
@@ -73,25 +68,17 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public struct RaycastResult
     {
-        public GameObject gameObject { get; set; }
-        public float distance;
-        public Vector3 worldPosition;
         public Vector2 screenPosition;
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public InputButton button { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
     }
 }
@@ -103,10 +90,7 @@ namespace UnityEngine.UI
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
-        public Texture mainTexture { get { return null; } }
         public virtual void SetVerticesDirty() { }
         public virtual void SetNativeSize() { }
     }
@@ -119,21 +103,13 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] Sprite m_Sprite;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Type type { get; set; }
         public float fillAmount { get; set; } = 1f;
         public override void SetNativeSize()
         {
             if (m_Sprite != null) rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width, m_Sprite.rect.height);
         }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -144,27 +120,19 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
         public TextAnchor alignment { get; set; }
         public float lineSpacing { get; set; } = 1f;
-        /// <summary>Nothing is laid out: a glyph counts as half the font size wide, a line as the font size high.</summary>
-        public float preferredWidth { get { return text.Split('\n').Max(l => l.Length) * fontSize * 0.5f; } }
         public float preferredHeight { get { return text.Split('\n').Length * fontSize * lineSpacing; } }
-        public float pixelsPerUnit { get { return 1f; } }
-        public TextGenerator cachedTextGenerator { get { return new TextGenerator(this); } }
+        public TextGenerator cachedTextGenerator { get { return new TextGenerator(); } }
         public TextGenerationSettings GetGenerationSettings(Vector2 extents)
         {
-            return new TextGenerationSettings { font = font, fontSize = fontSize, generationExtents = extents, textAnchor = alignment, lineSpacing = lineSpacing };
+            return new TextGenerationSettings { fontSize = fontSize, lineSpacing = lineSpacing };
         }
     }
 
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
         [SerializeField] bool m_Interactable = true;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get; set; }
-        public Transition transition { get; set; }
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
         public virtual bool IsInteractable() { return m_Interactable; }
-        public virtual void Select() { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -181,7 +149,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_IsOn;
         ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public Graphic graphic;
         public ToggleGroup group
         {
             get { return m_Group; }
@@ -240,23 +207,13 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
-    {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        public ScrollEvent onValueChanged = new ScrollEvent();
-        public float value { get; set; }
-        public float size { get; set; } = 0.2f;
-    }
-
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
-        public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
         public bool inertia = true;
-        public float decelerationRate = 0.135f;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 m_Normalized;
         public Vector2 velocity { get; set; }
@@ -265,9 +222,6 @@ namespace UnityEngine.UI
             get { return m_Normalized; }
             set { m_Normalized = value; onValueChanged.Invoke(value); }
         }
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
-        public virtual void OnDrag(PointerEventData eventData) { if (content != null) content.anchoredPosition += new Vector2(horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0); }
-        public virtual void OnEndDrag(PointerEventData eventData) { }
     }
 
     public class InputField : Selectable
@@ -278,7 +232,6 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
         public Text textComponent;
-        public Graphic placeholder;
         public int characterLimit { get; set; }
         public string text
         {
@@ -302,11 +255,8 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
@@ -337,24 +287,16 @@ namespace UnityEngine.UI
     {
         public TextAnchor childAlignment { get; set; }
         public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void SetLayoutHorizontal() { }
-        protected RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        public float spacing { get; set; }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public Vector2 spacing { get; set; }
-        public Constraint constraint { get; set; }
     }
 
     public class ContentSizeFitter : UIBehaviour
@@ -362,26 +304,9 @@ namespace UnityEngine.UI
         public void SetLayoutHorizontal() { }
     }
 
-    public class LayoutElement : UIBehaviour
-    {
-        public float preferredWidth { get; set; } = -1;
-        public float preferredHeight { get; set; } = -1;
-    }
-
     public static class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-    }
-
-    public class Mask : UIBehaviour
-    {
-    }
-
-    public class RectMask2D : UIBehaviour { }
-
-    public class CanvasScaler : UIBehaviour
-    {
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public class GraphicRaycaster : UIBehaviour
@@ -445,7 +370,6 @@ namespace UnityEngine.UI
     {
         Graphic m_Graphic;
         protected Graphic graphic { get { return m_Graphic ?? (m_Graphic = GetComponent<Graphic>()); } }
-        public virtual void ModifyMesh(Mesh mesh) { }
         public abstract void ModifyMesh(VertexHelper vh);
     }
 
@@ -521,26 +445,18 @@ namespace UnityEngine
     public struct UIVertex
     {
         public Vector3 position;
-        public Vector3 normal;
         public Color32 color;
     }
 
     public struct TextGenerationSettings
     {
-        public Font font;
         public int fontSize;
         public float lineSpacing;
-        public TextAnchor textAnchor;
-        public Vector2 generationExtents;
-        public float scaleFactor;
     }
 
-    /// <summary>Nothing is laid out: widths follow the same rule as Text.preferredWidth.</summary>
+    /// <summary>Nothing is laid out: a line is as high as the font size times the line spacing.</summary>
     public class TextGenerator
     {
-        readonly UI.Text m_Text;
-        public TextGenerator() { }
-        internal TextGenerator(UI.Text text) { m_Text = text; }
         public float GetPreferredHeight(string str, TextGenerationSettings settings) { return (str ?? "").Split('\n').Length * settings.fontSize * Math.Max(1f, settings.lineSpacing); }
     }
 
@@ -548,9 +464,6 @@ namespace UnityEngine
     {
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public class CanvasGroup : Behaviour
@@ -558,13 +471,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
-    }
-
-    public class CanvasRenderer : Component
-    {
-        Color m_Color = Color.white;
-        public void SetColor(Color color) { m_Color = color; }
-        public Color GetColor() { return m_Color; }
     }
 
     public static class RectTransformUtility
@@ -579,6 +485,5 @@ namespace UnityEngine
             rect.GetWorldCorners(corners);
             return screenPoint.x >= corners[0].x && screenPoint.x <= corners[2].x && screenPoint.y >= corners[0].y && screenPoint.y <= corners[2].y;
         }
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint); }
     }
 }

@@ -12,9 +12,6 @@ public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     public int startingPage = 0;
     /// <summary>How fast the content eases to its page (per second).</summary>
     public float decelerationRate = 10f;
-    /// <summary>A drag shorter than this (seconds) and longer than fastSwipeThresholdDistance turns the page.</summary>
-    public float fastSwipeThresholdTime = 0.3f;
-    public int fastSwipeThresholdDistance = 100;
 
     ScrollRect _scrollRect;
     RectTransform _container;
@@ -22,8 +19,6 @@ public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     int _currentPage;
     bool _lerp;
     Vector2 _lerpTo;
-    float _dragStartTime;
-    Vector2 _dragStartPosition;
     bool _initialized;
 
     public int CurrentPage { get { return _currentPage; } }
@@ -72,13 +67,6 @@ public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         return _horizontal ? new Vector2(-page * size.x, _container.anchoredPosition.y) : new Vector2(_container.anchoredPosition.x, page * size.y);
     }
 
-    int NearestPage()
-    {
-        var size = ((RectTransform)transform).rect.size;
-        float at = _horizontal ? -_container.anchoredPosition.x / Mathf.Max(1f, size.x) : _container.anchoredPosition.y / Mathf.Max(1f, size.y);
-        return Clamp(Mathf.RoundToInt(at));
-    }
-
     protected void Update()
     {
         if (!_lerp || _container == null) return;
@@ -90,26 +78,5 @@ public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
             _lerp = false;
             if (_scrollRect != null) _scrollRect.velocity = Vector2.zero;
         }
-    }
-
-    public void OnBeginDrag(PointerEventData eventData)
-    {
-        _lerp = false;
-        _dragStartTime = Time.unscaledTime;
-        _dragStartPosition = _container == null ? Vector2.zero : _container.anchoredPosition;
-    }
-
-    /// <summary>A quick long swipe turns one page; otherwise the nearest page is shown.</summary>
-    public void OnEndDrag(PointerEventData eventData)
-    {
-        if (_container == null) return;
-        Vector2 moved = _container.anchoredPosition - _dragStartPosition;
-        float distance = _horizontal ? moved.x : -moved.y;
-        if (Time.unscaledTime - _dragStartTime < fastSwipeThresholdTime && Mathf.Abs(distance) > fastSwipeThresholdDistance)
-        {
-            if (distance < 0) NextScreen();
-            else PreviousScreen();
-        }
-        else LerpToPage(NearestPage());
     }
 }

@@ -59,7 +59,6 @@ namespace DG.Tweening
 
         /// <summary>Kills every tween; none of their callbacks run.</summary>
         public static void Clear() { TweenManager.Clear(); }
-        public static void Clear(bool destroy) { TweenManager.Clear(); }
 
         /// <summary>Nothing to reserve on the stand-in.</summary>
         public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity) { }
@@ -94,23 +93,14 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.m_Ease = ease; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.m_Delay = delay; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.m_Loops = loops == 0 ? 1 : loops; return t; }
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.m_LoopType = loopType; return SetLoops(t, loops); }
         public static T SetRelative<T>(this T t) where T : Tween { t.m_Relative = true; return t; }
         public static T SetRelative<T>(this T t, bool isRelative) where T : Tween { t.m_Relative = isRelative; return t; }
 
         /// <summary>true: the tween runs on unscaled time (it goes on while Time.timeScale is 0).</summary>
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.m_Independent = isIndependentUpdate; return t; }
         public static T SetUpdate<T>(this T t, UpdateType updateType) where T : Tween { t.m_UpdateType = updateType; return t; }
-        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate) where T : Tween
-        {
-            t.m_UpdateType = updateType;
-            t.m_Independent = isIndependentUpdate;
-            return t;
-        }
 
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.m_OnStart = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.m_OnUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.m_OnStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.m_OnComplete = action; return t; }
 
         /// <summary>Adds the tween at the end of the sequence; from then on the sequence drives it.</summary>
@@ -160,15 +150,6 @@ namespace DG.Tweening
         {
             if (t != null) t.m_Playing = true;
             return t;
-        }
-
-        /// <summary>Back to the start values and playing from the beginning (its delay included).</summary>
-        public static void Restart(this Tween t, bool includeDelay = true)
-        {
-            if (t == null || !t.m_Active) return;
-            t.Rewind();
-            if (includeDelay) t.m_ElapsedDelay = 0f;
-            t.m_Playing = true;
         }
 
         public static bool IsActive(this Tween t) { return t != null && t.m_Active; }

@@ -1,8 +1,8 @@
 // Stand-in for DOTween (DG.Tweening), the tweening plug-in. Not the real plug-in: a plain .NET
 // replacement written from the game's calls. Tweens and sequences run on the engine stand-in's clock
 // (Engine.OnUpdate, OnLateUpdate, OnFixedUpdate): after their delay and duration the target holds
-// the end value, and the callbacks run in DOTween's order (OnStart, OnUpdate, OnStepComplete,
-// OnComplete). Nothing is drawn.
+// the end value, and the callbacks run in DOTween's order (OnStart, then OnComplete). Nothing is
+// drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,30 +15,27 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc,
-        InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce,
-        Flash, InFlash, OutFlash, InOutFlash, INTERNAL_Zero, INTERNAL_Custom
+        Linear = 1, InSine, OutSine, InOutSine, OutQuad = 6,
+        InQuart = 11, OutQuart, OutQuint = 15,
+        InOutElastic = 25, OutBack = 27, OutBounce = 30, InOutBounce
     }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum UpdateType { Normal, Late, Fixed, Manual }
+    public enum UpdateType { Normal, Late, Fixed }
     public enum PathType { Linear, CatmullRom }
-    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+    public enum PathMode { Full3D = 1 }
 
     /// <summary>A tween or a sequence: its timeline (delay, duration, loops) and its callbacks.</summary>
     public abstract class Tween
     {
         internal float m_Delay, m_Duration, m_ElapsedDelay, m_Position, m_Elapsed;
         internal int m_Loops = 1, m_CompletedLoops;
-        internal LoopType m_LoopType;
         internal Ease m_Ease = Ease.OutQuad;
         internal UpdateType m_UpdateType;
         internal bool m_Independent, m_Relative, m_Started, m_Complete;
         internal bool m_Active = true, m_Playing = true;
         internal Sequence m_Sequence;
         internal UnityEngine.Object m_Target;
-        internal TweenCallback m_OnStart, m_OnUpdate, m_OnStepComplete, m_OnComplete;
+        internal TweenCallback m_OnStart, m_OnComplete;
 
         internal Tween() { TweenManager.Add(this); }
 
@@ -89,7 +86,6 @@ namespace DG.Tweening
             }
             m_Elapsed += dt;
             m_Position += dt;
-            int steps = 0;
             while (true)
             {
                 if (m_Position < m_Duration)
@@ -99,7 +95,6 @@ namespace DG.Tweening
                 }
                 Render(m_Duration, m_CompletedLoops);
                 m_CompletedLoops++;
-                steps++;
                 if (m_Loops >= 0 && m_CompletedLoops >= m_Loops)
                 {
                     m_Complete = true;
@@ -109,8 +104,6 @@ namespace DG.Tweening
                 BeginLoop();
                 if (m_Duration <= 0) break;
             }
-            Fire(m_OnUpdate);
-            if (callbacks) for (int i = 0; i < steps; i++) Fire(m_OnStepComplete);
             if (m_Complete)
             {
                 Fire(m_OnComplete);
@@ -120,7 +113,7 @@ namespace DG.Tweening
 
         internal virtual void BeginLoop() { }
 
-        /// <summary>To the end at once, as TweenExtensions.Complete does: no OnStart or OnStepComplete.</summary>
+        /// <summary>To the end at once, as TweenExtensions.Complete does: no OnStart.</summary>
         internal void CompleteNow()
         {
             if (!m_Active || m_Complete || m_Loops < 0) return;
@@ -147,11 +140,7 @@ namespace DG.Tweening
         internal override void Render(float position, int loop)
         {
             float p = m_Duration > 0 ? Math.Min(1f, position / m_Duration) : 1f;
-            float e;
-            if (m_LoopType == LoopType.Yoyo && loop % 2 == 1) e = Easing.Evaluate(m_Ease, 1f - p);
-            else e = Easing.Evaluate(m_Ease, p);
-            if (m_LoopType == LoopType.Incremental) e += loop;
-            m_Apply(e);
+            m_Apply(Easing.Evaluate(m_Ease, p));
         }
     }
 

@@ -16,7 +16,7 @@ namespace Facebook.Unity
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -42,7 +42,6 @@ namespace Facebook.Unity
             TokenString = tokenString;
             UserId = userId;
             Permissions = permissions.ToArray();
-            LastRefresh = DateTime.UtcNow;
             ExpirationTime = DateTime.UtcNow.AddDays(60);
         }
 
@@ -50,7 +49,6 @@ namespace Facebook.Unity
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
         public DateTime ExpirationTime { get; private set; }
-        public DateTime? LastRefresh { get; private set; }
         public IEnumerable<string> Permissions { get; private set; }
     }
 

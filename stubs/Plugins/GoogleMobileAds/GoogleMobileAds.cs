@@ -7,30 +7,20 @@ using UnityStubs.Plugins;
 
 namespace GoogleMobileAds.Api
 {
-    public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+    public enum AdPosition { Top }
 
     public class AdSize
     {
-        public AdSize(int width, int height)
-        {
-            Width = width;
-            Height = height;
-        }
-
-        public int Width { get; private set; }
-        public int Height { get; private set; }
+        public AdSize(int width, int height) { }
     }
 
     /// <summary>What a rewarded video gives when it was watched to the end.</summary>
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message { get; set; }
     }
 
     public class AdRequest
@@ -90,13 +80,12 @@ namespace GoogleMobileAds.Api
         public event EventHandler<Reward> OnAdRewarded;
 
         public void LoadAd(AdRequest request, string adUnitId) { Load(); }
-        public bool IsLoaded() { return m_Loaded; }
 
         /// <summary>Watched to the end at once: OnAdRewarded, then OnAdClosed, on the next frame.</summary>
         public void Show()
         {
             if (!m_Loaded) return;
-            Close(() => OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 }));
+            Close(() => OnAdRewarded?.Invoke(this, new Reward()));
         }
     }
 
@@ -117,14 +106,11 @@ namespace GoogleMobileAds.Api
 
     public class NativeExpressAdView : AdBase
     {
-        public NativeExpressAdView(string adUnitId, AdSize adSize, AdPosition position) { IsShown = true; }
-
-        /// <summary>Stand-in only: whether the view would be on screen.</summary>
-        public bool IsShown { get; private set; }
+        public NativeExpressAdView(string adUnitId, AdSize adSize, AdPosition position) { }
 
         public void LoadAd(AdRequest request) { Load(); }
-        public void Show() { IsShown = true; }
-        public void Hide() { IsShown = false; }
+        public void Show() { }
+        public void Hide() { }
         public void Destroy() { m_Destroyed = true; }
     }
 }

@@ -87,7 +87,6 @@ namespace SimpleJSON
             }
         }
 
-        public static implicit operator JSONNode(string s) { return new JSONData(s); }
         public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }
 
         /// <summary>A missing node (and JSON null) equals null, as in SimpleJSON.</summary>
@@ -165,7 +164,6 @@ namespace SimpleJSON
         public JSONData(string aData) : this(aData, JTokenType.String) { }
         public JSONData(int aData) : this(aData.ToString(CultureInfo.InvariantCulture), JTokenType.Float) { }
         public JSONData(float aData) : this(aData.ToString("R", CultureInfo.InvariantCulture), JTokenType.Float) { }
-        public JSONData(double aData) : this(aData.ToString("R", CultureInfo.InvariantCulture), JTokenType.Float) { }
         public JSONData(bool aData) : this(aData ? "true" : "false", JTokenType.Boolean) { }
         internal JSONData(string aData, JTokenType type) { m_Data = aData; m_Type = aData == null ? JTokenType.Null : type; }
 

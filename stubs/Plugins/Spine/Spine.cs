@@ -13,16 +13,8 @@ namespace Spine
 {
     public class Animation
     {
-        public Animation(string name, float duration) { Name = name; Duration = duration; }
+        public Animation(string name) { Name = name; }
         public string Name { get; private set; }
-        public float Duration { get; set; }
-        public override string ToString() { return Name; }
-    }
-
-    public sealed class Event
-    {
-        public string Name { get; internal set; }
-        public float Time { get; internal set; }
         public override string ToString() { return Name; }
     }
 
@@ -30,7 +22,6 @@ namespace Spine
     {
         public float x, y;
         public string Name { get; internal set; }
-        public Bone Parent { get; internal set; }
         public float X { get { return x; } set { x = value; } }
         public float Y { get { return y; } set { y = value; } }
         public override string ToString() { return Name; }
@@ -44,12 +35,9 @@ namespace Spine
         {
             m_Bones.Add(new Bone { Name = "root" });
             foreach (var name in boneNames)
-                if (name != "root") m_Bones.Add(new Bone { Name = name, Parent = m_Bones[0] });
+                if (name != "root") m_Bones.Add(new Bone { Name = name });
         }
 
-        public float R { get; set; } = 1f;
-        public float G { get; set; } = 1f;
-        public float B { get; set; } = 1f;
         public float A { get; set; } = 1f;
         public Bone RootBone { get { return m_Bones[0]; } }
         public Bone FindBone(string boneName) { return m_Bones.Find(b => b.Name == boneName); }
@@ -57,7 +45,6 @@ namespace Spine
 
     public class TrackEntry
     {
-        public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
         public bool Loop { get; set; }
         public float TrackTime { get; set; }
@@ -66,7 +53,6 @@ namespace Spine
         public float AnimationStart { get; set; }
         public float AnimationEnd { get; set; }
         public float timeScale = 1f;
-        public bool IsComplete { get { return TrackTime >= AnimationEnd - AnimationStart; } }
 
         public event AnimationState.TrackEntryDelegate Start, End, Complete;
 
@@ -142,7 +128,7 @@ namespace Spine
         TrackEntry NewEntry(int trackIndex, string animationName, bool loop)
         {
             float duration = m_Duration(animationName);
-            return new TrackEntry { TrackIndex = trackIndex, Animation = new Animation(animationName, duration), Loop = loop, AnimationEnd = duration };
+            return new TrackEntry { Animation = new Animation(animationName), Loop = loop, AnimationEnd = duration };
         }
 
         void SetCurrent(int trackIndex, TrackEntry entry)
@@ -172,9 +158,6 @@ namespace Spine
     {
         public static void SetColor(this Skeleton skeleton, Color color)
         {
-            skeleton.R = color.r;
-            skeleton.G = color.g;
-            skeleton.B = color.b;
             skeleton.A = color.a;
         }
     }

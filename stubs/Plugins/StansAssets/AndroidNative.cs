@@ -1,8 +1,7 @@
 // Stand-in for Stan's Assets Android Native's local notifications and runtime permissions
 // (AndroidNotificationManager, AndroidNotificationBuilder, PermissionsManager, AN_Permission,
 // AN_GrantPermissionsResult). Not the real plug-in: a plain .NET replacement written from the game's
-// calls. Nothing is shown: scheduled notifications are kept in ScheduledNotifications (stand-in only,
-// readable by tests) and every permission is granted.
+// calls. Nothing is shown: a scheduled notification is logged, and every permission is granted.
 using System;
 using System.Collections.Generic;
 using SA.Common.Models;
@@ -15,45 +14,29 @@ public class AndroidNotificationBuilder
     {
         Id = id;
         Title = title;
-        Message = message;
         Time = time;
     }
 
     public int Id { get; private set; }
     public string Title { get; private set; }
-    public string Message { get; private set; }
     /// <summary>Seconds from scheduling until it is due.</summary>
     public int Time { get; private set; }
-    public string Icon { get; private set; }
-    public string LargeIcon { get; private set; }
-    public bool Vibration { get; private set; } = true;
-    /// <summary>Stand-in only: when it is due (UTC), set when it is scheduled.</summary>
-    public DateTime DueTime { get; internal set; }
 
-    public void SetIconName(string name) { Icon = name; }
-    public void SetLargeIcon(string name) { LargeIcon = name; }
-    public void SetVibration(bool vibration) { Vibration = vibration; }
+    public void SetIconName(string name) { }
+    public void SetLargeIcon(string name) { }
+    public void SetVibration(bool vibration) { }
 }
 
 public class AndroidNotificationManager : SA.Common.Pattern.Singleton<AndroidNotificationManager>
 {
-    /// <summary>Stand-in only (for tests): the notifications scheduled and not cancelled.</summary>
-    public static readonly List<AndroidNotificationBuilder> ScheduledNotifications = new List<AndroidNotificationBuilder>();
-
-    static AndroidNotificationManager() { Engine.OnReset += ScheduledNotifications.Clear; }
-
     public int ScheduleLocalNotification(AndroidNotificationBuilder builder)
     {
-        builder.DueTime = DateTime.UtcNow.AddSeconds(builder.Time);
-        ScheduledNotifications.RemoveAll(n => n.Id == builder.Id);
-        ScheduledNotifications.Add(builder);
         Debug.Log("AndroidNotificationManager: scheduled #" + builder.Id + " \"" + builder.Title + "\" in " + builder.Time + " s");
         return builder.Id;
     }
 
     public void CancelAllLocalNotifications()
     {
-        ScheduledNotifications.Clear();
         Debug.Log("AndroidNotificationManager: all notifications cancelled");
     }
 }

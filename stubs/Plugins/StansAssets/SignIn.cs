@@ -25,14 +25,6 @@ public class GooglePlayResult : Result
 
 public class GPAchievement
 {
-    public GPAchievement(string id, float progress)
-    {
-        Id = id;
-        Progress = progress;
-    }
-
-    public string Id { get; private set; }
-    public float Progress { get; private set; }
 }
 
 public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
@@ -47,7 +39,7 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
         PluginLoop.NextFrame(() =>
         {
             bool connected = PlayGamesPlatform.Instance.IsAuthenticated();
-            if (connected) Achievements = PlayGamesPlatform.ReportedAchievements.Select(p => new GPAchievement(p.Key, (float)p.Value)).ToList();
+            if (connected) Achievements = PlayGamesPlatform.ReportedAchievements.Select(p => new GPAchievement()).ToList();
             ActionAchievementsLoaded?.Invoke(new GooglePlayResult(connected ? null : "Not connected to Google Play."));
         });
     }
@@ -55,19 +47,16 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 
 public class GK_Player
 {
-    internal GK_Player(string id, string alias)
+    internal GK_Player(string id)
     {
         Id = id;
-        Alias = alias;
     }
 
     public string Id { get; private set; }
-    public string Alias { get; private set; }
 }
 
 public class GK_Score
 {
-    public string PlayerId { get; internal set; }
 }
 
 public class GK_ScoreCollection
@@ -78,16 +67,12 @@ public class GK_ScoreCollection
 
 public class GK_Leaderboard
 {
-    public GK_Leaderboard(string id) { Id = id; }
-
     public string Id { get; private set; }
     public GK_ScoreCollection SocsialCollection { get; } = new GK_ScoreCollection();
 }
 
 public class GK_LeaderboardResult : Result
 {
-    public GK_LeaderboardResult(GK_Leaderboard leaderboard, Error error = null) : base(error) { Leaderboard = leaderboard; }
-
     public GK_Leaderboard Leaderboard { get; private set; }
 }
 
@@ -106,7 +91,7 @@ public static class GameCenterManager
     {
         PluginLoop.NextFrame(() =>
         {
-            Player = new GK_Player("G:" + LocalPlayer.Id, LocalPlayer.Name);
+            Player = new GK_Player("G:" + LocalPlayer.Id);
             OnAuthFinished?.Invoke(new Result());
         });
     }
