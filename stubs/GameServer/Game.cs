@@ -68,8 +68,6 @@ namespace GameServer
         private readonly Dictionary<string, Account> _byLoginId = new Dictionary<string, Account>(StringComparer.Ordinal);
         private readonly HashSet<string> _givenNames = new HashSet<string>(StringComparer.Ordinal);
         private readonly Dictionary<string, string> _arrays = new Dictionary<string, string>(StringComparer.Ordinal);
-        private readonly List<Mail> _adminInbox = new List<Mail>();
-        private readonly List<string> _logs = new List<string>();
         // Uids carry a per-run prefix so a device that remembers a uid from an earlier run gets
         // "not found" (and joins again) instead of "wrong password" on someone else's account.
         private readonly string _uidPrefix = Random.Shared.Next(100, 1000).ToString();
@@ -82,7 +80,6 @@ namespace GameServer
         private void Log(string line)
         {
             line = DateTime.Now.ToString("HH:mm:ss") + " " + line;
-            _logs.Add(line);
             if (Output != null)
             {
                 Output.WriteLine(line);

@@ -456,7 +456,6 @@ namespace GameServer
             Mail mail = NewMail(a.Uid, F(f, 1), F(f, 2), text, items);
             if (!byUid && receiver == Config.ErrorReceiver)
             {
-                _adminInbox.Add(mail);
                 Log("mail to " + receiver + " from " + a.Uid + ": " + mail.Title + " / " + mail.Text);
                 return Reply.Ok("ok");
             }
@@ -474,11 +473,10 @@ namespace GameServer
             return Reply.Ok("ok");
         }
 
-        /// <summary>m_s_admin type|title|text: kept in the server's admin inbox and printed.</summary>
+        /// <summary>m_s_admin type|title|text: printed.</summary>
         private Reply MailAdmin(Session s, List<string> f)
         {
             Mail mail = NewMail(s.Account.Uid, s.Account.LoginId, F(f, 1), F(f, 2), new List<string>());
-            _adminInbox.Add(mail);
             Log("m_s_admin " + s.Account.Uid + " [" + F(f, 0) + "] " + mail.Title + " / " + mail.Text);
             return Reply.Ok("ok");
         }

@@ -3,7 +3,6 @@
 // the game's data files from the Resources folder beside the program; art, sound and prefabs are blank
 // placeholders of the type asked for, and asset bundles are placeholder files whose assets are blanks.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -214,13 +213,11 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
         public Shader shader { get; set; }
-        public void SetColor(string name, Color value) { m_Colors[name] = value; }
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
+        public void SetColor(string name, Color value) { }
+        public void SetFloat(string name, float value) { }
     }
 
     public enum FontStyle { Normal }

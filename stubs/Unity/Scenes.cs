@@ -2,7 +2,6 @@
 // itself; which objects a scene holds is registered by the host program (Engine.RegisterScene).
 using System;
 using System.Linq;
-using UnityEngine;
 
 namespace UnityEngine.SceneManagement
 {

@@ -1,23 +1,15 @@
 // Stand-in for the IGAWorks analytics plug-in for Android (IgaworksUnityAOS: Common, Adbrix, LiveOps).
 // Not the real plug-in: a plain .NET replacement written from the game's calls. Nothing is sent:
-// each call is logged and kept in Calls (stand-in only, readable by tests).
-using System.Collections.Generic;
+// each call is logged.
 using UnityEngine;
 
 namespace IgaworksUnityAOS
 {
     public class IgaworksUnityPluginAOS
     {
-        /// <summary>Stand-in only (for tests): every call made, as "Class.method(arg, ...)".</summary>
-        public static readonly List<string> Calls = new List<string>();
-
-        static IgaworksUnityPluginAOS() { Engine.OnReset += () => { lock (Calls) Calls.Clear(); }; }
-
         static void Record(string call, params object[] args)
         {
-            string line = call + "(" + string.Join(", ", args) + ")";
-            lock (Calls) Calls.Add(line);
-            Debug.Log("IgaworksUnityPluginAOS." + line);
+            Debug.Log("IgaworksUnityPluginAOS." + call + "(" + string.Join(", ", args) + ")");
         }
 
         public static void InitPlugin() { Record("InitPlugin"); }

@@ -3,7 +3,6 @@
 // AN_GrantPermissionsResult). Not the real plug-in: a plain .NET replacement written from the game's
 // calls. Nothing is shown: a scheduled notification is logged, and every permission is granted.
 using System;
-using System.Collections.Generic;
 using SA.Common.Models;
 using UnityEngine;
 using UnityStubs.Plugins;

@@ -1,8 +1,6 @@
 // Stand-in for Stan's Assets' shared code (SA.Common.Pattern, SA.Common.Models, SA.Common.Data,
 // SA.Common.Util) used by its Android Native, IOS Native and billing plug-ins. Not the real plug-in:
 // a plain .NET replacement written from the game's calls.
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
