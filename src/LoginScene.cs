@@ -239,6 +239,8 @@ public class LoginScene : SceneObject
 	public void OnOfflineButtonClick()
 	{
 		G.Auth.ClearLastAuth();
+		// The tables that SetDefault reads are not loaded yet when the intro's language popup was skipped.
+		G.LoadContentsData();
 		DataHelper.SetDefault(false);
 		G.SetOffline();
 		StartCoroutine(ProcessOffline());
