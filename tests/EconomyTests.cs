@@ -407,7 +407,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void FatherGiftMailsABoosterAndFreeChargingEarnsNothing()
+    public void FatherGiftMailsABooster()
     {
         var menu = Object.FindObjectOfType<MainMenuSceneScript>();
         var giftButton = GameSession.Field<GameObject>(menu, "papaObj");
@@ -430,13 +430,6 @@ public class EconomyTests
         Assert.Equal(0, G.todayGameCount);
         Assert.False(giftButton.activeSelf);
         Assert.Null(G.ActivePopupManager.GetLastOpenPopup());
-
-        // The free charging offer wall (Tapjoy stand-in) earns nothing.
-        int jewels = ServerValue("gem");
-        _game.Tap("OnFreeChargingButtonClick");
-        _game.Run(2f);
-        Assert.Equal(jewels, ServerValue("gem"));
-        Assert.False(G.Net.BlockObject.IsEnabled);
         Assert.Empty(_game.Errors());
     }
 

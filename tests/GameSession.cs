@@ -6,6 +6,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// One run of the game for the tests of the "Game" collection, started as the host program starts it:
 /// the server stand-in on a free loopback port, the scenes registered, ShowCI loaded; then, as a new
