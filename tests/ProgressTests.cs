@@ -50,17 +50,20 @@ public class ProgressTests
     }
 
     /// <summary>A run from the main menu: the player jumps to the next safe block until the condition holds, then
-    /// runs out of HP; the result scene's ranking popup is left open.</summary>
-    void PlayRun(Func<GameScene, bool> until)
+    /// runs out of HP. Returns the server's achievements as they are once the result scene has stored the run's play
+    /// logs (before a random box or anything else sends them).</summary>
+    string PlayRun(Func<GameScene, bool> until)
     {
         _game.Tap("OnGameStartButtonClick 1");
         _game.Run(1f);
         _game.Tap("GameStart 1");
         _game.RunUntil(() => G.ActiveSceneObject is GameScene s && s.Controller.IsInitialized && s.Controller.IsPlayingGame);
+        string playLogs = _game.Server.Value(LoginId, "play_logs");
         var scene = (GameScene)G.ActiveSceneObject;
         while (!until(scene))
             _game.JumpToNextBlock(scene);
-        _game.RunUntilTheRanking();
+        _game.RunUntil(() => _game.Server.Value(LoginId, "play_logs") != playLogs, 200f);
+        return _game.Server.Value(LoginId, "achivements");
     }
 
     /// <summary>The lines logged since the given count of log lines.</summary>
@@ -88,11 +91,12 @@ public class ProgressTests
         _game.CloseAllPopups();
 
         // The run's quest panel fills up; the result scene shows the accumulated ranking, then the quest box full.
-        PlayRun(scene => scene.GameQuest.Count >= 4000);
+        var achievements = PlayRun(scene => scene.GameQuest.Count >= 4000);
+        // The run's achievements are stored with its record: achievement 16 counts the best run, up to its first goal.
+        Assert.Equal(1000, JsonConvert.DeserializeObject<UserAchievements>(achievements).GetCount(16));
+        _game.RunUntilTheRanking();
         int record = G.PlayerDataInfo.BestRecords[0];
         Assert.True(record >= 4000);
-        // The run's achievements are kept on the server too: achievement 16 counts the best run, up to its first goal.
-        Assert.Equal(1000, JsonConvert.DeserializeObject<UserAchievements>(_game.Server.Value(LoginId, "achivements")).GetCount(16));
         var rankMine = GameSession.Field<RankPopupItem>(_game.OpenPopup<RankPopup>(), "myInfo");
         _game.RunUntil(() => Text(rankMine, "rankNumber") == "1");
         Assert.Equal(int.Parse(_game.Server.Value(LoginId, "accum_score_01")).ToString("N0"), Text(rankMine, "userPoint"));

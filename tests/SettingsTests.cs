@@ -205,11 +205,11 @@ public class SettingsTests
     [Fact]
     public void TestSceneStartsARunWithTheMapModeCharacterTreasureAndQuestChosen()
     {
-        // The developer scene is loaded by its name from a run, as the Test build's pause menu does.
+        // The developer scene is loaded by its name from a run (of mode 0), as the Test build's pause menu does.
         _game.CloseAllPopups();
         _game.Tap("OnGameStartButtonClick 1");
         _game.Run(1f);
-        _game.Tap("GameStart 1");
+        _game.Tap("GameStart 0");
         _game.RunUntil(() => G.ActiveSceneObject is GameScene scene && scene.Controller.IsInitialized);
         SceneManager.LoadScene("TestScene");
         _game.RunUntil(() => G.ActiveSceneObject is TestScene);
@@ -218,14 +218,14 @@ public class SettingsTests
         // A map id that is not a number is put back.
         _game.Tap("MapIdText ten");
         Assert.Equal("10001", test.MapIdText.text);
-        foreach (var line in new[] { "MapIdText 10002", "OnGameModeChange 0", "CharacterDropdown 2", "CharacerLevelDropdown 1",
+        foreach (var line in new[] { "MapIdText 10002", "OnGameModeChange 1", "CharacterDropdown 2", "CharacerLevelDropdown 1",
             "TreasureDropdowns 0 5", "TresureLevelDropdowns 0 2", "QuestDropdown 1", "QuestStartCountText 7" })
             _game.Tap(line);
         _game.Tap("OnStartButtonClick");
         _game.RunUntil(() => G.ActiveSceneObject is GameScene scene && scene.Controller.IsInitialized && scene.Controller.IsPlayingGame);
 
         var start = G.GameStartInfo;
-        Assert.Equal("1 0 3 2", string.Join(" ", start.EpisodeIndex, G.GameSettings.GameMode, start.CharacterId, start.CharacterLevel));
+        Assert.Equal("1 1 1 3 2", string.Join(" ", start.EpisodeIndex, start.GameMode, G.GameSettings.GameMode, start.CharacterId, start.CharacterLevel));
         Assert.Equal("5:2", string.Join(" ", start.Treasures.Select(t => t.Id + ":" + t.Level)));
         Assert.Equal(7, start.Quest.Count);
         Assert.Equal(Character.Table[3].GetMaxHp(2), (int)((GameScene)G.ActiveSceneObject).Controller.Player.MaxHp);
