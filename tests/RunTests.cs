@@ -53,6 +53,34 @@ public class RunTests
         Assert.Equal(3, player.RowIndex);
         Assert.Equal(distance, player.Distance);
 
+        // The back key pauses the run; resumed, it counts down and goes on: the player jumps again.
+        _game.Tap("Escape");
+        _game.RunUntil(() => game.GamePauseDialog.gameObject.activeSelf, 5f);
+        Assert.Equal(0f, Time.timeScale);
+        _game.Tap("OnResumeButtonClick");
+        Assert.False(game.GamePauseDialog.gameObject.activeSelf);
+        _game.RunUntil(() => Time.timeScale == 1f, 10f);
+        _game.JumpToNextBlock(game);
+        Assert.Equal(4, player.RowIndex);
+        distance = player.Distance;
+
+        // Restarted from the pause menu: the run's record is kept and a new run starts for a heart,
+        // until no heart is left; then the restart asks to go to the egg shop, and "no" keeps the run paused.
+        for (int hearts = heartsBefore - 2; hearts >= 0; hearts--)
+        {
+            _game.Tap("OnPauseButtonClick");
+            _game.Tap("OnRestartButtonClick");
+            _game.RunUntil(() => G.ActiveSceneObject is GameScene scene && scene != game && scene.Controller.IsInitialized && scene.Controller.IsPlayingGame);
+            Assert.Equal(hearts, int.Parse(_game.Server.Value(loginId, "heart")));
+            game = (GameScene)G.ActiveSceneObject;
+            Assert.Equal(0, game.Controller.Player.RowIndex);
+        }
+        _game.Tap("OnPauseButtonClick");
+        _game.Tap("OnRestartButtonClick");
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_NotEnoughEgg_AskGotoShop), MessageAnswered(2));
+        Assert.True(game.GamePauseDialog.gameObject.activeSelf);
+        _game.Tap("OnResumeButtonClick");
+
         // Left alone, the player loses HP until the run ends in the result scene.
         _game.RunUntil(() => G.ActiveSceneObject == null || !(G.ActiveSceneObject is GameScene), 150f);
         _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null);
@@ -64,6 +92,32 @@ public class RunTests
         _game.CloseAllPopups();
         _game.Tap("GotoMainScene");
         _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && _game.Logged("Login:: MainScene StartScene"));
+
+        // With no heart left, starting a run asks to go to the egg shop; "yes" opens it, where three eggs cost 30 jewels.
+        _game.Run(3f);
+        _game.CloseAllPopups();
+        int jewels = int.Parse(_game.Server.Value(loginId, "gem"));
+        _game.Tap("OnGameStartButtonClick 1");
+        _game.Run(1f);
+        _game.Tap("GameStart 1");
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_NotEnoughEgg_AskGotoShop), MessageAnswered(1));
+        Assert.Equal("Popup_EggShop", G.ActivePopupManager.GetLastOpenPopup().name);
+        _game.Tap("OnBuy#3");
+        MessageAnswered(1);
+        MessageAnswered(0);
+        Assert.Equal(3, int.Parse(_game.Server.Value(loginId, "heart")));
+        Assert.Equal(jewels - 30, int.Parse(_game.Server.Value(loginId, "gem")));
+        _game.CloseAllPopups();
         Assert.Empty(_game.Errors());
+    }
+
+    /// <summary>Waits for the game's message popup and answers it (0 OK, 1 yes, 2 no); returns its message.</summary>
+    string MessageAnswered(int button)
+    {
+        _game.RunUntil(() => _game.OpenPopup<NewSomethingPopup>() != null, 10f);
+        string text = GameSession.Field<UnityEngine.UI.Text>(_game.OpenPopup<NewSomethingPopup>(), "popupBodyText").text;
+        _game.Tap("OnButtonClicked " + button);
+        _game.Run(1f);
+        return text;
     }
 }
