@@ -30,8 +30,10 @@ public class ProgressHostTests
             string machine = HostProcess.NewDataPath();
             // First day: the server's notice (hidden for the rest of the day), then the attendance, whose
             // rewards (Config.StackReward, Config.LoginGoods[0]) are in the mailbox: one taken, then all.
+            // The mailbox's notices tab lists the notice; its row opens it.
             string first = HostProcess.Run(machine, port, "wait 3|ChangeLang 2|wait 10|OnGuestLoginButtonClick|wait 10|show|OnNoticeClicked|OnPointerClick Toggle|wait 1|show"
-                + "|Escape|wait 1|OpenMailBox|wait 2|OnPointerClick ETCPopupItem 0|wait 3|show|Escape|wait 1|GetAllItems|wait 3|show|quit");
+                + "|Escape|wait 1|OpenMailBox|wait 2|OnPointerClick ETCPopupItem 0|wait 3|show|Escape|wait 1|GetAllItems|wait 3|show"
+                + "|Escape|wait 1|SelectTab 0|wait 3|show|OnPointerClick ETCPopupItem 0|wait 1|show|quit");
             string id = LoginId(first);
             var shown = Shown(first);
             Assert.Contains("popups: Popup_FullScreenNotice,", shown[0]);
@@ -40,6 +42,8 @@ public class ProgressHostTests
             // One of the two (whichever mail came first) is credited.
             Assert.Contains(shown[2].Substring(shown[2].IndexOf("gold ")), new[] { "gold 1300, jewels 50, hearts 5", "gold 1000, jewels 55, hearts 5" });
             Assert.EndsWith("gold 1300, jewels 55, hearts 5", shown[3]);
+            Assert.Contains("popups: Popup_NoticeAndMail, tutorial None, gold 1300, jewels 55, hearts 5\n  " + GameServer.Config.Banners["a_big_en"][0].Title + " | View\n", first);
+            Assert.Contains("popups: Popup_NoticeAndMail, Popup_FullScreenNotice,", shown[5]);
             Assert.Equal("1300", server.Value(id, "gold"));
             Assert.Equal("55", server.Value(id, "gem"));
 
