@@ -169,9 +169,16 @@ public class EconomyTests
         Assert.StartsWith("2,", _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_01"));
         _game.CloseAllPopups();
 
-        // Episode 2 bought with jewels.
+        // The first episode card's second portrait shows its character.
         _game.Tap("OpenEpisodePopup");
         _game.Run(1f);
+        _game.Tap("OnPointerClick checkChar 1");
+        _game.Run(1f);
+        Assert.Equal(Character.Table[EpisodeData.Table[1].CharacterId[1]].Name, GameSession.Field<Text>(Popup<CharInfoPopup>(), "charName").text);
+        _game.Tap("Escape");
+        _game.Run(1f);
+
+        // Episode 2 bought with jewels.
         _game.Tap("EpisodeOpenButtonClicked#2");
         Assert.Equal("Buy episode 2?", Answer(1));
         Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), Answer(0));
