@@ -437,6 +437,13 @@ public class EconomyTests
         Assert.Equal(0, G.todayGameCount);
         Assert.False(giftButton.activeSelf);
         Assert.Null(G.ActivePopupManager.GetLastOpenPopup());
+
+        // In the mailbox its row names the booster with its minutes.
+        _game.Tap("OpenMailBox");
+        _game.RunUntil(() => Popup<ETCPopup>() != null);
+        _game.Run(1f);
+        Assert.Contains("Gold x2 (60 min) x1", Popup<ETCPopup>().GetComponentsInChildren<ETCPopupItem>().Select(row => GameSession.Field<Text>(row, "mainText").text));
+        _game.CloseAllPopups();
         Assert.Empty(_game.Errors());
     }
 
