@@ -336,8 +336,11 @@ public class EconomyTests
         Assert.StartsWith(string.Format(TimeItemData.Table[4].Explain, 59) + "\n\n0:59:", GameSession.Field<Text>(info, "explain").text);
         _game.CloseAllPopups();
 
-        // HP booster, fast start and continue bought before a run.
-        HaveMoney(500 + 1000 + 1500, 0);
+        // Three eggs for a restart; HP booster, fast start and continue bought before a run.
+        HaveMoney(500 + 1000 + 1500, 30);
+        _game.Tap("OnBuy#15");
+        Answer(1);
+        Answer(0);
         gold = ServerValue("gold");
         _game.Tap("OnGameStartButtonClick 1");
         _game.Run(1f);
@@ -358,10 +361,22 @@ public class EconomyTests
         var run = (GameScene)G.ActiveSceneObject;
         var player = run.Controller.Player;
 
-        // The HP booster is used at the start; the fast start is offered and taken.
+        // The HP booster is used at the start; the fast start is offered, and turned down the offer
+        // closes at once (it would wait five seconds) and the booster is kept.
         Assert.Equal(0, _game.Server.ItemCount(loginId, 11));
         Assert.Equal(GameRule.Data.GameHpItemBonus, GameSession.Field<float>(player, "_additionalHp"));
         _game.RunUntil(() => run.GameAdvantageDialog.gameObject.activeInHierarchy);
+        _game.Tap("OnExitButtonClick");
+        _game.RunUntil(() => !run.GameAdvantageDialog.gameObject.activeInHierarchy, 1f);
+        _game.RunUntil(() => run.Controller.IsPlayingGame);
+
+        // Restarted from the pause menu, the run offers it again, and it is taken.
+        _game.Tap("OnPauseButtonClick");
+        _game.Tap("OnRestartButtonClick");
+        _game.RunUntil(() => G.ActiveSceneObject is GameScene scene && scene != run && scene.GameAdvantageDialog.gameObject.activeInHierarchy);
+        Assert.Equal(1, _game.Server.ItemCount(loginId, 12));
+        run = (GameScene)G.ActiveSceneObject;
+        player = run.Controller.Player;
         _game.Tap("OnContinueButtonClick");
         _game.RunUntil(() => player.Distance >= G.GameStartInfo.Character.FastStartPoint, 30f);
 
@@ -389,7 +404,7 @@ public class EconomyTests
         }
         int runGold = 2 * G.GameEndDataInfo.Gold;
         Assert.True(GameSession.Field<Image>(result, "goldBonusObj").gameObject.activeSelf);
-        Assert.Equal(runGold.ToString("N0"), Counted(GameSession.Field<Text>(result, "goldText")));
+        _game.RunUntil(() => Counted(GameSession.Field<Text>(result, "goldText")) == runGold.ToString("N0"), 2f);
         Assert.Equal(GameStringManager.GetString(GameStringEnum.str_RouletteGaugeIsFull_SpinIt), Answer(0));
 
         // The roulette multiplies the run's gold by one of the table's rewards.
