@@ -15,9 +15,9 @@ static class HostProcess
     }
 
     /// <summary>Runs the program on a server stand-in at the port (0: the program starts its own) and returns what it printed.</summary>
-    public static string Run(string dataPath, int port, string input, out int exitCode)
+    public static string Run(string dataPath, int port, string input, out int exitCode, int speed = 25)
     {
-        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " --speed 25")
+        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " --speed " + speed)
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,

@@ -1,13 +1,14 @@
+using System;
 using Xunit;
 
 /// <summary>
-/// The start program as the README runs it, twice on one machine: the first run shows the intro and
-/// its language popup, a guest logs in; the second run skips the intro and logs in by itself.
+/// The start program as the README runs it, on one machine: the first run shows the intro and its
+/// language popup, a guest logs in; later runs skip the intro and log in by themselves, unless cut.
 /// </summary>
 public class HostProgramTests
 {
     [Fact]
-    public void SecondRunSkipsTheIntroAndLogsInAgain()
+    public void LaterRunsSkipTheIntroAndLogInAgainUnlessCut()
     {
         var server = new GameServer.Server { Output = null };
         int port = server.Start(0);
@@ -23,6 +24,14 @@ public class HostProgramTests
             Assert.DoesNotContain("Login:: StartIntro", second);
             Assert.Contains("ProcessStartLoginGuest", second);
             Assert.Contains("Login:: MainScene StartScene", second);
+
+            // A third start, at the real speed, cut while the main menu loads (from about 1.3 s to 1.95 s in):
+            // the player stays on the login screen.
+            string third = HostProcess.Run(dataPath, port, "wait 1.6|CutAutoLogin|wait 1.4|show|quit", out _, 1);
+            int cut = third.IndexOf("> LoginScene.CutAutoLogin", StringComparison.Ordinal);
+            Assert.InRange(third.IndexOf("Login:: Start MainScene Load", StringComparison.Ordinal), 0, cut);
+            Assert.Contains("\nscene LoginScene,", third.Substring(cut));
+            Assert.DoesNotContain("Login:: MainScene StartScene", third);
         }
         finally
         {
