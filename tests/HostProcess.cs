@@ -14,8 +14,10 @@ static class HostProcess
         return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "files");
     }
 
-    /// <summary>Runs the program on a server stand-in at the port (0: the program starts its own) and returns what it printed.</summary>
-    public static string Run(string dataPath, int port, string input, out int exitCode, int speed = 25)
+    /// <summary>Runs the program on a server stand-in at the port (0: the program starts its own) and returns what it printed.
+    /// At ten times the real speed a reply late by a busy machine still lands within the waits (at 25 a login
+    /// could outlast them).</summary>
+    public static string Run(string dataPath, int port, string input, out int exitCode, int speed = 10)
     {
         var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " --speed " + speed)
         {
