@@ -3,12 +3,12 @@ using Xunit;
 
 /// <summary>
 /// The start program as the README runs it, on one machine: the first run shows the intro and its
-/// language popup, a guest logs in; later runs skip the intro and log in by themselves, unless cut.
+/// language popup, a guest logs in; later runs skip the intro and log in by themselves, unless cut or played offline.
 /// </summary>
 public class HostProgramTests
 {
     [Fact]
-    public void LaterRunsSkipTheIntroAndLogInAgainUnlessCut()
+    public void LaterRunsSkipTheIntroAndLogInAgainUnlessCutOrOffline()
     {
         var server = new GameServer.Server { Output = null };
         int port = server.Start(0);
@@ -32,6 +32,12 @@ public class HostProgramTests
             Assert.InRange(third.IndexOf("Login:: Start MainScene Load", StringComparison.Ordinal), 0, cut);
             Assert.Contains("\nscene LoginScene,", third.Substring(cut));
             Assert.DoesNotContain("Login:: MainScene StartScene", third);
+
+            // The login screen's offline button, tapped on a later start before the tables are loaded,
+            // goes to the offline main menu.
+            string offline = HostProcess.Run(dataPath, port, "wait 0.5|OnOfflineButtonClick|wait 8|show|quit");
+            Assert.Contains("> LoginScene.OnOfflineButtonClick", offline);
+            Assert.Contains("\nscene 01_MainMenuScene, gold 0, jewels 0, hearts 0", offline);
         }
         finally
         {

@@ -119,11 +119,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static void RunFrames(int count)
-        {
-            for (int i = 0; i < count && !QuitRequested; i++) StepPaced();
-        }
-
         public static void RunSeconds(float seconds)
         {
             float end = Time.unscaledTime + seconds;
