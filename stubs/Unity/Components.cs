@@ -85,11 +85,7 @@ namespace UnityEngine
         }
 
         public bool Play() { return Play(clip != null ? clip.name : "Default"); }
-        public bool Play(string animation)
-        {
-            State(animation);
-            return true;
-        }
+        public bool Play(string animation) { return true; }
         public void Stop() { }
     }
 
