@@ -42,28 +42,12 @@ public class EconomyTests
         return popup == null ? null : popup.GetComponents<T>().FirstOrDefault();
     }
 
-    /// <summary>The message of the last open popup.</summary>
-    static string PopupText()
-    {
-        return GameSession.Field<Text>(Popup<PopupBase>(), "popupBodyText").text;
-    }
-
-    /// <summary>Waits for the game's message popup and answers it: 0 OK, 1 yes, 2 no.</summary>
-    string Answer(int button)
-    {
-        _game.RunUntil(() => Popup<NewSomethingPopup>() != null, 20f);
-        string text = PopupText();
-        _game.Tap("OnButtonClicked " + button);
-        _game.Run(1f);
-        return text;
-    }
-
     /// <summary>Buys the largest jewel pack in the main menu's shop with the billing stand-in set paid.</summary>
     void BuyJewels()
     {
         GoogleIAB.TestSetPaid(true);
         _game.Tap("OnBuy#6");
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), Answer(0));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), _game.Answer(0));
         GoogleIAB.TestSetPaid(false);
     }
 
@@ -75,8 +59,8 @@ public class EconomyTests
         while (ServerValue("gold") < gold)
         {
             _game.Tap("OnBuy#11");
-            Answer(1);
-            Answer(0);
+            _game.Answer(1);
+            _game.Answer(0);
         }
     }
 
@@ -87,7 +71,7 @@ public class EconomyTests
 
         // The store answers unpaid: the purchase fails and no jewels arrive.
         _game.Tap("OnBuy#2");
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_FailBuy), Answer(0));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_FailBuy), _game.Answer(0));
         Assert.Equal(jewels, ServerValue("gem"));
 
         // Paid, the 55000 pack brings its 4000 + 1000 jewels.
@@ -100,11 +84,11 @@ public class EconomyTests
         // 1000 gold for 10 jewels, 3 eggs for 30 jewels.
         int gold = ServerValue("gold"), hearts = ServerValue("heart");
         _game.Tap("OnBuy#8");
-        Assert.Equal("Buy 1000 gold for 10 jewels?", Answer(1));
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), Answer(0));
+        Assert.Equal("Buy 1000 gold for 10 jewels?", _game.Answer(1));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), _game.Answer(0));
         _game.Tap("OnBuy#15");
-        Answer(1);
-        Answer(0);
+        _game.Answer(1);
+        _game.Answer(0);
         Assert.Equal(gold + 1000, ServerValue("gold"));
         Assert.Equal(hearts + 3, ServerValue("heart"));
         Assert.Equal(jewels - 40, ServerValue("gem"));
@@ -113,7 +97,7 @@ public class EconomyTests
 
         // A rewarded video for 500 gold: the ad stand-in reports it watched.
         _game.Tap("OnBuy#7");
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_VideoRewardSent), Answer(0));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_VideoRewardSent), _game.Answer(0));
         Assert.Equal(gold + 1500, ServerValue("gold"));
         Assert.Empty(_game.Errors());
     }
@@ -129,13 +113,13 @@ public class EconomyTests
 
         // An empty field is refused before anything is sent.
         _game.Tap("OnOkButtonClick");
-        Assert.Equal("Enter the coupon code.", Answer(0));
+        Assert.Equal("Enter the coupon code.", _game.Answer(0));
         _game.Tap("type NOSUCHCODE");
         _game.Tap("OnOkButtonClick");
-        Assert.Equal("Wrong coupon number.", Answer(0));
+        Assert.Equal("Wrong coupon number.", _game.Answer(0));
         _game.Tap("type WELCOME");
         _game.Tap("OnOkButtonClick");
-        Assert.Equal("Coupon used. Check your mailbox.", Answer(0));
+        Assert.Equal("Coupon used. Check your mailbox.", _game.Answer(0));
         Assert.Null(Popup<CouponPopup>());
 
         // The server keeps the code as used by this account.
@@ -143,7 +127,7 @@ public class EconomyTests
         _game.Run(1f);
         _game.Tap("type WELCOME");
         _game.Tap("OnOkButtonClick");
-        Assert.Equal("This coupon was already used.", Answer(0));
+        Assert.Equal("This coupon was already used.", _game.Answer(0));
         _game.CloseAllPopups();
         Assert.Empty(_game.Errors());
     }
@@ -161,8 +145,8 @@ public class EconomyTests
         Assert.Equal("Lv. 1", GameSession.Field<Text>(info, "charLevel").text);
         Assert.Equal("1,000", GameSession.Field<Text>(info, "levelUpGold").text);
         _game.Tap("OnButtonDown 0");
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_AskLevelUp), Answer(1));
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_LevelUpSucc), Answer(0));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_AskLevelUp), _game.Answer(1));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_LevelUpSucc), _game.Answer(0));
         Assert.Equal("Lv. 2", GameSession.Field<Text>(info, "charLevel").text);
         Assert.Equal("105", GameSession.Field<Text>(info, "charHPText").text);
         Assert.Equal(gold - 1000, ServerValue("gold"));
@@ -180,9 +164,9 @@ public class EconomyTests
 
         // Episode 2 bought with jewels.
         _game.Tap("EpisodeOpenButtonClicked#2");
-        Assert.Equal("Buy episode 2?", Answer(1));
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), Answer(0));
-        Answer(0);
+        Assert.Equal("Buy episode 2?", _game.Answer(1));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_SuccBuy), _game.Answer(0));
+        _game.Answer(0);
         Assert.Equal(jewels - 150, ServerValue("gem"));
         _game.CloseAllPopups();
 
@@ -192,7 +176,7 @@ public class EconomyTests
             _game.Tap("OnCharClicked " + id);
             _game.Run(1f);
             _game.Tap("OnButtonDown 1");
-            Answer(1);
+            _game.Answer(1);
             _game.Run(1f);
             _game.CloseAllPopups();
             Assert.StartsWith("1,", _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_0" + id));
@@ -207,7 +191,7 @@ public class EconomyTests
         _game.Tap("OnCharClicked 5");
         _game.Run(1f);
         _game.Tap("OnButtonDown 2");
-        Answer(1);
+        _game.Answer(1);
         _game.Run(1f);
         Assert.Equal(gold - 7000, ServerValue("gold"));
         Assert.StartsWith("1,", _game.Server.Value(G.PlayerDataInfo.LoginId, "ch_05"));
@@ -250,7 +234,7 @@ public class EconomyTests
         // Five boxes for 130 jewels, opened one after another.
         UnityEngine.Random.InitState(7);
         _game.Tap("OnGachaPopupOn 1");
-        Assert.Equal("Open the box for 130 jewels?", Answer(1));
+        Assert.Equal("Open the box for 130 jewels?", _game.Answer(1));
         var box = Object.FindObjectOfType<OpenGachaObject>();
         for (int i = 0; i < 4; i++)
         {
@@ -339,8 +323,8 @@ public class EconomyTests
         // Three eggs for a restart; HP booster, fast start and continue bought before a run.
         HaveMoney(500 + 1000 + 1500, 30);
         _game.Tap("OnBuy#15");
-        Answer(1);
-        Answer(0);
+        _game.Answer(1);
+        _game.Answer(0);
         gold = ServerValue("gold");
         _game.Tap("OnGameStartButtonClick 1");
         _game.Run(1f);
@@ -405,7 +389,7 @@ public class EconomyTests
         int runGold = 2 * G.GameEndDataInfo.Gold;
         Assert.True(GameSession.Field<Image>(result, "goldBonusObj").gameObject.activeSelf);
         _game.RunUntil(() => Counted(GameSession.Field<Text>(result, "goldText")) == runGold.ToString("N0"), 2f);
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_RouletteGaugeIsFull_SpinIt), Answer(0));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_RouletteGaugeIsFull_SpinIt), _game.Answer(0));
 
         // The roulette multiplies the run's gold by one of the table's rewards.
         gold = ServerValue("gold");
@@ -445,7 +429,7 @@ public class EconomyTests
         // The video is watched: a 60-minute gold booster goes to the mailbox.
         int mails = G.PostList.Count(p => p.Item != null && p.Item.SubType == (int)ItemSubType.GoldBooster2X60);
         _game.Tap("SeeMovie");
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_VideoRewardSent), Answer(0));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_VideoRewardSent), _game.Answer(0));
         Assert.Equal(mails + 1, G.PostList.Count(p => p.Item != null && p.Item.SubType == (int)ItemSubType.GoldBooster2X60));
         var mailCount = GameSession.Field<GameObject>(Object.FindObjectOfType<TopMenuScript>(), "MailNotice").transform.GetChild(0).GetComponent<Text>();
         Assert.Equal(G.PostList.Count.ToString(), mailCount.text);
@@ -480,9 +464,7 @@ public class EconomyTests
         _game.Tap("OnPauseButtonClick");
         _game.Run(0.5f);
         _game.Tap("OnExitButtonClick");
-        _game.RunUntil(() => UnityEngine.Object.FindObjectOfType<RandomBox>() != null
-            && GameSession.Field<int>(UnityEngine.Object.FindObjectOfType<RandomBox>(), "lastItemID") > 0
-            && GameSession.Field<GameObject>(UnityEngine.Object.FindObjectOfType<RandomBox>(), "blockObject").activeSelf);
+        _game.RunUntil(GameSession.RandomBoxWaits);
         var box = UnityEngine.Object.FindObjectOfType<RandomBox>();
         var reward = RandomBoxData.Table[GameSession.Field<int>(box, "lastItemID")];
         // The reward lands on the server: money, or a time booster's start and end.

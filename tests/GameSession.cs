@@ -78,6 +78,16 @@ public sealed class GameSession : IDisposable
         return popup == null ? null : popup.GetComponents<T>().FirstOrDefault();
     }
 
+    /// <summary>Waits for the game's message popup and answers it (0 OK, 1 yes, 2 no); returns its message.</summary>
+    public string Answer(int button, float seconds = 20f)
+    {
+        RunUntil(() => OpenPopup<NewSomethingPopup>() != null, seconds);
+        string text = Field<UnityEngine.UI.Text>(OpenPopup<NewSomethingPopup>(), "popupBodyText").text;
+        Tap("OnButtonClicked " + button);
+        Run(1f);
+        return text;
+    }
+
     /// <summary>Closes the open popups with the back key, as the player would.</summary>
     public void CloseAllPopups()
     {
@@ -116,22 +126,24 @@ public sealed class GameSession : IDisposable
         CloseAllPopups();
     }
 
+    /// <summary>Whether the result scene's random box waits for a tap to open, its reward drawn.</summary>
+    public static bool RandomBoxWaits()
+    {
+        var box = UnityEngine.Object.FindObjectOfType<RandomBox>();
+        return box != null && Field<int>(box, "lastItemID") > 0 && Field<GameObject>(box, "blockObject").activeSelf;
+    }
+
     /// <summary>Runs until the result scene shows its ranking, tapping open on the way each random box
     /// the run picked up, as the player does.</summary>
     public void RunUntilTheRanking(float seconds = 200f)
     {
-        Func<bool> boxWaits = () =>
-        {
-            var box = UnityEngine.Object.FindObjectOfType<RandomBox>();
-            return box != null && Field<int>(box, "lastItemID") > 0 && Field<GameObject>(box, "blockObject").activeSelf;
-        };
         Func<bool> ranking = () => UnityEngine.Object.FindObjectOfType<GameEndSceneScript>() != null && OpenPopup<RankPopup>() != null;
-        RunUntil(() => boxWaits() || ranking(), seconds);
-        while (boxWaits())
+        RunUntil(() => RandomBoxWaits() || ranking(), seconds);
+        while (RandomBoxWaits())
         {
             Tap("blockObjTouched");
-            RunUntil(() => !boxWaits() || ranking());
-            RunUntil(() => boxWaits() || ranking());
+            RunUntil(() => !RandomBoxWaits() || ranking());
+            RunUntil(() => RandomBoxWaits() || ranking());
         }
         Run(2f);
     }

@@ -34,10 +34,12 @@ public class HostProgramTests
             Assert.DoesNotContain("Login:: MainScene StartScene", third);
 
             // The login screen's offline button, tapped on a later start before the tables are loaded,
-            // goes to the offline main menu.
-            string offline = HostProcess.Run(dataPath, port, "wait 0.5|OnOfflineButtonClick|wait 8|show|quit");
-            Assert.Contains("> LoginScene.OnOfflineButtonClick", offline);
-            Assert.Contains("\nscene 01_MainMenuScene, gold 0, jewels 0, hearts 0", offline);
+            // goes to the offline main menu, where a run starts.
+            string output = HostProcess.Run(dataPath, port, "wait 0.5|OnOfflineButtonClick|wait 8|show|GameStart 1|wait 8|show|quit");
+            string offline = output.Substring(output.IndexOf("> LoginScene.OnOfflineButtonClick", StringComparison.Ordinal));
+            Assert.Contains("\nscene 01_MainMenuScene, gold 0, jewels 0, hearts 0\n", offline);
+            Assert.Contains("\nscene GameScene, gold 0, jewels 0, hearts 0\nplayer row 0", offline.Substring(offline.IndexOf("> OfflineModeController.GameStart", StringComparison.Ordinal)));
+            Assert.DoesNotContain("Exception", output);
         }
         finally
         {

@@ -41,14 +41,6 @@ public class ProgressTests
         return last != null && last.name == popup.ToString();
     }
 
-    /// <summary>Answers the open yes/no or OK popup (1 = yes, 0 = OK).</summary>
-    void Answer(int button)
-    {
-        _game.RunUntil(() => LastPopupIs(PopupListEnum.Popup_IsOpenedNewSomething), 10f);
-        _game.Tap("OnButtonClicked " + button);
-        _game.Run(1f);
-    }
-
     /// <summary>A run from the main menu: the player jumps to the next safe block until the condition holds, then
     /// runs out of HP. Returns the server's achievements as they are once the result scene has stored the run's play
     /// logs (before a random box or anything else sends them).</summary>
@@ -109,7 +101,7 @@ public class ProgressTests
         _game.RunUntil(() => G.ActiveSceneObject is MainMenuSceneScript && LastPopupIs(PopupListEnum.Popup_IsOpenedNewSomething));
         _game.Run(0.5f);
         Assert.True(GameSession.Field<QuestNotiScript>(G.ActiveSceneObject, "QuestNoti").IsNotiActive);
-        Answer(1);
+        _game.Answer(1, 10f);
         quest = _game.OpenPopup<QuestPopup>();
         Assert.True(Active(quest, "getRewardButton_On"));
         int gems = ServerGems();
@@ -136,7 +128,7 @@ public class ProgressTests
 
         // The leaderboard button signs in to Google Play, which gets the best record.
         _game.Tap("OnGoogleLeaderboardButtonClick");
-        Answer(0);
+        _game.Answer(0, 10f);
         Assert.Contains(PlayGamesPlatform.ReportedScores, s => s.Key == GameRule.Data.ScoreLeaderboardIdGoogle && s.Value == record);
         Assert.Contains(LogSince(logCount), l => l.StartsWith("PlayGamesPlatform.ShowLeaderboardUI"));
         _game.CloseAllPopups();
@@ -160,8 +152,8 @@ public class ProgressTests
     {
         _game.Tap("OpenSettings");
         _game.Tap("OnButtonClicked " + button);
-        Answer(1);
-        Answer(0);
+        _game.Answer(1, 10f);
+        _game.Answer(0, 10f);
         Assert.False(G.Auth.IsLogined(type));
         _game.CloseAllPopups();
     }
@@ -174,7 +166,7 @@ public class ProgressTests
         // Google Play is linked from the settings (button 7): a social login counts for achievement 1.
         _game.Tap("OpenSettings");
         _game.Tap("OnButtonClicked 7");
-        Answer(0);
+        _game.Answer(0, 10f);
         Assert.True(G.Auth.IsLogined(AuthType.Google));
         Assert.Contains("google:g", _game.Server.Value(LoginId, "social_list"));
         _game.CloseAllPopups();
@@ -210,7 +202,7 @@ public class ProgressTests
 
         // The popup's Facebook login links Facebook to the guest's account on the server.
         _game.Tap("OnFacebookLoginButtonClicked");
-        Answer(0);
+        _game.Answer(0, 10f);
         Assert.True(GameSession.Field<Button>(popup, "inviteButton").gameObject.activeSelf);
         Assert.Contains("facebook:", _game.Server.Value(LoginId, "social_list"));
 

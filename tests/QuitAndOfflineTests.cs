@@ -29,7 +29,7 @@ public class QuitAndOfflineTests
     }
 
     [Fact]
-    public void WithTheServerDownOrTheOfflineButtonTheGamePlaysOfflineAndReportsTheOfflinePlaysOnceBackOnline()
+    public void WithTheServerDownTheGameGoesOfflineAndReportsTheOfflinePlaysOnceBackOnline()
     {
         string output = HostProcess.Run(HostProcess.NewDataPath(), 0,
             // A first start with the server down: the login's version check fails and the player
@@ -54,12 +54,5 @@ public class QuitAndOfflineTests
         Assert.Contains("> LoginScene.OnGuestLoginButtonClick", reconnected);
         Assert.Contains("플레이_오프라인|1", reconnected);
         Assert.Contains("scene 01_MainMenuScene", reconnected);
-
-        // With the server up, the login screen's offline button goes to the offline main menu, where a run starts.
-        output = HostProcess.Run(HostProcess.NewDataPath(), 0, "wait 3|ChangeLang 2|wait 10|OnOfflineButtonClick|wait 10|show|GameStart 1|wait 8|show|quit");
-        string offline = output.Substring(output.IndexOf("> LoginScene.OnOfflineButtonClick", StringComparison.Ordinal));
-        Assert.Contains("\nscene 01_MainMenuScene, gold 0, jewels 0, hearts 0\n", offline);
-        Assert.Contains("\nscene GameScene, gold 0, jewels 0, hearts 0\nplayer row 0", offline.Substring(offline.IndexOf("> OfflineModeController.GameStart", StringComparison.Ordinal)));
-        Assert.DoesNotContain("Exception", output);
     }
 }

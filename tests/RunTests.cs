@@ -77,7 +77,7 @@ public class RunTests
         }
         _game.Tap("OnPauseButtonClick");
         _game.Tap("OnRestartButtonClick");
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_NotEnoughEgg_AskGotoShop), MessageAnswered(2));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_NotEnoughEgg_AskGotoShop), _game.Answer(2, 10f));
         Assert.True(game.GamePauseDialog.gameObject.activeSelf);
         _game.Tap("OnResumeButtonClick");
 
@@ -100,24 +100,14 @@ public class RunTests
         _game.Tap("OnGameStartButtonClick 1");
         _game.Run(1f);
         _game.Tap("GameStart 1");
-        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_NotEnoughEgg_AskGotoShop), MessageAnswered(1));
+        Assert.Equal(GameStringManager.GetString(GameStringEnum.str_NotEnoughEgg_AskGotoShop), _game.Answer(1, 10f));
         Assert.Equal("Popup_EggShop", G.ActivePopupManager.GetLastOpenPopup().name);
         _game.Tap("OnBuy#3");
-        MessageAnswered(1);
-        MessageAnswered(0);
+        _game.Answer(1, 10f);
+        _game.Answer(0, 10f);
         Assert.Equal(3, int.Parse(_game.Server.Value(loginId, "heart")));
         Assert.Equal(jewels - 30, int.Parse(_game.Server.Value(loginId, "gem")));
         _game.CloseAllPopups();
         Assert.Empty(_game.Errors());
-    }
-
-    /// <summary>Waits for the game's message popup and answers it (0 OK, 1 yes, 2 no); returns its message.</summary>
-    string MessageAnswered(int button)
-    {
-        _game.RunUntil(() => _game.OpenPopup<NewSomethingPopup>() != null, 10f);
-        string text = GameSession.Field<UnityEngine.UI.Text>(_game.OpenPopup<NewSomethingPopup>(), "popupBodyText").text;
-        _game.Tap("OnButtonClicked " + button);
-        _game.Run(1f);
-        return text;
     }
 }
