@@ -16,8 +16,8 @@ static class HostProcess
 
     /// <summary>Runs the program on a server stand-in at the port (0: the program starts its own) and returns what it printed.
     /// At ten times the real speed a reply late by a busy machine still lands within the waits (at 25 a login
-    /// could outlast them).</summary>
-    public static string Run(string dataPath, int port, string input, out int exitCode, int speed = 10)
+    /// could outlast them). appVersion, when given, is the app version the program's own server publishes.</summary>
+    public static string Run(string dataPath, int port, string input, out int exitCode, int speed = 10, string appVersion = null)
     {
         var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " --speed " + speed)
         {
@@ -28,6 +28,8 @@ static class HostProcess
         };
         start.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataPath;
         start.Environment.Remove("GAME_SERVER_HOST");
+        if (appVersion != null)
+            start.Environment["GAME_SERVER_APP_VERSION"] = appVersion;
         if (port != 0)
         {
             start.Environment["GAME_SERVER_HOST"] = "127.0.0.1";
