@@ -50,7 +50,7 @@ public class HostProgramTests
     [Fact]
     public void AHigherServerVersionForcesTheUpdateAndNeverLogsIn()
     {
-        string output = HostProcess.Run(HostProcess.NewDataPath(), 0, "wait 3|ChangeLang 2|wait 10|show|OnButtonClicked 0|wait 2|show|wait 5|quit", out _, 10, "1.2.0");
+        string output = HostProcess.Run(HostProcess.NewDataPath(), 0, "wait 3|ChangeLang 2|wait 10|show|OnButtonClicked 0|wait 2|show|wait 5|quit", out _, appVersion: "1.2.0");
         Assert.Contains("popups: Popup_IsOpenedNewSomething, gold 0, jewels 0, hearts 0\n  OK | A new version is out. Please update. / 1.2.0\n", output);
         string closed = output.Substring(output.IndexOf("Application.OpenURL: https://", StringComparison.Ordinal));
         Assert.Contains("popups: Popup_IsOpenedNewSomething,", closed);
