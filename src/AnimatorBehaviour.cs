@@ -25,12 +25,14 @@ public class AnimatorBehaviour : MonoBehaviour
 	{
 		Animators = GetComponentsInChildren<Animator>();
 		// Setting the property pushes the initial speed to all animators found in Start. Setting
-		// it before Start runs meets a null array.
+		// it before Start runs fills the array first.
 		SpeedMultiplier = InitSpeedMultiplier;
 	}
 
 	private void SetSpeed(float value)
 	{
+		if (Animators == null)
+			Animators = GetComponentsInChildren<Animator>();
 		foreach (var animator in Animators)
 		{
 			animator.speed = _speedMultipler;
