@@ -80,13 +80,13 @@ public static class AssetBundleManager
 	// CharacterImage
 	public static IEnumerator ProcessLoadCharacterImageBundle()
 	{
-		// The result is ignored on purpose: the wait below is what ends this coroutine, so a
-		// bundle that never registers keeps it yielding every frame.
+		// The result is ignored on purpose: the wait below is what ends this coroutine, so it
+		// yields every frame until the bundle registers or its request ends.
 		if ( LoadAssetBundle(CharacterImageBundleName) )
 		{
 		}
 
-		while (!IsAssetBundleLoaded(CharacterImageBundleName))
+		while (!IsAssetBundleLoaded(CharacterImageBundleName) && m_LoadingAssetBundles.Contains(CharacterImageBundleName))
 		{
 			yield return null;
     	}
@@ -112,7 +112,7 @@ public static class AssetBundleManager
 		{
 		}
 
-		while (!IsAssetBundleLoaded(GameUiBundleName))
+		while (!IsAssetBundleLoaded(GameUiBundleName) && m_LoadingAssetBundles.Contains(GameUiBundleName))
 		{
 			yield return null;
 		}
@@ -134,7 +134,7 @@ public static class AssetBundleManager
 		{
 		}
 		
-		while (!IsAssetBundleLoaded(GameResourceBundleName))
+		while (!IsAssetBundleLoaded(GameResourceBundleName) && m_LoadingAssetBundles.Contains(GameResourceBundleName))
 		{
 			yield return null;
 		}
@@ -166,7 +166,7 @@ public static class AssetBundleManager
 		{
 		}
 		
-		while (!IsAssetBundleLoaded(CharacterSpineBundleName))
+		while (!IsAssetBundleLoaded(CharacterSpineBundleName) && m_LoadingAssetBundles.Contains(CharacterSpineBundleName))
 		{
 			yield return null;
     	}
@@ -253,7 +253,7 @@ public static class AssetBundleManager
 		{
 		}
 
-		while (!IsAssetBundleLoaded(assetBundleName))
+		while (!IsAssetBundleLoaded(assetBundleName) && m_LoadingAssetBundles.Contains(assetBundleName))
 		{
 			yield return null;
 		}
@@ -310,9 +310,11 @@ public static class AssetBundleManager
 		tempWWWGetter tgetter= new GameObject().AddComponent<tempWWWGetter>();
 
 		Debug.Log("AssetBundleManager : Loading [" + assetBundleName + "] Loading...");
+		m_LoadingAssetBundles.Add(assetBundleName);
 		tgetter.GetFile(filepath,(WWW www) => {
-			// On error nothing is registered, so a caller polling IsAssetBundleLoaded waits
-			// forever.
+			m_LoadingAssetBundles.Remove(assetBundleName);
+			// On error nothing is registered, so a caller polling IsAssetBundleLoaded stops
+			// waiting once the request has ended.
 			if (www.error != null)
 			{
 				Debug.LogError("AssetBundleManager.readAssetBundleInStreamingAssetsFolder :: WWW FileGetter["+filepath+"] getting Error : "+www.error + " , Load Failed.");
@@ -391,6 +393,7 @@ public static class AssetBundleManager
 	}
 
 	private static Dictionary<string, AssetBundleData> m_DicAssetBundleRefs = new Dictionary<string, AssetBundleData>();
+	private static HashSet<string> m_LoadingAssetBundles = new HashSet<string>();
 
 	/**
 	 *  StartCoroutine에서 사용하기위한 컴포넌트
