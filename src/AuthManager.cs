@@ -312,6 +312,9 @@ public class AuthManager : MonobehaviourCoroutineEvent
                         message = GameStringManager.GetString(GameStringEnum.str_LoggedGoogle);
                         IgawHelper.SetInAppActivity("Login_GameCenter", string.Empty);
                         break;
+                    case AuthType.Guest:
+                        message = string.Empty;
+                        break;
                     default:
                         throw new NotImplementedException();
                 }
@@ -332,6 +335,9 @@ public class AuthManager : MonobehaviourCoroutineEvent
                     case AuthType.GameCenter:
                         message = GameStringManager.GetString(GameStringEnum.str_ConnectGoogleWarningExplain);
                         break;
+                    case AuthType.Guest:
+                        message = string.Empty;
+                        break;
                     default:
                         throw new NotImplementedException();
                 }
@@ -350,6 +356,9 @@ public class AuthManager : MonobehaviourCoroutineEvent
                     case AuthType.GameCenter:
                         message = GameStringManager.GetString(GameStringEnum.str_FailLoggedGoogle);
                         break;
+                    case AuthType.Guest:
+                        message = string.Empty;
+                        break;
                     default:
                         throw new NotImplementedException();
                 }
@@ -357,7 +366,15 @@ public class AuthManager : MonobehaviourCoroutineEvent
             
             // NeedToLogout means the social account belongs to another server account; accepting
             // switches to it by logging out and reloading LoginScene.
-            if (authResult == AuthResult.NeedToLogout)
+            if (socialAuthResult.AuthType == AuthType.Guest)
+            {
+                if (resultCallback != null)
+                {
+                    resultCallback(authResult);
+                }
+                G.Net.BlockObject.Hide(true, true, true);
+            }
+            else if (authResult == AuthResult.NeedToLogout)
             {
                 G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething)
                 .GetComponent<NewSomethingPopup>()
