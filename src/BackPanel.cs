@@ -12,6 +12,7 @@ public class BackPanel : MonoBehaviour
     public void Show(float duartion)
     {
         // Starts transparent so every Show fades in from zero alpha.
+        Image.DOKill();
         Image.color = Color.clear;
         gameObject.SetActive(true);
 

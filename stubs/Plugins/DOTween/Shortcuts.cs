@@ -171,6 +171,12 @@ namespace DG.Tweening
             return Fade(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
+        /// <summary>Kills every tween whose target is this component; returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return TweenManager.Kill(target, complete);
+        }
+
         // ---- helpers -----------------------------------------------------------------------
 
         /// <summary>Random offsets within strength, changing vibrato times over the tween, fading out if asked; none at the end.</summary>

@@ -223,6 +223,18 @@ namespace DG.Tweening
 
         internal static void Remove(Tween tween) { s_Tweens.Remove(tween); }
 
+        internal static int Kill(UnityEngine.Object target, bool complete)
+        {
+            int count = 0;
+            foreach (var t in s_Tweens.ToArray())
+            {
+                if (!t.m_Active || !ReferenceEquals(t.m_Target, target)) continue;
+                t.Kill(complete);
+                count++;
+            }
+            return count;
+        }
+
         internal static void Clear()
         {
             foreach (var t in s_Tweens) t.m_Active = false;
