@@ -33,6 +33,9 @@ public class BlendablePositionByAnimation : MonoBehaviour
     protected void OnDisable()
     {
         if (_sequence != null)
+        {
+            _sequence.Rewind();
             _sequence.Kill();
+        }
     }
 }

@@ -140,6 +140,14 @@ namespace DG.Tweening
             if (t != null) t.CompleteNow();
         }
 
+        /// <summary>Back to the start, the tweens of a sequence going back to their start values.</summary>
+        public static void Rewind(this Tween t, bool includeDelay = true)
+        {
+            if (t == null || !t.m_Active) return;
+            t.Rewind();
+            if (includeDelay) t.m_ElapsedDelay = 0f;
+        }
+
         public static T Pause<T>(this T t) where T : Tween
         {
             if (t != null) t.m_Playing = false;
