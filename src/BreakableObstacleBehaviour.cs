@@ -57,6 +57,7 @@ public class BreakableObstacleBehaviour : ObstacleBehaviour {
 		}
 
 		_active = false;
+		_isBroken = true;
 		// Damage comes about two thirds into the effect delay, and only if the player is still
 		// standing here.
 		yield return new WaitForFixedSeconds(delay * .66f);
