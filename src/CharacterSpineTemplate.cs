@@ -36,7 +36,11 @@ public class CharacterSpineTemplate : MonoBehaviour
     {
         _characterId = characterId;
         var skeletonDataAsset = AssetBundleManager.LoadCharacterSpine(characterId);
-        // Every call adds another skeleton child without removing the previous one.
+        if (SkeletonAnimation != null)
+        {
+            Destroy(SkeletonAnimation.gameObject);
+        }
+        // Every call adds a new skeleton child after removing the previous one.
         GameObject go = SkeletonAnimation.NewSkeletonAnimationGameObject(skeletonDataAsset).gameObject;
         go.transform.parent = gameObject.transform;
         go.ReApplyShader();
