@@ -47,7 +47,7 @@ public static class LayerExtension {
 
 public static class LinqExtension {
 
-	public static void Shuffle<T>(this List<T> items) { items.Sort((a, b) => UnityEngine.Random.value < 0.5f ? -1 : 1); }
+	public static void Shuffle<T>(this List<T> items) { for (var i = items.Count - 1; i > 0; i--) items.Swap(i, UnityEngine.Random.Range(0, i + 1)); }
 
 	public static IList<T> Swap<T>(this IList<T> list, int indexA, int indexB) {
 		var temp = list[indexA];
@@ -374,7 +374,7 @@ public static class TreasureExtension {
 	}
 
 	public static T GetValue<T>(this TreasureData treasureData, T[] array, int level) {
-		return array[MathHelper.Clamp(level, 0, array.Length)];
+		return array[MathHelper.Clamp(level, 0, array.Length - 1)];
 	}
 }
 
@@ -427,8 +427,9 @@ public abstract class BackgroundBase : MonoBehaviour {
 	protected GameObject AddChild(GameObject parent, GameObject prefab) {
 		var gameObject = parent.AddChild(prefab);
 		SpriteRendererList.AddRange(gameObject.GetComponentsInChildren<SpriteRenderer>(true));
+		var firstNewIndex = ParticleSystemList.Count;
 		ParticleSystemList.AddRange(gameObject.GetComponentsInChildren<ParticleSystem>(true));
-		for (var index = 0; index < ParticleSystemList.Count; index++) {
+		for (var index = firstNewIndex; index < ParticleSystemList.Count; index++) {
 			var particleSystem = ParticleSystemList[index];
 			ParticlesList.Add(new ParticleSystem.Particle[particleSystem.main.maxParticles]);
 			ParticleMaxCountList.Add(particleSystem.main.maxParticles);
