@@ -81,9 +81,9 @@ public class EventSystem
         if (!this._eventMap.TryGetValue(type, out eventData))
             return;
 
-        // A handler that registers or unregisters for this same type during Trigger changes the
-        // list mid-loop and throws.
-        foreach (var handler in eventData.Handlers)
+        // Iterates over a copy, so a handler that registers or unregisters for this same type
+        // during Trigger takes effect from the next Trigger.
+        foreach (var handler in eventData.Handlers.ToArray())
         {
             var action = handler.Value as Action;
             if (action != null)
