@@ -96,8 +96,7 @@ public class FacebookInviteInfo
 
             var giveItems = GameRule.Data.FacebookFriendInviteRewards[i];
             // A stage with no items is skipped without raising RewardState, so it stays unclaimed.
-            // Every stage after it is then skipped as well, because RewardState can no longer pass
-            // it.
+            // Once a later stage is granted, RewardState moves past it as well.
             if (giveItems.Length == 0) continue;
 
             foreach (var itemStr in giveItems)
@@ -105,7 +104,7 @@ public class FacebookInviteInfo
                 items.Add(Item.Parse(itemStr));
             }
             // This changes state, so calling GetRewards twice never grants the same stage again.
-            ++RewardState;
+            RewardState = i + 1;
         }
 
         return items.ToArray();
