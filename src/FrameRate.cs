@@ -28,9 +28,9 @@ public class FrameRate
     public void Update()
     {
         _timeleft -= Time.deltaTime;
-        // Dividing by unscaled rate gives zero while paused, since timeScale is 0, and that drags
-        // MinFps to 0. For example timeScale 1 and deltaTime 0.02 give 50.
-        var lastFps = Time.timeScale / Time.deltaTime;
+        // Dividing by the unscaled frame time keeps the rate valid while paused, when timeScale
+        // and deltaTime are both 0. For example an unscaledDeltaTime of 0.02 gives 50.
+        var lastFps = 1f / Time.unscaledDeltaTime;
 
         _accum += lastFps;
         ++_frames;
