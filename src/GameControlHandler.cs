@@ -220,7 +220,7 @@ public class GameControlHandler : GameControlListener
 
             if (!currentObstacle.IsSafe())
             {
-                currentObstacle = _scene.Controller.Player.ReplacePreviousObstacle(19002);
+                currentObstacle = _scene.Controller.Player.ReplaceCurrentObstacle(19002);
             }
 
             x = currentObstacle.ColumnIndex - _scene.Controller.Player.ColumnIndex;
@@ -590,11 +590,10 @@ public class GameControlHandler : GameControlListener
         // The stored HP is the sum of base and bonus HP, truncated to an int.
         G.GamePlayData.Hp = (int)(hp + addHp);
 
-        // Converts to bar fractions. addHp becomes the combined end of both bars, and it uses the
-        // already-normalised hp, so with hp 50, addHp 20 and max 100 the bonus fraction is (0.5 +
-        // 20) / 100 = 0.205.
+        // Converts to bar fractions. HpProgress draws the bonus bar from hp to hp + addHp, so with hp
+        // 50, addHp 20 and max 100 the fractions are 0.5 and 0.2 and the bonus bar ends at 0.7.
         hp = (hp <= 0f) ? 0f : hp / maxHp;
-        addHp = (addHp <= 0f) ? 0f : (hp + addHp) / maxHp;
+        addHp = (addHp <= 0f) ? 0f : addHp / maxHp;
         _scene.HpProgress.Initialize(hp, addHp);
     }
 
@@ -603,7 +602,7 @@ public class GameControlHandler : GameControlListener
         G.GamePlayData.Hp = (int)(hp + addHp);
 
         hp = (hp <= 0f) ? 0f : hp / maxHp;
-        addHp = (addHp <= 0f) ? 0f : (hp + addHp) / maxHp;
+        addHp = (addHp <= 0f) ? 0f : addHp / maxHp;
         _scene.HpProgress.Set(hp, addHp);
         // The warning starts once HP falls to or below the threshold and is never restarted while
         // already playing. It is stopped only at game end.
@@ -766,7 +765,7 @@ public class GameControlHandler : GameControlListener
 
             // Index 1 is taken as the second Text in the label's hierarchy, because index 0 is the
             // label itself.
-            var pointLabel = label.GetComponentsInChildren<Text>()[1];
+            var pointLabel = label.GetComponentsInChildren<Text>(true)[1];
             pointLabel.color = new Color(label.color.r, label.color.g, label.color.b, 1f);
         }
         else
