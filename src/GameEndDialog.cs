@@ -73,6 +73,10 @@ public class GameEndDialog : MonoBehaviour
 
 	private void Close()
 	{
+		if (_closed)
+		{
+			return;
+		}
 		_closed = true;
 		_closeCallback(_argument);
 	}
@@ -85,7 +89,7 @@ public class GameEndDialog : MonoBehaviour
 	private IEnumerator ProcessContinueButtonClick()
 	{
 		// Guards against a second continue tap calling the callback twice.
-		if (_isContinue)
+		if (_isContinue || _closed)
 		{
 			yield break;
 		}
@@ -98,6 +102,10 @@ public class GameEndDialog : MonoBehaviour
 
 	public void OnExitButtonClick()
 	{
+		if (_closed)
+		{
+			return;
+		}
 		_argument.CloseType = CloseType.Exit;
 		Close();
 	}
