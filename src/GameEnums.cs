@@ -87,8 +87,8 @@ public enum JumpDirection
 }
 
 /// <summary>
-/// Values 0 to 2 and 4 line up with Unity's built-in layers (Default, TransparentFX, Ignore
-/// Raycast, UI), so these ints can go straight to layer and culling-mask code.
+/// Values 0 to 2 line up with Unity's built-in layers (Default, TransparentFX, Ignore Raycast); the
+/// others do not, so layer and culling-mask code takes the engine's index from ToInt.
 /// </summary>
 public enum Layer
 {
