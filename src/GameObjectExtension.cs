@@ -69,6 +69,11 @@ public class ShadowBehaviour : MonoBehaviour
         // active reference.
         if (_activateShadowRenderer != null)
         {
+            if (_hideTween != null)
+            {
+                _hideTween.Kill();
+            }
+            _activateShadowRenderer.color = Color.white;
             _shadowRenderer = _activateShadowRenderer;
             shadowGo = _activateShadowRenderer.gameObject;
         }
