@@ -756,6 +756,12 @@ public class GameScene : SceneObject
         {
             var reply = new NetReply();
             yield return StartCoroutine(G.Net.ProcessEndGame(reply, calcExp, jackpotCalcValue, calcGold, calcJewel));
+            if (!reply.IsSuccess)
+            {
+                SceneLoadingObj.GetLoadingObj().DisappearObject();
+                EndGame();
+                yield break;
+            }
         }
 
         {
@@ -777,6 +783,11 @@ public class GameScene : SceneObject
                     yield return null;
                 }
                 SceneLoadingObj.GetLoadingObj().DisappearObject();
+            }
+            else
+            {
+                SceneLoadingObj.GetLoadingObj().DisappearObject();
+                EndGame();
             }
         }
     }
