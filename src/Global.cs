@@ -401,7 +401,7 @@ public static class G
             // The Facebook call may finish after this coroutine resumes, so it waits on
             // isLoadedFriends. isFailed is checked first so a failed page leaves no partial list
             // behind.
-            while (!isLoadedFriends)
+            while (!isLoadedFriends || isFailed)
             {
                 if (isFailed)
                 {
