@@ -65,7 +65,7 @@ public class JackpotObjectScript : MonoBehaviour
     /// <returns></returns>
     private IEnumerator UpdateGagueValue(int targetVal, float time)
     {
-        int nowVal = G.PlayerDataInfo.JackpotValue;
+        int nowVal = Mathf.RoundToInt(jackpotGauge.fillAmount * 100.0f);
         float nowTime = 0.0f;
         Vector2 tempVec1 = new Vector2(nowVal, 0.0f);
         Vector2 tempVec2 = new Vector2(targetVal, 0.0f);
