@@ -31,12 +31,14 @@ public class LandingDownObstacleBehaviour : ObstacleBehaviour {
 		var tweenDuration = _desc.Duration * .5f;
 		_isDown = true;
 		_tweenValue = 0;
+		_saveValue = Obstacle.transform.localPosition.y;
 
 		_sequence = DOTween.Sequence()
 			.Append(DOTween.To(() => _tweenValue, p => _tweenValue = p, _desc.Distance, tweenDuration).SetEase(_desc.DownEase))
 			.Append(DOTween.To(() => _tweenValue, p => _tweenValue = p, 0f, tweenDuration).SetEase(_desc.UpEase))
 			.OnComplete(() => {
 				_isDown = false;
+				Obstacle.transform.SetLocalPositionY(_saveValue);
 				_character.transform.SetLocalPositionY(_characterStartPositionY);
 			})
 			.SetDelay(_desc.Delay)
@@ -68,9 +70,7 @@ public class LandingDownObstacleBehaviour : ObstacleBehaviour {
 	/// </summary>
 	public override void Update() {
 		if (_isDown) {
-			_saveValue = Obstacle.transform.localPosition.y;
 			Obstacle.transform.SetLocalPositionY(_saveValue + _tweenValue);
-			_saveValue -= _tweenValue;
 			_character.transform.SetLocalPositionY(_characterPositionY + _tweenValue);
 		}
 	}
