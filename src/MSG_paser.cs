@@ -98,7 +98,7 @@ public class MSG_paser
                 Token = Text.Substring(seek_old, seek_new - seek_old);
             }
 
-            seek_old = seek_new + 1;
+            seek_old = seek_new < Text.Length ? seek_new + 1 : -1;
         }
 
         return Token;
