@@ -44,7 +44,8 @@ public class MainEquipedSettingScript : MonoBehaviour
         {
             selectedCharID = G.PlayerDataInfo.EquipedCharID;
             StopAllCoroutines();
-            StartCoroutine(SetCharSpine());
+            if (selectedCharID != -1)
+                StartCoroutine(SetCharSpine());
         }
 
         // Skipped while nothing is equipped, since -1 is not a table key.
