@@ -198,6 +198,9 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
                     if (result)
                     {
                         isGoOffline = new bool?(false);
+                        if (isBlockOff)
+                            G.Net.BlockObject.ShowRepair();
+                        IsConnectWaiting = false;
                     }
                     else
                     {
