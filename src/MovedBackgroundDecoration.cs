@@ -77,7 +77,7 @@ public class MovedBackgroundDecoration : MovedBackground
             _xTweener.Complete();
 
         // Unlike the Y axis, X is skipped only when the target equals the current TotalPosition.x.
-        if (Mathf.Abs(TotalPosition.x - toX) > float.Epsilon)
+        if (Mathf.Abs(TotalPosition.x - toX * MoveSpeed.x) > float.Epsilon)
             _xTweener = DOTween.To(() => TotalPosition.x, BackgroundMoveToX, toX * MoveSpeed.x, duration)
                                .SetUpdate(UpdateType.Fixed).SetDelay(delay).SetEase(EaseX);
 
