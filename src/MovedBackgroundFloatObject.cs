@@ -57,6 +57,10 @@ public class MovedBackgroundFloatObject : MovedBackground
             SpawnIntervalMax = Data.SpawnIntervalMax;
             SpawnRect = Data.RectSize;
         }
+        else
+        {
+            Prefabs = new[] { Prefab };
+        }
 
         MaxSize.x = Width * G.GameSettings.ScreenSize.x * 0.5f;
         MaxSize.y = Height * G.GameSettings.ScreenSize.y * 0.5f;
