@@ -90,7 +90,7 @@ public class MovedBackgroundObject : MovedBackground
         if (_xTweener != null)
             _xTweener.Complete();
 
-        if (Mathf.Abs(toX) > float.Epsilon)
+        if (Mathf.Abs(toX * MoveSpeed.x - TotalPosition.x) > float.Epsilon)
             _xTweener = DOTween.To(() => TotalPosition.x, BackgroundMoveToX, toX * MoveSpeed.x, duration)
                                .SetUpdate(UpdateType.Fixed).SetDelay(delay).SetEase(EaseX);
 
