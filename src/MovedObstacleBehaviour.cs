@@ -26,6 +26,7 @@ public class MovedObstacleBehaviour : ObstacleBehaviour {
 
 	public override void OnSpawn() {
 		_startPosition = Obstacle.Position;
+		_isCenter = true;
 
 		// Blocks at an edge column always move inward; others pick a side at random.
 		if (Obstacle.DefaultColumnIndex == G.GameSettings.ObstacleIndexMin) {
