@@ -68,8 +68,8 @@ public static class NetParser
             return new UserCharacter()
             {
                 Level = GetData<int>(strArray, 0, 0),
-                QuestLevel = GetData<int>(strArray, 1, 1),
-                QuestCount = GetData<int>(strArray, 2, 0)
+                QuestLevel = strArray.Length > 1 ? GetData<int>(strArray, 1, 1) : 1,
+                QuestCount = strArray.Length > 2 ? GetData<int>(strArray, 2, 0) : 0
             };
         }
         catch (Exception)
