@@ -686,6 +686,7 @@ public class Net_ST {
 				break;
 			case MSG_TYPE.EVENT_LIST:
 				if (isType == "pv") {
+					m_event_list_msg = parser.NextToken();
 					if (null != receiver)
 						receiver.Event(obj.m_netType, m_event_list_msg);
 				}
