@@ -25,9 +25,14 @@ public class NetworkBlockObject : MonoBehaviour
         }
 
         // While already visible, a weaker request never downgrades the overlay: if the background
-        // or animation is up and this call would turn it off, the call is ignored.
+        // or animation is up and this call would turn it off, the call only adds input blocking.
         if (gameObject.activeSelf)
         {
+            if (isBlockInput)
+            {
+                GraphicRaycaster.enabled = true;
+            }
+
             if (Background.gameObject.activeSelf && !isShowBackground)
             {
                 return;
