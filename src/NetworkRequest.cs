@@ -189,6 +189,9 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
                 sb.AppendLine();
                 sb.Append(GameStringManager.GetString(GameStringEnum.str_IfCancel_Then_Connect_By_Offline));
 
+                if (G.ActivePopupManager == null)
+                    return true;
+
                 IsConnectWaiting = true;
 
                 var openPopupObject = G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething);
@@ -2946,7 +2949,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
         var serverSetString = new ServerSetMessageBuilder();
         foreach (var item in sumItems)
         {
-            serverSetString.Append(string.Format("{0}:{1}", (int)item.Type, item.Value));
+            serverSetString.Append(string.Format("{0}:{1}", item.SubType, item.Value));
         }
 
         if (!IsSKipNetwork())
@@ -2996,8 +2999,6 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
                 // parser
                 var parser = (MSG_paser)reply.NetData.Message;
                 var totalCount = Int32.Parse(parser.NextToken());
-                if (totalCount > GameRule.Data.PostSplitCount)
-                    totalCount = GameRule.Data.PostSplitCount;
 
                 for (var j = 0; j < GameRule.Data.PostSplitCount; j++)
                 {
