@@ -46,15 +46,23 @@ public class NumberTextChanger : MonoBehaviour
 				nowCountTime = targetTime;
 				isCounting = false;
 
-				SetNumberAndText( ( valueType == typeof( int ) ) ? ( int ) targetNum : ( float ) targetNum );
-				
-				if (callbackFunc != null)
+				if ( valueType == typeof( int ) )
 				{
-					callbackFunc( );
+					SetNumberAndText( ( int ) targetNum );
 				}
-
-				// Cleared after the call so a finished count does not run the callback again.
+				else
+				{
+					SetNumberAndText( ( float ) targetNum );
+				}
+				
+				// Cleared before the call so a finished count does not run the callback again.
+				Action callback = callbackFunc;
 				callbackFunc = null;
+
+				if (callback != null)
+				{
+					callback( );
+				}
 			}
 			else
 			{
