@@ -624,7 +624,7 @@ public class PlayerController : GameControlObject
             // revived player lands on that obstacle.
             if ((inputType & InputType.AutoPrevious) != 0)
             {
-                this.ReplaceCurrentObstacle(19002);
+                currentObstacle = this.ReplaceCurrentObstacle(19002);
             }
 
             this.RowIndex = currentObstacle.RowIndex;
