@@ -243,7 +243,7 @@ public static class QuestManager
         questNowCount = PlayerPrefs.GetInt(GetQuestFormatNameWithoutLanguageCode() + "level" + questNowLevel + "count", 0);
 
         // Once the level passes the last entry, e.g. level 6 with 5 quests, no quest is current.
-        if(questData.Count <= (questNowLevel - 1))
+        if(questData == null || questData.Count <= (questNowLevel - 1))
         {
             nowQuestValue = null;
         }
@@ -252,8 +252,8 @@ public static class QuestManager
             nowQuestValue = questData[questNowLevel - 1];
         }
 
-        // Falls over with a null questData if the quest file was missing.
-        charQuestCount = questData.Count;
+        // A missing quest file leaves no quests for this character.
+        charQuestCount = questData != null ? questData.Count : 0;
     }
 
     public static void LoadJsonData(int langCode)
