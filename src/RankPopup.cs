@@ -39,6 +39,8 @@ public class RankPopup : PopupBase
     /// </summary>
     private int currentTabIndex = -1;
 
+    private Coroutine loadCoroutine;
+
     /// <summary>
     /// Once cleared by SetInviteButtonDisable, it stays false until InitRankPopup sets it again,
     /// and Update keeps the invite button hidden.
@@ -295,23 +297,26 @@ public class RankPopup : PopupBase
         // The reset countdown is shown only on tab 0, and Update reads this active state.
         rankingResetText.gameObject.SetActive(idx == 0);
 
+        if (loadCoroutine != null)
+            StopCoroutine(loadCoroutine);
+
         switch (idx)
         {
             case 0:
                 {
-                    // Earlier load coroutines are not stopped, so a slower reply from a previous
-                    // tab can still write into the shared rows.
-                    StartCoroutine(LoadRanking_SumScore());
+                    // The earlier load coroutine is stopped above, so a slower reply from a
+                    // previous tab does not write into the shared rows.
+                    loadCoroutine = StartCoroutine(LoadRanking_SumScore());
                 }
                 break;
             case 1:
                 {
-                    StartCoroutine(LoadRanking_World());
+                    loadCoroutine = StartCoroutine(LoadRanking_World());
                 }
                 break;
             case 2:
                 {
-                    StartCoroutine(LoadRanking_Friend());
+                    loadCoroutine = StartCoroutine(LoadRanking_Friend());
                 }
                 break;
         }
