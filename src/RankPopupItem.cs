@@ -30,6 +30,10 @@ public class RankPopupItem : MonoBehaviour
     private static readonly Vector2 NonRewardPos = new Vector2(175f, 0);
     private static readonly Vector2 BeRewardPos = new Vector2(65f, 0);
 
+    private Coroutine loadingRoutine;
+    private Texture2D loadedTexture;
+    private Sprite loadedSprite;
+
     public RankPopupItem ResetItemInfo()
     {
         rankNumber.text = "-";
@@ -51,9 +55,13 @@ public class RankPopupItem : MonoBehaviour
         userName.text = name;
         userPoint.text = point.ToString("N0");
 
-        // The download can finish after the row has been reused, and then the old picture
-        // overwrites the new one.
-        StartCoroutine(LoadingPicture(profileImgStr));
+        // A download still running for the previous entry is stopped, so that it cannot
+        // overwrite the new picture.
+        if (loadingRoutine != null)
+        {
+            StopCoroutine(loadingRoutine);
+        }
+        loadingRoutine = StartCoroutine(LoadingPicture(profileImgStr));
 
         if(1 <= rankNum && rankNum <= 3)
         {
@@ -91,18 +99,37 @@ public class RankPopupItem : MonoBehaviour
         if(string.IsNullOrEmpty(imgURI))
         {
             profileImg.sprite = guestProfileImg;
+            ReleasePicture();
             yield break;
         }
         Debug.Log("downloading... :: " + imgURI);
         WWW downloader = new WWW(imgURI);
         yield return downloader;
 
-        if (downloader.error != null || downloader.texture == null)
+        Texture2D texture = downloader.error == null ? downloader.texture : null;
+        if (downloader.error != null || texture == null)
         {
             Debug.LogError(gameObject.name + " : LoadingPicture WWW ERROR :: " + downloader.error);
             yield break;
         }
-        profileImg.sprite = Sprite.Create(downloader.texture, new Rect(0, 0, downloader.texture.width, downloader.texture.height), new Vector2(0.5f, 0.5f));
+        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        profileImg.sprite = sprite;
+        ReleasePicture();
+        loadedTexture = texture;
+        loadedSprite = sprite;
+    }
+
+    private void ReleasePicture()
+    {
+        if (loadedSprite != null) Destroy(loadedSprite);
+        if (loadedTexture != null) Destroy(loadedTexture);
+        loadedSprite = null;
+        loadedTexture = null;
+    }
+
+    private void OnDestroy()
+    {
+        ReleasePicture();
     }
 
     // 보상 모드로 엔트리 사용에 대한 세팅
