@@ -71,12 +71,13 @@ public class RankingItemBox : MonoBehaviour {
 		WWW downloader = new WWW (imgURI);
 		yield return downloader;
 		
-		if (downloader.error != null || downloader.texture == null)
+		Texture2D tex = (downloader.error == null) ? downloader.texture : null;
+		if (downloader.error != null || tex == null)
 		{
 			Debug.LogError (gameObject.name + " : LoadingPicture WWW ERROR :: " + downloader.error);
 		}
 		else {
-			profileImage.sprite = Sprite.Create (downloader.texture, new Rect (0, 0,  downloader.texture.width, downloader.texture.height) , new Vector2(0.5f,0.5f));
+			profileImage.sprite = Sprite.Create (tex, new Rect (0, 0,  tex.width, tex.height) , new Vector2(0.5f,0.5f));
 		}
 	}
 }
