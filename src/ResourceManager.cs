@@ -157,14 +157,15 @@ public class ResourceManager : MonoBehaviour
 			yield return null;
 		}
 		
-		if(downloader.error != null || downloader.texture == null)
+		Texture2D texture = downloader.error != null ? null : downloader.texture;
+		if(texture == null)
 		{
 			Debug.Log("LoadingPicture WWW ERROR :: " + downloader.error);
 			request.IsLoaded = true;
 			yield break;
 		}
 		
-		request.Sprite = Sprite.Create(downloader.texture, new Rect(0, 0, downloader.texture.width, downloader.texture.height), new Vector2(0.5f, 0.5f));
+		request.Sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		request.IsLoaded = true;
 	}
 }
