@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -31,9 +32,9 @@ public class ServerSetMessageBuilder
 
     public void Append(string valueName, float value)
     {
-        // Uses float.ToString with the current culture, so the decimal separator depends on device
-        // settings.
-        Append(valueName, value.ToString());
+        // Uses float.ToString with the invariant culture, so the decimal separator does not depend on
+        // device settings.
+        Append(valueName, value.ToString(CultureInfo.InvariantCulture));
     }
 
     /// <summary>
