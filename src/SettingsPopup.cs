@@ -263,8 +263,7 @@ public class SettingsPopup : PopupBase
     private void SendEmailCS()
     {
         string mailTo = "cs@studio.example";
-        // The subject is escaped; the body is passed raw, so line breaks and spaces in the
-        // localized text are left to the mail client.
+        // The subject and the localized body are both escaped for the mailto URL.
         string body = MyEscapeURL("CS");
         StringBuilder sb = new StringBuilder();
         sb.AppendLine(GameStringManager.GetString(GameStringEnum.str_CS_Moji_TextIsNeedToEnglish));
@@ -272,7 +271,7 @@ public class SettingsPopup : PopupBase
         sb.AppendLine(GameStringManager.GetString(GameStringEnum.str_CS_UserInfoAndID));
         sb.AppendLine(GameStringManager.GetString(GameStringEnum.str_CS_AppIssue));
         sb.AppendLine(GameStringManager.GetString(GameStringEnum.str_CS_IAPWrong));
-        string mailbody = sb.ToString();
+        string mailbody = MyEscapeURL(sb.ToString());
 
         Application.OpenURL(string.Format("mailto:{0}?subject={1}&body={2}", mailTo, body, mailbody));
     }
