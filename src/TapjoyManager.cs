@@ -75,6 +75,7 @@ public class TapjoyManager : MonoBehaviour
             if (Input.GetKeyUp(KeyCode.Escape))
             {
                 G.Net.BlockObject.Hide(true, true, true);
+                endCallback();
                 yield break;
             }
 
@@ -94,6 +95,7 @@ public class TapjoyManager : MonoBehaviour
             if (Input.GetKeyUp(KeyCode.Escape))
             {
                 G.Net.BlockObject.Hide(true, true, true);
+                endCallback();
                 yield break;
             }
 
