@@ -163,6 +163,7 @@ public class TestScene : SceneObject
         // The quest index refers to the old character's table, so it is reset to the "no quest"
         // entry.
         _questId = 0;
+        RefreshQuest();
     }
 
     public void RefreshCharacterLevel(int characterId)
