@@ -130,11 +130,14 @@ public class TouchPanel : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 	{
 		float num = Mathf.Abs(_pointerStartPosition.x - eventData.position.x);
 		float num2 = Mathf.Abs(_pointerStartPosition.y - eventData.position.y);
-		// A tap is movement under DragEndDelta on both axes. Unlike the swipe paths, this one does
-		// not check TouchEvents for null.
-		if (num < DragEndDelta && num2 < DragEndDelta)
+		// A tap is movement under DragEndDelta on both axes, unless a drag past MinDragDelta already
+		// counts as a swipe in OnEndDrag.
+		if (num < DragEndDelta && num2 < DragEndDelta && (!eventData.dragging || (Mathf.Abs(_startPosition.x - eventData.position.x) <= MinDragDelta && Mathf.Abs(_startPosition.y - eventData.position.y) <= MinDragDelta)))
 		{
-			TouchEvents(TouchInputType.Touch);
+			if (TouchEvents != null)
+			{
+				TouchEvents(TouchInputType.Touch);
+			}
 		}
 	}
 }

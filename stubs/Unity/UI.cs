@@ -80,6 +80,7 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
+        public bool dragging { get; set; }
     }
 }
 
