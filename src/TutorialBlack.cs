@@ -130,7 +130,7 @@ public class TutorialBlack : MonoBehaviour
     public void ShowSolidBlink(Color color)
     {
         gameObject.SetActive(true);
-        SetColor(Color.white);
+        SetColor(color);
         Center.gameObject.SetActive(false);
         CanvasGroup.alpha = AnimationTargetEndAlpha;
         SetRect(Rect.zero);
