@@ -162,13 +162,14 @@ public class TopMenuScript : MonoBehaviour
         WWW downloader = new WWW(imgURI);
         yield return downloader;
 
-        if (downloader.error != null || downloader.texture == null)
+        Texture2D texture = downloader.error == null ? downloader.texture : null;
+        if (downloader.error != null || texture == null)
         {
             Debug.LogError(gameObject.name + " : LoadingPicture WWW ERROR :: " + downloader.error);
             FBProfileImgLoad = false;
             yield break;
         }
-        profileImage.sprite = Sprite.Create(downloader.texture, new Rect(0, 0, downloader.texture.width, downloader.texture.height), new Vector2(0.5f, 0.5f));
+        profileImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         // The coroutine result needs this method, not the lambda, to keep the flag true only on a
         // successful download.
         FBProfileImgLoad = true;

@@ -115,15 +115,16 @@ public class UserInfoPopup : PopupBase
         WWW downloader = new WWW(imgURI);
         yield return downloader;
 
-        if (downloader.error != null || downloader.texture == null)
+        Texture2D texture = downloader.error == null ? downloader.texture : null;
+        if (downloader.error != null || texture == null)
         {
             Debug.LogError(gameObject.name + " : LoadingPicture WWW ERROR :: " + downloader.error);
             yield break;
         }
 
         this.profilePicture.sprite = Sprite.Create(
-            downloader.texture,
-            new Rect(0, 0, downloader.texture.width, downloader.texture.height),
+            texture,
+            new Rect(0, 0, texture.width, texture.height),
             new Vector2(0.5f, 0.5f));
     }
 
