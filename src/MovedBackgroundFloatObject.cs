@@ -82,7 +82,7 @@ public class MovedBackgroundFloatObject : MovedBackground
         if (_xTweener != null)
             _xTweener.Complete();
 
-        if (Mathf.Abs(TotalPosition.x - toX) > float.Epsilon)
+        if (Mathf.Abs(TotalPosition.x - toX * MoveSpeed.x) > float.Epsilon)
             _xTweener = DOTween.To(() => TotalPosition.x, BackgroundMoveToX, toX * MoveSpeed.x, duration)
                                .SetUpdate(UpdateType.Fixed).SetDelay(delay).SetEase(EaseX);
 

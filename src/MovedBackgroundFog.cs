@@ -77,7 +77,7 @@ public class MovedBackgroundFog : MovedBackground
 
 		// Skips the tween when already at the target; the previous tween has been completed first
 		// so TotalPosition is final.
-		if (Mathf.Abs(TotalPosition.x - toX) > float.Epsilon)
+		if (Mathf.Abs(TotalPosition.x - toX * MoveSpeed.x) > float.Epsilon)
 		{
 			// X is tweened to an absolute target scaled by MoveSpeed, while Y below is relative to
 			// the current position.

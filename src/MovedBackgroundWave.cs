@@ -58,7 +58,7 @@ public class MovedBackgroundWave : MovedBackground
 		if (null != _xTweener)
 			_xTweener.Complete();
 
-		if (Mathf.Abs(TotalPosition.x - toX) > float.Epsilon)
+		if (Mathf.Abs(TotalPosition.x - toX * MoveSpeed.x) > float.Epsilon)
 		{
 			_xTweener = DOTween.To(() => TotalPosition.x, BackgroundMoveToX, toX * MoveSpeed.x, duration)
 			                   .SetUpdate(UpdateType.Fixed)

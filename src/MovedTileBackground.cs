@@ -46,7 +46,7 @@ public class MovedTileBackground : MovedBackground
 		if (null != _xTweener)
 			_xTweener.Complete();
 
-		if (Mathf.Abs(TotalPosition.x - toX) > float.Epsilon)
+		if (Mathf.Abs(TotalPosition.x - toX * MoveSpeed.x) > float.Epsilon)
 		{
 			// Unlike the other backgrounds this uses the default update type, and it sets a delay
 			// only when the delay is positive.
