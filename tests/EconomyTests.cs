@@ -443,6 +443,23 @@ public class EconomyTests
         _game.Run(1f);
         Assert.Contains("Gold x2 (60 min) x1", Popup<ETCPopup>().GetComponentsInChildren<ETCPopupItem>().Select(row => GameSession.Field<Text>(row, "mainText").text));
         _game.CloseAllPopups();
+
+        // A mailbox longer than one page is listed whole: with one post a page, every post still shows.
+        int posts = G.PostList.Count;
+        Assert.True(posts > 1);
+        int postsPerPage = GameRule.Data.PostSplitCount;
+        GameRule.Data.PostSplitCount = 1;
+        try
+        {
+            _game.Tap("OpenMailBox");
+            _game.RunUntil(() => Popup<ETCPopup>() != null);
+        }
+        finally
+        {
+            GameRule.Data.PostSplitCount = postsPerPage;
+        }
+        Assert.Equal(posts, G.PostList.Count);
+        _game.CloseAllPopups();
         Assert.Empty(_game.Errors());
     }
 
