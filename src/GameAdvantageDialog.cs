@@ -88,6 +88,10 @@ public class GameAdvantageDialog : MonoBehaviour
 
     private void Close()
     {
+        if (_closed)
+        {
+            return;
+        }
         _closed = true;
         // The callback runs once per close; the flag stops the countdown from closing again.
         _closeCallback( _argument );
@@ -101,7 +105,7 @@ public class GameAdvantageDialog : MonoBehaviour
     private IEnumerator ProcessContinueButtonClick()
     {
         // Guards against a second continue press while one is handled.
-        if (_isContinue)
+        if (_isContinue || _closed)
         {
             yield break;
         }
@@ -116,6 +120,10 @@ public class GameAdvantageDialog : MonoBehaviour
 
     public void OnExitButtonClick()
     {
+        if (_closed)
+        {
+            return;
+        }
         _argument.CloseType = CloseType.Exit;
         Close();
     }
