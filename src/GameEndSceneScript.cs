@@ -776,14 +776,14 @@ public class GameEndSceneScript : MonoBehaviour
 	// 룰렛 결과 표시
 	public void Jackpot_SetGoldMore(int val)
 	{
-		int val2 = calcGold * val;
+		int jackpotGold = calcGold * val;
 
 		if (TreasureData.Table[17].CheckTreasureEquiped())
 		{
-			val2 += (int)((float)val2 * TreasureData.Table[17].CurrentSkillValue / 100.0f);
+			jackpotGold += (int)((float)jackpotGold * TreasureData.Table[17].CurrentSkillValue / 100.0f);
 		}
 
-		StartCoroutine(this.ProcessJackPotAddGold(val2));
+		StartCoroutine(this.ProcessJackPotAddGold(jackpotGold));
 	}
 
 	private IEnumerator ProcessJackPotAddGold(int finalGoldVal)

@@ -34,8 +34,8 @@ public class HpProgress : MonoBehaviour
     public void Set(float hp, float addHp)
     {
         // The reference is whichever bar is longer, so the bonus counts toward the loss.
-        float a = SubHpSlider.value > HpSlider.value ? SubHpSlider.value : HpSlider.value;
-        float diffValue = hp + addHp - a;
+        float shownHp = SubHpSlider.value > HpSlider.value ? SubHpSlider.value : HpSlider.value;
+        float diffValue = hp + addHp - shownHp;
         HpSlider.value = hp;
         SubHpSlider.value = addHp > 0.0f ? hp + addHp : 0.0f;
         // Only losses larger than AnimationLimit trigger the effect; gains and small changes just
@@ -43,7 +43,7 @@ public class HpProgress : MonoBehaviour
         // effect when the limit is 0.1.
         if (Mathf.Abs(diffValue) <= (double)AnimationLimit || diffValue >= 0.0f)
             return;
-        Decrease(diffValue, a);
+        Decrease(diffValue, shownHp);
     }
 
     /// <summary>

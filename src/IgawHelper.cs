@@ -66,19 +66,19 @@ public static class IgawHelper
 	/// </summary>
 	public static void SetNewUserActivity(int index, string activityName, string param = "")
 	{
-		string text = $"{index:D2}";
-		string text2 = "FST:" + text + "_" + activityName;
-		if (PlayerPrefs.HasKey(text2))
+		string indexText = $"{index:D2}";
+		string prefsKey = "FST:" + indexText + "_" + activityName;
+		if (PlayerPrefs.HasKey(prefsKey))
 		{
 			return;
 		}
 		// The flag is written before any report. If a report throws, this milestone is still never
 		// sent again.
-		PlayerPrefs.SetInt(text2, 1);
+		PlayerPrefs.SetInt(prefsKey, 1);
 		try
 		{
-			G.Net.LogAdd(text2, 1);
-			G.Net.LogPattern_NRU(LocaleManager.SystemLanguageToLocaleString(LocaleManager.IntIndexToSystemLanguage(ClientSettings.LanguageCode)), text + ":" + activityName);
+			G.Net.LogAdd(prefsKey, 1);
+			G.Net.LogPattern_NRU(LocaleManager.SystemLanguageToLocaleString(LocaleManager.IntIndexToSystemLanguage(ClientSettings.LanguageCode)), indexText + ":" + activityName);
 		}
 		catch
 		{

@@ -133,20 +133,20 @@ public class ArrayEnumConverter : JsonConverter
 			return;
 		}
 		Enum @enum = (Enum)value;
-		string text = @enum.ToString("G");
+		string enumText = @enum.ToString("G");
 		System.Type type = @enum.GetType();
-		string text2 = ToEnumName(type, text, CamelCaseText);
+		string enumName = ToEnumName(type, enumText, CamelCaseText);
 		// Only a combined flags value yields a comma-separated name, so only that case becomes an
 		// array.
-		if (text2.Contains(","))
+		if (enumName.Contains(","))
 		{
-			string[] content = text2.Split(',');
+			string[] content = enumName.Split(',');
 			Newtonsoft.Json.Linq.JArray jArray = new Newtonsoft.Json.Linq.JArray(content);
 			jArray.WriteTo(writer);
 		}
 		else
 		{
-			writer.WriteValue(text2);
+			writer.WriteValue(enumName);
 		}
 	}
 
@@ -160,8 +160,8 @@ public class ArrayEnumConverter : JsonConverter
 			}
 			return null;
 		}
-		bool flag = Nullable.GetUnderlyingType(objectType) != null;
-		System.Type type = (flag ? System.Nullable.GetUnderlyingType(objectType) : objectType);
+		bool isNullable = Nullable.GetUnderlyingType(objectType) != null;
+		System.Type type = (isNullable ? System.Nullable.GetUnderlyingType(objectType) : objectType);
 		try
 		{
 			Newtonsoft.Json.Linq.JToken jToken = Newtonsoft.Json.Linq.JToken.Load(reader);
@@ -170,18 +170,18 @@ public class ArrayEnumConverter : JsonConverter
 				Newtonsoft.Json.Linq.JArray jArray = (Newtonsoft.Json.Linq.JArray)jToken;
 				// Elements are OR-ed as int, so the enum's values must fit in an int. An empty
 				// array reads as 0.
-				int num = 0;
+				int combined = 0;
 				for (int i = 0; i < jArray.Count; i++)
 				{
-					num |= (int)ParseEnumName(jArray[i].ToString(), flag, type);
+					combined |= (int)ParseEnumName(jArray[i].ToString(), isNullable, type);
 				}
-				return Enum.ToObject(type, num);
+				return Enum.ToObject(type, combined);
 			}
 			// A plain string is parsed as a single enum name.
 			if (reader.TokenType == JsonToken.String)
 			{
-				string text = reader.Value.ToString();
-				return ParseEnumName(text, flag, type);
+				string enumText = reader.Value.ToString();
+				return ParseEnumName(enumText, isNullable, type);
 			}
 		}
 		catch (Exception ex)

@@ -75,20 +75,20 @@ public class LoginScene : SceneObject
 
 	private void Start()
 	{
-		int num = 0;
+		int index = 0;
 		// Walks titleImgs until an entry's language maps to the current language code. The array
 		// needs at least LocaleCount + 1 entries or indexing throws. If nothing matches, the
 		// default sprite stays.
-		while (num < LocaleManager.LocaleCount + 1)
+		while (index < LocaleManager.LocaleCount + 1)
 		{
-			if (LocaleManager.SystemLanguageToIntIndex(titleImgs[num].lang) != ClientSettings.LanguageCode)
+			if (LocaleManager.SystemLanguageToIntIndex(titleImgs[index].lang) != ClientSettings.LanguageCode)
 			{
-				num++;
+				index++;
 				continue;
 			}
-			if (titleImgs[num].img != null)
+			if (titleImgs[index].img != null)
 			{
-				titleTextImage.sprite = titleImgs[num].img;
+				titleTextImage.sprite = titleImgs[index].img;
 			}
 			else
 			{

@@ -113,7 +113,7 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
                     if (isBlockOff)
                         G.Net.BlockObject.Hide(true, true, true);
                     IsConnectWaiting = true;
-                    NewSomethingPopup component = manager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>();
+                    NewSomethingPopup popup = manager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>();
                     System.Action<bool> action = (System.Action<bool>)(isYes =>
                     {
                         if (isYes)
@@ -126,7 +126,7 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
                             isGoOffline = new bool?(true);
                         IsConnectWaiting = false;
                     });
-                    component.InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_NetworkIsUnstable) + "\n" + GameStringManager.GetString(GameStringEnum.str_Retry_Connect_Ask) + "\n" + GameStringManager.GetString(GameStringEnum.str_IfCancel_Then_Connect_By_Offline), action, true);
+                    popup.InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_NetworkIsUnstable) + "\n" + GameStringManager.GetString(GameStringEnum.str_Retry_Connect_Ask) + "\n" + GameStringManager.GetString(GameStringEnum.str_IfCancel_Then_Connect_By_Offline), action, true);
                     while (!isGoOffline.HasValue)
                         yield return null;
                     if (isGoOffline.Value)
@@ -206,7 +206,7 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
                     {
                         // Declining the default popup leads to a second prompt that offers retry
                         // or offline play.
-                        NewSomethingPopup component = manager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>();
+                        NewSomethingPopup popup = manager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>();
                         System.Action<bool> retryAction = (isYes =>
                         {
                             if (isYes)
@@ -219,7 +219,7 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
                                 isGoOffline = new bool?(true);
                             IsConnectWaiting = false;
                         });
-                        component.InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_NetworkIsUnstable) + "\n" + GameStringManager.GetString(GameStringEnum.str_Retry_Connect_Ask) + "\n" + GameStringManager.GetString(GameStringEnum.str_IfCancel_Then_Connect_By_Offline), retryAction, true);
+                        popup.InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_NetworkIsUnstable) + "\n" + GameStringManager.GetString(GameStringEnum.str_Retry_Connect_Ask) + "\n" + GameStringManager.GetString(GameStringEnum.str_IfCancel_Then_Connect_By_Offline), retryAction, true);
                     }
                 });
                 G.Net.ShowDefaultEventPopup(reply.Type, reply.Message, action);

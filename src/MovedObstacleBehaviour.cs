@@ -127,13 +127,13 @@ public class MovedObstacleBehaviour : ObstacleBehaviour {
 
 		// The column changes only on the frame it crosses the center limit, and a rider's column
 		// moves with it.
-		var flag = IsCeneter() || IsOverlap();
-		if (_isCenter != flag) {
-			_isCenter = flag;
-			Obstacle.ChangeColumnIndex(flag ? Obstacle.DefaultColumnIndex : Obstacle.DefaultColumnIndex + _direction);
+		var isCenter = IsCeneter() || IsOverlap();
+		if (_isCenter != isCenter) {
+			_isCenter = isCenter;
+			Obstacle.ChangeColumnIndex(isCenter ? Obstacle.DefaultColumnIndex : Obstacle.DefaultColumnIndex + _direction);
 			if (_isLanding) {
 				Controller.Player.ChangeColumnIndex(Obstacle.ColumnIndex);
-				Controller.Player.ChangeCharacterIndex(flag ? _landingPlayerCharacterIndex : _landingPlayerCharacterIndex + _direction);
+				Controller.Player.ChangeCharacterIndex(isCenter ? _landingPlayerCharacterIndex : _landingPlayerCharacterIndex + _direction);
 			}
 			Controller.OnCheckGuideButtonState();
 		}

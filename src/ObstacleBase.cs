@@ -195,15 +195,15 @@ public class ObstacleBase : MonoBehaviour {
 	/// </summary>
 	public float? GetPositionOffsetX() {
 		var result = 0f;
-		var flag = false;
+		var hasOffset = false;
 		foreach (var behaviour in Behaviours) {
 			var offset = behaviour.GetPositionOffsetX();
 			if (offset != null) {
 				result += offset.Value;
-				flag = true;
+				hasOffset = true;
 			}
 		}
-		return flag ? result : (float?)null;
+		return hasOffset ? result : (float?)null;
 	}
 
 	//--------------------------------------------------------------------------

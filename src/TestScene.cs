@@ -52,7 +52,7 @@ public class TestScene : SceneObject
         RefreshAll();
         // Hides the viewport for two frames and then shows it again, so the scroll view is rebuilt
         // once layout has settled.
-        StartCoroutine(BugFix());
+        StartCoroutine(RebuildViewPort());
     }
 
     private void LoadQuestTable(int characterId)
@@ -84,7 +84,7 @@ public class TestScene : SceneObject
         }
     }
 
-    private IEnumerator BugFix()
+    private IEnumerator RebuildViewPort()
     {
         ViewPort.gameObject.SetActive(false);
         yield return null;

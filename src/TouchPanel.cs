@@ -39,9 +39,9 @@ public class TouchPanel : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 		{
 			return;
 		}
-		float num = Mathf.Abs(_startPosition.x - eventData.position.x);
-		float num2 = Mathf.Abs(_startPosition.y - eventData.position.y);
-		if (!MultiDirection || num > num2)
+		float dx = Mathf.Abs(_startPosition.x - eventData.position.x);
+		float dy = Mathf.Abs(_startPosition.y - eventData.position.y);
+		if (!MultiDirection || dx > dy)
 		{
 			if (eventData.position.x < _startPosition.x - MinDragDelta)
 			{
@@ -56,7 +56,7 @@ public class TouchPanel : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 			}
 		}
 		// On an exact diagonal (dx == dy) with MultiDirection set, neither axis fires.
-		if (!MultiDirection || num < num2)
+		if (!MultiDirection || dx < dy)
 		{
 			if (eventData.position.y < _startPosition.y - MinDragDelta)
 			{
@@ -79,11 +79,11 @@ public class TouchPanel : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 		{
 			return;
 		}
-		float num = Mathf.Abs(_startPosition.x - eventData.position.x);
-		float num2 = Mathf.Abs(_startPosition.y - eventData.position.y);
+		float dx = Mathf.Abs(_startPosition.x - eventData.position.x);
+		float dy = Mathf.Abs(_startPosition.y - eventData.position.y);
 		// Fires as soon as movement passes DragEndDelta, without waiting for release. Example:
 		// start x 100, DragEndDelta 50, so x < 50 sends Left.
-		if (!MultiDirection || num > num2)
+		if (!MultiDirection || dx > dy)
 		{
 			if (eventData.position.x < _startPosition.x - DragEndDelta)
 			{
@@ -99,7 +99,7 @@ public class TouchPanel : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 				_isDragEnd = true;
 			}
 		}
-		if (!MultiDirection || num < num2)
+		if (!MultiDirection || dx < dy)
 		{
 			if (eventData.position.y < _startPosition.y - DragEndDelta)
 			{
@@ -128,11 +128,11 @@ public class TouchPanel : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDr
 
 	public void OnPointerUp(PointerEventData eventData)
 	{
-		float num = Mathf.Abs(_pointerStartPosition.x - eventData.position.x);
-		float num2 = Mathf.Abs(_pointerStartPosition.y - eventData.position.y);
+		float dx = Mathf.Abs(_pointerStartPosition.x - eventData.position.x);
+		float dy = Mathf.Abs(_pointerStartPosition.y - eventData.position.y);
 		// A tap is movement under DragEndDelta on both axes, unless a drag past MinDragDelta already
 		// counts as a swipe in OnEndDrag.
-		if (num < DragEndDelta && num2 < DragEndDelta && (!eventData.dragging || (Mathf.Abs(_startPosition.x - eventData.position.x) <= MinDragDelta && Mathf.Abs(_startPosition.y - eventData.position.y) <= MinDragDelta)))
+		if (dx < DragEndDelta && dy < DragEndDelta && (!eventData.dragging || (Mathf.Abs(_startPosition.x - eventData.position.x) <= MinDragDelta && Mathf.Abs(_startPosition.y - eventData.position.y) <= MinDragDelta)))
 		{
 			if (TouchEvents != null)
 			{
