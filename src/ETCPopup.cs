@@ -37,9 +37,9 @@ public class ETCPopup : PopupBase
 
 		for (int i = 0; i < TabListContent.childCount; i++)
 		{
-			int tempSaveValue = i;
+			int tab = i;
 			TabListContent.GetChild(i).GetComponent<Button>().onClick.RemoveAllListeners();
-			TabListContent.GetChild(i).GetComponent<Button>().onClick.AddListener(() => SelectTab(tempSaveValue));
+			TabListContent.GetChild(i).GetComponent<Button>().onClick.AddListener(() => SelectTab(tab));
 		}
 		SelectTab(tabIndex, true);
 	}

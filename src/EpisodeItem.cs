@@ -89,9 +89,9 @@ public class EpisodeItem : MonoBehaviour {
                 go.GetComponent<Button>().onClick.RemoveAllListeners();
                 // The loop index is copied so each listener keeps its own slot. Capturing i
                 // directly would see the final loop value.
-                int temp = i;
+                int slot = i;
                 go.GetComponent<Button>().onClick.AddListener(() => {
-                    G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_CharacterInfo).GetComponent<CharInfoPopup>().Init(Character.Table[EpisodeData.Table[ep_ID].CharacterId[temp]].Id);
+                    G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_CharacterInfo).GetComponent<CharInfoPopup>().Init(Character.Table[EpisodeData.Table[ep_ID].CharacterId[slot]].Id);
                 });
             }
             else {

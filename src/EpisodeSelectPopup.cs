@@ -152,11 +152,11 @@ public class EpisodeSelectPopup : PopupBase {
         // Runs on G.Net so the request keeps going after this popup closes.
         G.Net.StartCoroutine(G.Net.ProcessSelectEpisode(new NetReply(), (int)G.PlayerDataInfo.SelectedEpisodeIndex));
 
-        var o = FindObjectOfType<EpisodeInfoSettingScript>();
-        o.SelectEpisode(epNum);
+        var episodeInfo = FindObjectOfType<EpisodeInfoSettingScript>();
+        episodeInfo.SelectEpisode(epNum);
 
-        var mo = FindObjectOfType<MainEquipedSettingScript>();
-        mo.PlaySetAnimation();
+        var mainEquipedSetting = FindObjectOfType<MainEquipedSettingScript>();
+        mainEquipedSetting.PlaySetAnimation();
 
         OnClose();
     }

@@ -371,11 +371,11 @@ public class GameEndSceneScript : MonoBehaviour
 				currentRankUp = 0;
 
 			//월드랭크
-			StringBuilder st = new StringBuilder(GameStringManager.GetString(GameStringEnum.str_BestRecord));
-			st.Append(" : ");
-			st.Append(G.PlayerDataInfo.MyRanks[G.PlayerDataInfo.SelectedEpisodeIndex]);
-			st.Append(" (");
-			st.Append(Math.Abs(currentRankUp));
+			StringBuilder rankText = new StringBuilder(GameStringManager.GetString(GameStringEnum.str_BestRecord));
+			rankText.Append(" : ");
+			rankText.Append(G.PlayerDataInfo.MyRanks[G.PlayerDataInfo.SelectedEpisodeIndex]);
+			rankText.Append(" (");
+			rankText.Append(Math.Abs(currentRankUp));
 
 			if (currentRankUp > 0)
 			{
@@ -386,13 +386,13 @@ public class GameEndSceneScript : MonoBehaviour
 				this.worldRankArrow.sprite = this.arrowSprites[1];
 			}
 
-			this.worldRankText.text = st.ToString();
+			this.worldRankText.text = rankText.ToString();
 			this.worldRankArrow.gameObject.SetActive(!(currentRankUp == 0));
 
 			//페이스북 랭크
-			st = new StringBuilder();
-			st.Append(GameStringManager.GetString(GameStringEnum.str_FriendRank));
-			st.Append(" : ");
+			rankText = new StringBuilder();
+			rankText.Append(GameStringManager.GetString(GameStringEnum.str_FriendRank));
+			rankText.Append(" : ");
 			if (G.Auth.IsLogined(AuthType.Facebook))
 			{
 				int currentFriendRank =
@@ -402,9 +402,9 @@ public class GameEndSceneScript : MonoBehaviour
 
 				currentRankUp = lastfriendRank - currentFriendRank;
 
-				st.Append(currentFriendRank);
-				st.Append(" (");
-                st.Append(Math.Abs(currentRankUp));
+				rankText.Append(currentFriendRank);
+				rankText.Append(" (");
+                rankText.Append(Math.Abs(currentRankUp));
 
 				if (currentRankUp > 0)
 				{
@@ -420,10 +420,10 @@ public class GameEndSceneScript : MonoBehaviour
 			}
 			else
 			{
-				st.Append("- (0");
+				rankText.Append("- (0");
 				this.friendRankArrow.gameObject.SetActive(false);
 			}
-			this.friendRankText.text = st.ToString();
+			this.friendRankText.text = rankText.ToString();
 		}
 
 		if (G.IsOfflineMode == false)
@@ -605,8 +605,8 @@ public class GameEndSceneScript : MonoBehaviour
 			 (SoundManager.IsSoundPlaying(SoundList.Sound_BGM_MainScene_02) == false) &&
 			 SceneLoadingObj.GetLoadingObj().IsShowing == false)
 		{
-			SoundList go = (SoundList)(1 + UnityEngine.Random.Range(0, 2));
-			SoundManager.PlayBGM(go, true);
+			SoundList bgm = (SoundList)(1 + UnityEngine.Random.Range(0, 2));
+			SoundManager.PlayBGM(bgm, true);
 		}
 
 		// 뒤로가기

@@ -141,13 +141,13 @@ public class WallFollowBehaviour : MonoBehaviour
 {
     public static void Initialize(GameObject go, Transform targetTf, Vector3 positionOffset, float limitY)
     {
-        WallFollowBehaviour cwb = go.GetOrAddComponent<WallFollowBehaviour>();
-        cwb.TargetTf = targetTf;
-        cwb.PositionOffset = positionOffset;
-        cwb.LimitY = limitY;
+        WallFollowBehaviour wallFollow = go.GetOrAddComponent<WallFollowBehaviour>();
+        wallFollow.TargetTf = targetTf;
+        wallFollow.PositionOffset = positionOffset;
+        wallFollow.LimitY = limitY;
         // Runs one step at once so the object is placed, and possibly hidden, without waiting for
         // the next physics tick.
-        cwb.FixedUpdate();
+        wallFollow.FixedUpdate();
     }
 
     public Transform TargetTf;

@@ -324,8 +324,8 @@ public class GameScene : SceneObject
 
         for (int i = 0; i < nameTextOutLines.Length; ++i)
         {
-            int tempSaveIncounter = i;
-            DOTween.ToAlpha(() => nameTextOutLines[tempSaveIncounter].effectColor, p => nameTextOutLines[tempSaveIncounter].effectColor = p, 1, 1).SetUpdate(UpdateType.Fixed).SetEase(Ease.Linear);
+            int outlineIndex = i;
+            DOTween.ToAlpha(() => nameTextOutLines[outlineIndex].effectColor, p => nameTextOutLines[outlineIndex].effectColor = p, 1, 1).SetUpdate(UpdateType.Fixed).SetEase(Ease.Linear);
         }
 
         yield return DOTween.ToAlpha(() => GameStartObject.EpisodeNameText.color, p => GameStartObject.EpisodeNameText.color = p, 1, 1).SetUpdate(UpdateType.Fixed).SetEase(Ease.Linear).WaitForCompletion();
@@ -335,8 +335,8 @@ public class GameScene : SceneObject
 
         for (int i = 0; i < nameTextOutLines.Length; ++i)
         {
-            int tempSaveIncounter = i;
-            DOTween.ToAlpha(() => nameTextOutLines[tempSaveIncounter].effectColor, p => nameTextOutLines[tempSaveIncounter].effectColor = p, 0, 0.8f).SetDelay(backgroundMoveDuration - 0.8f).SetUpdate(UpdateType.Fixed).SetEase(Ease.Linear);
+            int outlineIndex = i;
+            DOTween.ToAlpha(() => nameTextOutLines[outlineIndex].effectColor, p => nameTextOutLines[outlineIndex].effectColor = p, 0, 0.8f).SetDelay(backgroundMoveDuration - 0.8f).SetUpdate(UpdateType.Fixed).SetEase(Ease.Linear);
         }
 
         DOTween.ToAlpha(() => GameStartObject.EpisodeNameText.color, p => GameStartObject.EpisodeNameText.color = p, 0, 0.8f).SetDelay(backgroundMoveDuration - 0.8f).SetUpdate(UpdateType.Fixed).SetEase(Ease.Linear);

@@ -190,8 +190,8 @@ public class GameStartInfo
 
 
 			if (G.WorldRankNearDatas[episodeIndex] != null)
-				foreach (var re in G.WorldRankNearDatas[episodeIndex])
-					ghostPlayerDataList.Add(GhostPlayerData.FromRankData(re, episodeIndex, re.Rank));
+				foreach (var rankData in G.WorldRankNearDatas[episodeIndex])
+					ghostPlayerDataList.Add(GhostPlayerData.FromRankData(rankData, episodeIndex, rankData.Rank));
 
 			if (G.FriendRankDatas.Length > 0)
 			{

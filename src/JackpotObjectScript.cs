@@ -67,15 +67,15 @@ public class JackpotObjectScript : MonoBehaviour
     {
         int nowVal = Mathf.RoundToInt(jackpotGauge.fillAmount * 100.0f);
         float nowTime = 0.0f;
-        Vector2 tempVec1 = new Vector2(nowVal, 0.0f);
-        Vector2 tempVec2 = new Vector2(targetVal, 0.0f);
+        Vector2 fromGauge = new Vector2(nowVal, 0.0f);
+        Vector2 toGauge = new Vector2(targetVal, 0.0f);
         while (nowTime < time)
         {
             nowTime += Time.deltaTime;
             if (nowTime > time)
                 nowTime = time;
 
-            this.SetJackpotGauge((int)Vector2.Lerp(tempVec1, tempVec2, nowTime / time).x);
+            this.SetJackpotGauge((int)Vector2.Lerp(fromGauge, toGauge, nowTime / time).x);
             yield return null;
         }
 

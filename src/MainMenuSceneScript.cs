@@ -393,11 +393,11 @@ public class MainMenuSceneScript : SceneObject
                         continue;
                     }
 
-                    PopupManager n = G.ActivePopupManager;
-                    n.OpenPopup(PopupListEnum.Popup_FullScreenNotice).GetComponent<FullScreenNoticePopup>().Init(i, null);
+                    PopupManager popupManager = G.ActivePopupManager;
+                    popupManager.OpenPopup(PopupListEnum.Popup_FullScreenNotice).GetComponent<FullScreenNoticePopup>().Init(i, null);
 
                     // Waits until all popups close so notices appear one at a time.
-                    while (n.NowOpendPopupCount > 0)
+                    while (popupManager.NowOpendPopupCount > 0)
                     {
                         yield return null;
                     }

@@ -404,8 +404,8 @@ public class NetSocket : MonoBehaviour
         try
         {
             // chunk error
-            ushort ch8 = ushort.Parse(_parser.NextToken());
-            if (Chunk8(_parser.GetText()) != ch8) throw new Exception("Exception");
+            ushort checksum = ushort.Parse(_parser.NextToken());
+            if (Chunk8(_parser.GetText()) != checksum) throw new Exception("Exception");
         }
         catch { if (Net_ST.I.VIEW()) Debug.Log("메세지 오류[청크]"); return false; }
 

@@ -66,12 +66,12 @@ public class Net_ST {
 	private Net_ST() {
 		// Reuses an existing "Net Socket" object so a second socket is never created; if one
 		// exists without a NetSocket component, m_netSocket ends up null.
-		GameObject temp_socket = GameObject.Find("Net Socket");
-		if (temp_socket == null) {
-			temp_socket = new GameObject("Net Socket");
-			temp_socket.AddComponent<NetSocket>();
+		GameObject socket_obj = GameObject.Find("Net Socket");
+		if (socket_obj == null) {
+			socket_obj = new GameObject("Net Socket");
+			socket_obj.AddComponent<NetSocket>();
 		}
-		m_netSocket = temp_socket.GetComponent<NetSocket>();
+		m_netSocket = socket_obj.GetComponent<NetSocket>();
 	}
 
 	public void Regist_AlertForm(MonoBehaviour_Event _go) {
@@ -704,11 +704,11 @@ public class Net_ST {
 					switch (check) {
 					case "db":
 						string json_str_p = parser.NextToken();
-						string ver_q = LOADTEXT("INVEN_VER", string.Empty);
-						string ver_r = parser.NextToken();
+						string saved_ver = LOADTEXT("INVEN_VER", string.Empty);
+						string server_ver = parser.NextToken();
 						if (!string.IsNullOrEmpty(json_str_p))
-							if(ver_q != ver_r) {
-								SAVETEXT("INVEN_VER", ver_r);
+							if(saved_ver != server_ver) {
+								SAVETEXT("INVEN_VER", server_ver);
 								SAVETEXT("INVEN_TEXT", json_str_p);
 							}
 						// Rebuilt from the cache every time; a duplicate "uid" makes Add throw,
@@ -794,9 +794,9 @@ public class Net_ST {
 			if (INVEN_HEART >= INVEN_HEART_MAX) {
 				return 0;
 			}
-			double secv = (m_Time_Heart_Charge - DateTime.Now).TotalSeconds;
-			if (0 <= secv)
-				return (int)secv;
+			double sec_left = (m_Time_Heart_Charge - DateTime.Now).TotalSeconds;
+			if (0 <= sec_left)
+				return (int)sec_left;
 
 			if (m_isCallHeart == false && G.IsOfflineMode == false) {
 				Call_InvenMoney(null); // 하트 갱신만 요청함

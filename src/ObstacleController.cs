@@ -435,10 +435,10 @@ public class ObstacleController : GameControlObject
             DespawnObstacle(found);
         }
 
-        var newO = SpawnObstacle(obstacleId, row, column, 1);
-        newO.SetVisit(true);
+        var newObstacle = SpawnObstacle(obstacleId, row, column, 1);
+        newObstacle.SetVisit(true);
 
-        return newO;
+        return newObstacle;
     }
 
     /// <summary>

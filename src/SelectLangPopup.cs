@@ -35,7 +35,7 @@ public class SelectLangPopup : PopupBase
         {
             // Copies the loop variable so that each listener captures its own code rather than the
             // final value of i.
-            int tempSavingIncounter = i;
+            int langCode = i;
             if(showCloseButton == true)
             {
                 languages[i - 1].GetComponent<Image>().sprite = (ClientSettings.LanguageCode == i) ? buttonSprites[0] : buttonSprites[1];
@@ -47,7 +47,7 @@ public class SelectLangPopup : PopupBase
             
             languages[i - 1].transform.GetChild(0).GetComponent<Text>().text = GameStringManager.GetNativeLanguageName(i);
             languages[i - 1].onClick.RemoveAllListeners();
-            languages[i - 1].onClick.AddListener(() => { ChangeLang(tempSavingIncounter); });
+            languages[i - 1].onClick.AddListener(() => { ChangeLang(langCode); });
         }
     }
 
@@ -99,25 +99,25 @@ public class SelectLangPopup : PopupBase
 
         G.LoadLangDataTables(ClientSettings.LanguageCode, true);
 
-        TreasureScreenScript tss = FindObjectOfType<TreasureScreenScript>();
-        if (tss != null)
+        TreasureScreenScript treasureScreen = FindObjectOfType<TreasureScreenScript>();
+        if (treasureScreen != null)
         {
             for (int i = 0; i < G.PlayerDataInfo.EquipedTreasureIDArray.Length; i++)
             {
-                tss.SetEquipSlot(i, G.PlayerDataInfo.EquipedTreasureIDArray[i]);
+                treasureScreen.SetEquipSlot(i, G.PlayerDataInfo.EquipedTreasureIDArray[i]);
             }
         }
 
-        CharacterScreenScript csss = FindObjectOfType<CharacterScreenScript>();
-        if (csss != null)
+        CharacterScreenScript characterScreen = FindObjectOfType<CharacterScreenScript>();
+        if (characterScreen != null)
         {
-            csss.ReloadCharInfoItems();
+            characterScreen.ReloadCharInfoItems();
         }
 
-        EpisodeInfoSettingScript eiss = FindObjectOfType<EpisodeInfoSettingScript>();
-        if (eiss != null)
+        EpisodeInfoSettingScript episodeInfo = FindObjectOfType<EpisodeInfoSettingScript>();
+        if (episodeInfo != null)
         {
-            eiss.SetEpisodeNameBox();
+            episodeInfo.SetEpisodeNameBox();
         }
     }
 }

@@ -83,7 +83,7 @@ public class TermsPopup : PopupBase
         float areaHeight = bodyText.rectTransform.rect.size.y;
 
         // 줄 단위로 나눈 문자열
-        string[] tempData = strData.Split('\n');
+        string[] lines = strData.Split('\n');
 
         // 페이지 단위로 가공된 텍스트
         StringBuilder sb = new StringBuilder();
@@ -91,9 +91,9 @@ public class TermsPopup : PopupBase
         // 페이지 단위로 만들어진 문자열 모음
         strDatas = new List<string>();
 
-        int tempDataIndex = 0;
+        int lineIndex = 0;
         bool isBreak = false;
-        while (tempDataIndex < tempData.Length)
+        while (lineIndex < lines.Length)
         {
             // isBreak is never set, so the loop runs until every line is used.
             if (isBreak)
@@ -102,17 +102,17 @@ public class TermsPopup : PopupBase
             }
 
             // 폰트크기를 가지고 생성된 문자열의 실제 길이
-            float currentLength = bodyText.cachedTextGenerator.GetPreferredHeight(sb.ToString() + tempData[tempDataIndex], setting);
+            float currentLength = bodyText.cachedTextGenerator.GetPreferredHeight(sb.ToString() + lines[lineIndex], setting);
             if (areaHeight > currentLength)
             {
                 // 문단 단위를 따로 자르지 않고 이 줄만 자른다.
-                sb.AppendLine(tempData[tempDataIndex]);
-                ++tempDataIndex;    // 다음 문단으로 넘어감
+                sb.AppendLine(lines[lineIndex]);
+                ++lineIndex;    // 다음 문단으로 넘어감
             }
             else if (sb.Length == 0)
             {
                 // 문단단위를 자른다
-                string[] paras = tempData[tempDataIndex].Split(' ');
+                string[] paras = lines[lineIndex].Split(' ');
                 for (int j = 0; j < paras.Length; ++j)
                 {
                     currentLength = bodyText.cachedTextGenerator.GetPreferredHeight(sb.ToString() + paras[j], setting);
@@ -128,8 +128,8 @@ public class TermsPopup : PopupBase
                         if (j == 0)
                         {
                             Debug.LogError("Split Error!!");
-                            sb.AppendLine(tempData[tempDataIndex]);
-                            ++tempDataIndex;
+                            sb.AppendLine(lines[lineIndex]);
+                            ++lineIndex;
                             break;
                         }
                         strDatas.Add(sb.ToString());
@@ -146,7 +146,7 @@ public class TermsPopup : PopupBase
                     strDatas.Add(sb.ToString());
                     sb.Length = 0;
                 }
-                ++tempDataIndex;    // 다음 문단으로 넘어감
+                ++lineIndex;    // 다음 문단으로 넘어감
             }
             else
             {

@@ -243,7 +243,7 @@ public class TreasureItemScript : MonoBehaviour
         // One pump cycle is split into four equal quarters. Example: pumpTime 2 gives quarters of
         // 0.5 seconds each, going scale up, down, up, down while the rotation swings between the
         // two angles.
-        float seck = pumpTime * 0.25f;
+        float quarter = pumpTime * 0.25f;
 
         while(true)
         {
@@ -254,23 +254,23 @@ public class TreasureItemScript : MonoBehaviour
             if(nowTime > pumpTime)
                 nowTime -= pumpTime;
 
-            if(nowTime < seck)
-                icon.transform.localScale = Vector2.Lerp(Vector2.one, pumpMaxVec, nowTime / seck);
-            else if(nowTime < seck * 2)
-                icon.transform.localScale = Vector2.Lerp(pumpMaxVec, Vector2.one, (nowTime - seck) / seck);
-            else if(nowTime < seck * 3)
-                icon.transform.localScale = Vector2.Lerp(Vector2.one, pumpMaxVec, (nowTime - seck * 2) / seck);
+            if(nowTime < quarter)
+                icon.transform.localScale = Vector2.Lerp(Vector2.one, pumpMaxVec, nowTime / quarter);
+            else if(nowTime < quarter * 2)
+                icon.transform.localScale = Vector2.Lerp(pumpMaxVec, Vector2.one, (nowTime - quarter) / quarter);
+            else if(nowTime < quarter * 3)
+                icon.transform.localScale = Vector2.Lerp(Vector2.one, pumpMaxVec, (nowTime - quarter * 2) / quarter);
             else
-                icon.transform.localScale = Vector2.Lerp(pumpMaxVec, Vector2.one, (nowTime - seck * 3) / seck);
+                icon.transform.localScale = Vector2.Lerp(pumpMaxVec, Vector2.one, (nowTime - quarter * 3) / quarter);
 
-            if(nowTime < seck)
-                icon.transform.rotation = Quaternion.Euler(Vector3.Lerp(pumpRotVec1, Vector3.zero, (nowTime) / seck));
-            else if(nowTime < seck * 2)
-                icon.transform.rotation = Quaternion.Euler(Vector3.Lerp(Vector3.zero, pumpRotVec2, (nowTime - seck) / seck));
-            else if(nowTime < seck * 3)
-                icon.transform.rotation = Quaternion.Euler(Vector3.Lerp(pumpRotVec2, Vector3.zero, (nowTime - seck * 2) / seck));
+            if(nowTime < quarter)
+                icon.transform.rotation = Quaternion.Euler(Vector3.Lerp(pumpRotVec1, Vector3.zero, (nowTime) / quarter));
+            else if(nowTime < quarter * 2)
+                icon.transform.rotation = Quaternion.Euler(Vector3.Lerp(Vector3.zero, pumpRotVec2, (nowTime - quarter) / quarter));
+            else if(nowTime < quarter * 3)
+                icon.transform.rotation = Quaternion.Euler(Vector3.Lerp(pumpRotVec2, Vector3.zero, (nowTime - quarter * 2) / quarter));
             else
-                icon.transform.rotation = Quaternion.Euler(Vector3.Lerp(Vector3.zero, pumpRotVec1, (nowTime - seck * 3) / seck));
+                icon.transform.rotation = Quaternion.Euler(Vector3.Lerp(Vector3.zero, pumpRotVec1, (nowTime - quarter * 3) / quarter));
 
             yield return null;
         }
@@ -550,11 +550,11 @@ public class TreasureScreenScript : MonoBehaviour
                 NetReply reply = new NetReply();
                 reply.SendCompleteCallback = (p) =>
                 {
-                    NetBuyGacha cd = (NetBuyGacha)reply.CustomData;
+                    NetBuyGacha gachaResult = (NetBuyGacha)reply.CustomData;
 
                     // LimitFail shows a failure popup and no reveal. Reveals run only when the
                     // network is skipped or the reply is of type VALUE_SET.
-                    if(cd.ResultType == NetBuyGacha.Type.LimitFail)
+                    if(gachaResult.ResultType == NetBuyGacha.Type.LimitFail)
                     {
                         // 실패 팝업
                         G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(
@@ -569,7 +569,7 @@ public class TreasureScreenScript : MonoBehaviour
                         // The popup is placed at this screen's position before StartOpen shows the
                         // first box.
                         gachaOpenObject.transform.position = transform.position;
-                        gachaOpenObject.GetComponent<OpenGachaObject>().StartOpen(prevTreasureIds, cd.TreasureIds, idx, (int res) =>
+                        gachaOpenObject.GetComponent<OpenGachaObject>().StartOpen(prevTreasureIds, gachaResult.TreasureIds, idx, (int res) =>
                         {
                             itemList[res].SetItemInfo(res);
                             SetGachaButtonsIsMax();

@@ -88,10 +88,10 @@ public class UserInfoItem : MonoBehaviour
     public void GraphInitalize()
     {
         int topVal=0; 
-        int sliveVal = 0;
-        this.GetGraphMaxValueAndSliceCount(ref topVal, ref sliveVal);
+        int sliceVal = 0;
+        this.GetGraphMaxValueAndSliceCount(ref topVal, ref sliceVal);
 
-        CreateBackground(sliveVal);
+        CreateBackground(sliceVal);
 
         // Labels sit at 80% and 20% of the graph top. For example, topVal 3000 gives 2,400 and
         // 600.
@@ -103,7 +103,7 @@ public class UserInfoItem : MonoBehaviour
     /// <summary>
     /// A max below 10 uses topVal 10 and one slice, because Log10 of 0 or a single digit gives no
     /// usable band. Otherwise the max is rounded up to the next multiple of its leading power of
-    /// ten. For example, 3450 gives temp 1000, topVal 4000 and slice count 3.
+    /// ten. For example, 3450 gives powerOfTen 1000, topVal 4000 and slice count 3.
     /// </summary>
     private void GetGraphMaxValueAndSliceCount(ref int topVal, ref int sliceVal)
     {
@@ -119,10 +119,10 @@ public class UserInfoItem : MonoBehaviour
             // Floor and Truncate agree here because maxData is at least 10, so the log is
             // positive.
             sliceVal = (int)System.Math.Floor(System.Math.Log10(maxData));
-            long temp = (long)Mathf.Pow(10, (int)System.Math.Truncate(System.Math.Log10(maxData)));
+            long powerOfTen = (long)Mathf.Pow(10, (int)System.Math.Truncate(System.Math.Log10(maxData)));
             // The integer division drops the remainder before adding one, so topVal is always
             // above maxData and no bar reaches full height.
-            topVal = ((int)(maxData / temp + 1)) * (int)temp;
+            topVal = ((int)(maxData / powerOfTen + 1)) * (int)powerOfTen;
         }
     }
 
@@ -200,11 +200,11 @@ public class UserInfoItem : MonoBehaviour
         }
         else
         {
-            Transform obj = Instantiate(graphBarObject, graphBarContent).transform;
-            obj.gameObject.SetActive(true);
-            obj.localScale = Vector3.one;
-            obj.SetAsLastSibling();
-            return obj;
+            Transform bar = Instantiate(graphBarObject, graphBarContent).transform;
+            bar.gameObject.SetActive(true);
+            bar.localScale = Vector3.one;
+            bar.SetAsLastSibling();
+            return bar;
         }
     }
 
