@@ -212,8 +212,7 @@ public static class AssetBundleManager
 		if (m_DicAssetBundleRefs.ContainsKey(bundleName))
 		{
 			AssetBundle bundle = m_DicAssetBundleRefs[bundleName].Bundle;
-			Object obj = bundle.LoadAsset(assetName);
-			asset = obj as T;
+			asset = bundle.LoadAsset(assetName) as T;
 		}
 		return asset;
 	}

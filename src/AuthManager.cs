@@ -48,8 +48,7 @@ public class AuthManager : MonobehaviourCoroutineEvent
             }
             try
             {
-                var enumValue = (AuthType)Enum.Parse(typeof(AuthType), value);
-                return enumValue;
+                return (AuthType)Enum.Parse(typeof(AuthType), value);
             }
             catch (Exception)
             {

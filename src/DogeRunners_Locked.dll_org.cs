@@ -559,7 +559,7 @@ public class BackgroundController : GameControlObject {
 			for (var i = 0; i < background.ParticleSystemList.Count; i++) {
 				var ps = background.ParticleSystemList[i];
 				var main = ps.main;
-				var startColor = (Color)main.startColor.color;
+				var startColor = main.startColor.color;
 				startColor.a = value;
 				main.startColor = startColor;
 				var pc = ps.particleCount;
@@ -568,7 +568,7 @@ public class BackgroundController : GameControlObject {
 				// particleCount entries are live and written back.
 				ps.GetParticles(particles);
 				for (var j = 0; j < pc; j++) {
-					var pcc = (Color32)particles[j].startColor;
+					var pcc = particles[j].startColor;
 					// The float alpha 0..1 maps to a byte 0..255, for example 0.5 gives 127 after
 					// truncation.
 					pcc.a = (byte)(255f * value);

@@ -52,7 +52,7 @@ public class EpisodeSelectPopup : PopupBase {
 
         // Scrolls so the selected episode is at the top, using a step of 1006 units. For example,
         // index 2 gives y = 2012.
-        normalizedListScrolledPos.y = ((int)G.PlayerDataInfo.SelectedEpisodeIndex) * 1006f;
+        normalizedListScrolledPos.y = G.PlayerDataInfo.SelectedEpisodeIndex * 1006f;
         listItemContent.anchoredPosition = normalizedListScrolledPos;
 
         // 다른 팝업 열기 
@@ -150,7 +150,7 @@ public class EpisodeSelectPopup : PopupBase {
         // Stored 0-based, while epNum is the 1-based episode id.
         G.PlayerDataInfo.SelectedEpisodeIndex = epNum - 1;
         // Runs on G.Net so the request keeps going after this popup closes.
-        G.Net.StartCoroutine(G.Net.ProcessSelectEpisode(new NetReply(), (int)G.PlayerDataInfo.SelectedEpisodeIndex));
+        G.Net.StartCoroutine(G.Net.ProcessSelectEpisode(new NetReply(), G.PlayerDataInfo.SelectedEpisodeIndex));
 
         var episodeInfo = FindObjectOfType<EpisodeInfoSettingScript>();
         episodeInfo.SelectEpisode(epNum);

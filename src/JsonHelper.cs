@@ -140,9 +140,7 @@ public class ArrayEnumConverter : JsonConverter
 		// array.
 		if (enumName.Contains(","))
 		{
-			string[] content = enumName.Split(',');
-			Newtonsoft.Json.Linq.JArray jArray = new Newtonsoft.Json.Linq.JArray(content);
-			jArray.WriteTo(writer);
+			new Newtonsoft.Json.Linq.JArray(enumName.Split(',')).WriteTo(writer);
 		}
 		else
 		{
@@ -180,8 +178,7 @@ public class ArrayEnumConverter : JsonConverter
 			// A plain string is parsed as a single enum name.
 			if (reader.TokenType == JsonToken.String)
 			{
-				string enumText = reader.Value.ToString();
-				return ParseEnumName(enumText, isNullable, type);
+				return ParseEnumName(reader.Value.ToString(), isNullable, type);
 			}
 		}
 		catch (Exception ex)

@@ -35,8 +35,7 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
                 }
                 break;
             case MSG_TYPE.SERVER_MSG_DB_MAINTENANCE:
-                MSG_paser msg_paser = (MSG_paser)msg;
-                G.Net.SetDbMaintenance(msg_paser.NextToken());
+                G.Net.SetDbMaintenance(((MSG_paser)msg).NextToken());
                 break;
             default:
                 G.Net.SetDbMaintenance(null);
@@ -114,7 +113,7 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
                         G.Net.BlockObject.Hide(true, true, true);
                     IsConnectWaiting = true;
                     NewSomethingPopup popup = manager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>();
-                    System.Action<bool> action = (System.Action<bool>)(isYes =>
+                    System.Action<bool> action = isYes =>
                     {
                         if (isYes)
                         {
@@ -125,7 +124,7 @@ public class MonobehaviourCoroutineEvent : MonoBehaviour_Event
                         else
                             isGoOffline = new bool?(true);
                         IsConnectWaiting = false;
-                    });
+                    };
                     popup.InitSomethingPopup(GameStringManager.GetString(GameStringEnum.str_NetworkIsUnstable) + "\n" + GameStringManager.GetString(GameStringEnum.str_Retry_Connect_Ask) + "\n" + GameStringManager.GetString(GameStringEnum.str_IfCancel_Then_Connect_By_Offline), action, true);
                     while (!isGoOffline.HasValue)
                         yield return null;

@@ -197,8 +197,7 @@ public class NetSocket : MonoBehaviour
     {
         try
         {
-            AsyncCallback recieveData = new AsyncCallback(GetRecievedData);
-            Sock.BeginReceive(m_byBuff, 0, m_byBuff.Length, 0, recieveData, this);
+            Sock.BeginReceive(m_byBuff, 0, m_byBuff.Length, 0, GetRecievedData, this);
         }
         catch (Exception)
         {

@@ -557,8 +557,7 @@ public class Net_ST {
 			break;
 		}
 
-		QueueObj q_obj = new QueueObj(_sender, _netType, _msg);
-		m_msgQueue.Add(q_obj);
+		m_msgQueue.Add(new QueueObj(_sender, _netType, _msg));
 
 		// Every send makes its caller the target of later socket and system events.
 		m_last_sender = _sender;

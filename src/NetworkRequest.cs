@@ -43,8 +43,7 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
     private MonobehaviourCoroutineEvent MakeNetSender()
     {
         GameObject go = gameObject.AddChild();
-        var monobehaviourEvent = go.AddComponent<MonobehaviourCoroutineEvent>();
-        return monobehaviourEvent;
+        return go.AddComponent<MonobehaviourCoroutineEvent>();
     }
 
     protected void SendPrepare(NetReply reply)
@@ -296,19 +295,19 @@ public class NetworkRequest : MonobehaviourCoroutineEvent
         {
             if (item.SubType == (int)ItemSubType.GoldBooster2X30)
             {
-                yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.GoldBooster, (int)item.SubType, 30 * 60, isFromPost, item.Value));
+                yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.GoldBooster, item.SubType, 30 * 60, isFromPost, item.Value));
             }
             else if (item.SubType == (int)ItemSubType.GoldBooster2X60)
             {
-                yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.GoldBooster, (int)item.SubType, 60 * 60, isFromPost, item.Value));
+                yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.GoldBooster, item.SubType, 60 * 60, isFromPost, item.Value));
             }
             else if (item.SubType == (int)ItemSubType.ExpBooster2X30)
             {
-                yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.ExpBooster, (int)item.SubType, 30 * 60, isFromPost, item.Value));
+                yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.ExpBooster, item.SubType, 30 * 60, isFromPost, item.Value));
             }
             else if (item.SubType == (int)ItemSubType.ExpBooster2X60)
             {
-                yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.ExpBooster, (int)item.SubType, 60 * 60, isFromPost, item.Value));
+                yield return StartCoroutine(G.Net.ProcessUseTimeBooster(reply, UsedItemType.ExpBooster, item.SubType, 60 * 60, isFromPost, item.Value));
             }
             else if (item.SubType >= (int)ItemSubType.CharacterStartIndex && item.SubType < ((int)ItemSubType.CharacterStartIndex) + Character.Table.Count)
             {

@@ -134,9 +134,7 @@ public class ObstacleBase : MonoBehaviour {
 	/// </summary>
 	public void RemoveBehaviour<T>() where T : ObstacleBehaviour {
 		for (int i = Behaviours.Count - 1; i >= 0; i--) {
-			var behaviour = Behaviours[i];
-			var obj = behaviour as T;
-			if (obj != null) {
+			if (Behaviours[i] is T) {
 				Behaviours.RemoveAt(i);
 			}
 		}
@@ -173,10 +171,7 @@ public class ObstacleBase : MonoBehaviour {
 	/// True only when some behaviour answers null, meaning it currently covers every column.
 	/// </summary>
 	public bool IsAllColumnSafe() {
-		return Behaviours.Any(p => {
-			var check = p.CheckColumn(ColumnIndex);
-			return check == null;
-		});
+		return Behaviours.Any(p => p.CheckColumn(ColumnIndex) == null);
 	}
 
 	public T GetObstacleBehaviour<T>() where T : ObstacleBehaviour {

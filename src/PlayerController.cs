@@ -118,9 +118,8 @@ public class PlayerController : GameControlObject
     public void Initialize()
     {
         this.IsInitialized = true;
-        // Both values are cast to int before they are added, so any fractional max hp or treasure
-        // bonus is dropped.
-        this._hp = (int)G.GameStartInfo.Character.GetMaxHp((int)G.GameStartInfo.CharacterLevel) + (int)G.GameStartInfo.GetTreasureValue(TreasureType.HpMaxPlus);
+        // The treasure bonus is cast to int before it is added, so a fractional bonus is dropped.
+        this._hp = G.GameStartInfo.Character.GetMaxHp((int)G.GameStartInfo.CharacterLevel) + (int)G.GameStartInfo.GetTreasureValue(TreasureType.HpMaxPlus);
         this._additionalHp = G.GameStartInfo.IsHpBooster ? GameRule.Data.GameHpItemBonus : 0;
         this.StartMaxHp = this._hp + this._additionalHp;
         // MaxHp is at least the global setting and is raised to the starting hp (including the

@@ -28,10 +28,10 @@ public class RankChangedAniObject : MonoBehaviour {
     /// 데이터 초기화. UI세팅.
     /// </summary>
     public void InitializeData() {
-        topUserInfoItem.SetItemInfo(G.PlayerDataInfo.MyAccumRanks[G.PlayerDataInfo.SelectedEpisodeIndex] + (int)1,
+        topUserInfoItem.SetItemInfo(G.PlayerDataInfo.MyAccumRanks[G.PlayerDataInfo.SelectedEpisodeIndex] + 1,
             -1, G.LowUserData.ProfileUrl, G.LowUserData.Name, G.LowUserData.Records[G.PlayerDataInfo.SelectedEpisodeIndex])
             .SetRewardMode(true).SetRewardValue(
-                RankingBonus.GetRankBonus(G.PlayerDataInfo.MyAccumRanks[G.PlayerDataInfo.SelectedEpisodeIndex] + (int)1, G.WorldAccumRankUsersCount));
+                RankingBonus.GetRankBonus(G.PlayerDataInfo.MyAccumRanks[G.PlayerDataInfo.SelectedEpisodeIndex] + 1, G.WorldAccumRankUsersCount));
 
         myInfoItem.SetItemInfo(G.PlayerDataInfo.MyAccumRanks[G.PlayerDataInfo.SelectedEpisodeIndex],
             -1, G.PlayerDataInfo.ProfileUrl_Small, (string.IsNullOrEmpty(G.PlayerDataInfo.Name) ? G.PlayerDataInfo.LoginId : G.PlayerDataInfo.Name),

@@ -101,8 +101,7 @@ public class ResourceManager : MonoBehaviour
 	public T LoadData<T>(string dataName)
 	{
 		var text = LoadText(dataName + ".json");
-		T data = JsonConvert.DeserializeObject<T>(text, JsonHelper.JsonSerializerSettings);
-		return data;
+		return JsonConvert.DeserializeObject<T>(text, JsonHelper.JsonSerializerSettings);
 	}
 
 	public JsonReader LoadJsonReader(string dataName)
