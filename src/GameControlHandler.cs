@@ -199,7 +199,7 @@ public class GameControlHandler : GameControlListener
             // are taken, so the jump always lands on it.
             if (!previousObstacle.IsSafe())
             {
-                previousObstacle = _scene.Controller.Player.ReplacePreviousObstacle(19002);
+                previousObstacle = _scene.Controller.Player.ReplacePreviousObstacle((int)ObstacleIds.SafeSmall);
             }
 
             x = previousObstacle.ColumnIndex - _scene.Controller.Player.ColumnIndex;
@@ -220,7 +220,7 @@ public class GameControlHandler : GameControlListener
 
             if (!currentObstacle.IsSafe())
             {
-                currentObstacle = _scene.Controller.Player.ReplaceCurrentObstacle(19002);
+                currentObstacle = _scene.Controller.Player.ReplaceCurrentObstacle((int)ObstacleIds.SafeSmall);
             }
 
             x = currentObstacle.ColumnIndex - _scene.Controller.Player.ColumnIndex;
@@ -1017,7 +1017,7 @@ public class GameControlHandler : GameControlListener
                 UnityEngine.Debug.LogError("previous obstacle not found!!!!!!!!!!!!!!!!!!!!");
             }
 
-            _scene.Controller.Player.ReplaceCurrentObstacle(19002);
+            _scene.Controller.Player.ReplaceCurrentObstacle((int)ObstacleIds.SafeSmall);
         }
     }
 

@@ -243,7 +243,7 @@ public class GameController : MonoBehaviour
 		// happens on the replacement.
 		if (Player.CurrentObstacle != null)
 		{
-			Player.ReplaceCurrentObstacle(19002);
+			Player.ReplaceCurrentObstacle((int)ObstacleIds.SafeSmall);
 		}
 
 		// Once the revive finishes, a start-advantage run begins toward the current distance plus

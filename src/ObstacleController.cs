@@ -45,7 +45,7 @@ public class ObstacleController : GameControlObject
 
         // Starting at -1 makes the start obstacle land on row 0.
         _obstacleRowIndex = -1;
-        var obstacle = SpawnSequentialObstacle(19001, 0, 1);
+        var obstacle = SpawnSequentialObstacle((int)ObstacleIds.Start, 0, 1);
         obstacle.SetVisit(true);
 
 
@@ -157,7 +157,7 @@ public class ObstacleController : GameControlObject
 
         if ( fixedObstacleIds == null )
         {
-            SpawnSequentialObstacle(10002, 0, 1);
+            SpawnSequentialObstacle((int)ObstacleIds.DefaultSmall, 0, 1);
 
             _prevObstacleColumnIndexList.Add(0);
         }
@@ -311,9 +311,9 @@ public class ObstacleController : GameControlObject
         ObstacleBase spawnedObstacle;
         int spawndSubObstacleId = 0;
 
-        // In game mode 1, patterns 10007 and 10008 are not placed directly: a safe obstacle is
+        // In game mode 1, trap and lake patterns are not placed directly: a safe obstacle is
         // placed and the original id becomes the candidate sub obstacle.
-        if (G.GameSettings.GameMode == 1 && (nextObstaclePattern.ObstacleId == 10007 || nextObstaclePattern.ObstacleId == 10008))
+        if (G.GameSettings.GameMode == 1 && (nextObstaclePattern.ObstacleId == (int)ObstacleIds.Trap || nextObstaclePattern.ObstacleId == (int)ObstacleIds.Lake))
         {
             var prevNextObstaclePattern = nextObstaclePattern;
             var safeObstacleIds = _obstaclePatternHelper.GetSafeObstacleIds(distance);
@@ -321,8 +321,8 @@ public class ObstacleController : GameControlObject
 
             spawnedObstacle = SpawnSequentialObstacle(nextObstaclePattern.ObstacleId, nextObstacleColumnIndex, 1);
 
-            // The ids 10003 and 19003 are never given a sub obstacle.
-            if (spawnedObstacle.Id != 10003 && spawnedObstacle.Id != 19003)
+            // The big blocks are never given a sub obstacle.
+            if (spawnedObstacle.Id != (int)ObstacleIds.DefaultBig && spawnedObstacle.Id != (int)ObstacleIds.SafeBig)
             {
                 spawndSubObstacleId = prevNextObstaclePattern.ObstacleId;
             }
@@ -333,7 +333,7 @@ public class ObstacleController : GameControlObject
 
             if (nextObstaclePattern.SubPatterns != null)
             {
-                if (spawnedObstacle.Id != 10003 && spawnedObstacle.Id != 19003)
+                if (spawnedObstacle.Id != (int)ObstacleIds.DefaultBig && spawnedObstacle.Id != (int)ObstacleIds.SafeBig)
                 {
                     spawndSubObstacleId = _obstaclePatternHelper.GetSubObstcleId(nextObstaclePattern, distance);
                 }
@@ -342,8 +342,8 @@ public class ObstacleController : GameControlObject
 
         if (spawndSubObstacleId > 0)
         {
-            // Id 10008 is never placed as a sub obstacle because there is no free space around it.
-            if (spawndSubObstacleId != 10008)
+            // A lake is never placed as a sub obstacle because there is no free space around it.
+            if (spawndSubObstacleId != (int)ObstacleIds.Lake)
             {   // canon도 같이 출연할 수 있지만, 주변 공간이 확보되지 않기 때문에 강제로 참
                 int subObstacleColumnIndex;
 
@@ -429,7 +429,7 @@ public class ObstacleController : GameControlObject
             var o = _obstacles[found];
 
             //시작하자마자 불렀을 경우.
-            if (o.Id == 19001)
+            if (o.Id == (int)ObstacleIds.Start)
                 return o;
 
             DespawnObstacle(found);
@@ -498,28 +498,28 @@ public class ObstacleController : GameControlObject
         // Vertical position of the given row, one WallSpeed.y step per row below ObstacleStartY.
         var effectY = G.GameSettings.ObstacleStartY - G.GameSettings.WallSpeed.y * (rowIndex - 1);
 
-        // In column 0 the ids 10002 and 19002 become 10003 and 19003; in any other column the swap
+        // In column 0 the small blocks become their big ones; in any other column the swap
         // goes the other way.
         if (fixCenterObstacle)
         {
-            if (columnIndex == 0 && obstacleId == 10002)
+            if (columnIndex == 0 && obstacleId == (int)ObstacleIds.DefaultSmall)
             {
-                obstacleId = 10003;
+                obstacleId = (int)ObstacleIds.DefaultBig;
             }
 
-            if (columnIndex != 0 && obstacleId == 10003)
+            if (columnIndex != 0 && obstacleId == (int)ObstacleIds.DefaultBig)
             {
-                obstacleId = 10002;
+                obstacleId = (int)ObstacleIds.DefaultSmall;
             }
 
-            if ( columnIndex == 0 && obstacleId == 19002 )
+            if ( columnIndex == 0 && obstacleId == (int)ObstacleIds.SafeSmall )
             {
-                obstacleId = 19003;
+                obstacleId = (int)ObstacleIds.SafeBig;
             }
 
-            if ( columnIndex != 0 && obstacleId == 19003 )
+            if ( columnIndex != 0 && obstacleId == (int)ObstacleIds.SafeBig )
             {
-                obstacleId = 19002;
+                obstacleId = (int)ObstacleIds.SafeSmall;
             }
         }
 
@@ -540,7 +540,7 @@ public class ObstacleController : GameControlObject
             {
                 if (Controller.Player.Distance < 10000)
                 {
-                    if (obstacleId != 19001)
+                    if (obstacleId != (int)ObstacleIds.Start)
                     {
                         obstacle.AddBehaviour(new GuideObstacleBehaviour(new GuideObstacleBehaviourDesc()));
                     }
@@ -569,7 +569,7 @@ public class ObstacleController : GameControlObject
 
     public ObstacleBase GetStartObstacle()
     {
-        return _obstacles.FirstOrDefault(p => p.Id == 19001);
+        return _obstacles.FirstOrDefault(p => p.Id == (int)ObstacleIds.Start);
     }
 
     /// <summary>

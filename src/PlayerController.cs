@@ -235,11 +235,11 @@ public class PlayerController : GameControlObject
             // checked.
             yield return new WaitForFixedSeconds(0.1f);
 
-            // An unsafe landing spot, or obstacle 10004, is replaced with obstacle 19002 so the
+            // An unsafe landing spot, or a broken block, is replaced with a safe small block so the
             // revived player is not hurt straight away.
-            if (!Controller.Player.CurrentObstacle.IsSafe() || Controller.Player.CurrentObstacle.Id == 10004)
+            if (!Controller.Player.CurrentObstacle.IsSafe() || Controller.Player.CurrentObstacle.Id == (int)ObstacleIds.Broken)
             {
-                this.ReplaceCurrentObstacle(19002);
+                this.ReplaceCurrentObstacle((int)ObstacleIds.SafeSmall);
             }
 
             this.GameCharacter.gameObject.SetActive(true);
@@ -249,9 +249,9 @@ public class PlayerController : GameControlObject
         }
         else
         {
-            if (!Controller.Player.CurrentObstacle.IsSafe() || Controller.Player.CurrentObstacle.Id == 10004)
+            if (!Controller.Player.CurrentObstacle.IsSafe() || Controller.Player.CurrentObstacle.Id == (int)ObstacleIds.Broken)
             {
-                this.ReplaceCurrentObstacle(19002);
+                this.ReplaceCurrentObstacle((int)ObstacleIds.SafeSmall);
             }
 
             this.GameCharacter.gameObject.SetActive(true);
@@ -619,11 +619,11 @@ public class PlayerController : GameControlObject
 
         if (currentObstacle != null)
         {
-            // Resurrecting onto the previous obstacle always swaps it for obstacle 19002, so the
+            // Resurrecting onto the previous obstacle always swaps it for a safe small block, so the
             // revived player lands on that obstacle.
             if ((inputType & InputType.AutoPrevious) != 0)
             {
-                currentObstacle = this.ReplaceCurrentObstacle(19002);
+                currentObstacle = this.ReplaceCurrentObstacle((int)ObstacleIds.SafeSmall);
             }
 
             this.RowIndex = currentObstacle.RowIndex;
