@@ -272,7 +272,7 @@ public class AttendancePopup : PopupBase
 		{
 			if (CheckPercent(TreasureData.Table[26].CurrentSkillValue))
 			{
-				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, 8, 1)));
+				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, (int)ItemSubType.GachaTicket, 1)));
 			}
 		}
 
@@ -280,7 +280,7 @@ public class AttendancePopup : PopupBase
 		{
 			if (CheckPercent(TreasureData.Table[27].CurrentSkillValue))
 			{
-				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, 6, 1)));
+				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, (int)ItemSubType.ExpBooster2X30, 1)));
 			}
 		}
 
@@ -288,7 +288,7 @@ public class AttendancePopup : PopupBase
 		{
 			if (CheckPercent(TreasureData.Table[28].CurrentSkillValue))
 			{
-				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, 7, 1)));
+				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, (int)ItemSubType.ExpBooster2X60, 1)));
 			}
 		}
 
@@ -296,7 +296,7 @@ public class AttendancePopup : PopupBase
 		{
 			if (CheckPercent(TreasureData.Table[29].CurrentSkillValue))
 			{
-				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, 4, 1)));
+				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, (int)ItemSubType.GoldBooster2X30, 1)));
 			}
 		}
 
@@ -304,7 +304,7 @@ public class AttendancePopup : PopupBase
 		{
 			if (CheckPercent(TreasureData.Table[30].CurrentSkillValue))
 			{
-				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, 5, 1)));
+				yield return G.Net.StartCoroutine(SendAttendBonusItem(new Item(ItemType.InvenItem, (int)ItemSubType.GoldBooster2X60, 1)));
 			}
 		}
 	}

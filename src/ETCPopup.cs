@@ -94,8 +94,8 @@ public class ETCPopup : PopupBase
 	public override void OnClose()
 	{
 		FindObjectOfType<TopMenuScript>().SetMailNotiCount(G.PostList.Count);
-		StartCoroutine(AchievementData.AchivementSetValue((int)Net_ST.I.INVEN_GOLD, 3, null));
-		StartCoroutine(AchievementData.AchivementSetValue((int)Net_ST.I.INVEN_GEM, 4, null));
+		StartCoroutine(AchievementData.AchivementSetValue((int)Net_ST.I.INVEN_GOLD, (int)Achievement.AchivementId.HoldGold, null));
+		StartCoroutine(AchievementData.AchivementSetValue((int)Net_ST.I.INVEN_GEM, (int)Achievement.AchivementId.HoldJewel, null));
 		base.OnClose();
 	}
 }

@@ -58,7 +58,7 @@ public class FatherGiftPopup : PopupBase {
         var reply = new NetReply();
         // The reward is requested only after a successful view. On failure nothing else happens
         // and the popup stays open.
-        yield return G.Net.StartCoroutine(G.Net.ProcessAddItems(reply, new Item[] { new Item(ItemType.InvenItem, 5, 1) }, "동영상 보상", true));
+        yield return G.Net.StartCoroutine(G.Net.ProcessAddItems(reply, new Item[] { new Item(ItemType.InvenItem, (int)ItemSubType.GoldBooster2X60, 1) }, "동영상 보상", true));
         if(reply.IsSuccess) {
             yield return StartCoroutine(AchievementData.AchivementAddValue(1, 8, null));
             yield return StartCoroutine(AchievementData.AchivementAddValue(1, 9, null));

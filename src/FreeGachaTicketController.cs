@@ -7,7 +7,7 @@ public class FreeGachaTicketController : MonoBehaviour {
     [SerializeField] Text tickCountText;
 	
 	void Update () {
-        int count = NetExtension.GetInvenItemCount(Net_ST.I, 8);
+        int count = NetExtension.GetInvenItemCount(Net_ST.I, (int)ItemSubType.GachaTicket);
         orgGachaButton.gameObject.SetActive(count <= 0);
         ticketButton.gameObject.SetActive(count > 0);
         tickCountText.text = count.ToString();

@@ -53,8 +53,8 @@ public class GameAdvantageDialog : MonoBehaviour
         _closed = false;
         _isContinue = false;
 
-        // The item name always comes from inventory item 12.
-        ItemName.text = InvenItem.Table[12].Name;
+        // The item name always comes from the fast-start inventory item.
+        ItemName.text = InvenItem.Table[(int)ItemSubType.GameFastStart].Name;
         StartCoroutine(ProcessShow());
     }
 

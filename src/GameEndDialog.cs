@@ -45,7 +45,7 @@ public class GameEndDialog : MonoBehaviour
 		_currentTime = 0f;
 		_closed = false;
 		_isContinue = false;
-		ItemName.text = InvenItem.Table[13].Name;
+		ItemName.text = InvenItem.Table[(int)ItemSubType.GameContinue].Name;
 		StartCoroutine(ProcessShow());
 	}
 

@@ -429,7 +429,7 @@ public class GameEndSceneScript : MonoBehaviour
 		if (G.IsOfflineMode == false)
 		{
 			this.expBonusObj.gameObject.SetActive(true);
-			if (GetExpBonusTreasure().Count <= 0 && G.PlayerDataInfo.UsedItemEndDateTimes[1] <= ServerClock.Now)
+			if (GetExpBonusTreasure().Count <= 0 && G.PlayerDataInfo.UsedItemEndDateTimes[(int)UsedItemType.ExpBooster] <= ServerClock.Now)
 				this.expBonusObj.gameObject.SetActive(false);
 		}
 		this.expText.GetComponent<NumberTextChanger>().CountingNumber(0, calcExp, 1, null);
@@ -438,7 +438,7 @@ public class GameEndSceneScript : MonoBehaviour
 		if (G.IsOfflineMode == false)
 		{
 			this.goldBonusObj.gameObject.SetActive(true);
-			if (GetGoldBonusTreasure().Count <= 0 && G.PlayerDataInfo.UsedItemEndDateTimes[0] <= ServerClock.Now)
+			if (GetGoldBonusTreasure().Count <= 0 && G.PlayerDataInfo.UsedItemEndDateTimes[(int)UsedItemType.GoldBooster] <= ServerClock.Now)
 				this.goldBonusObj.gameObject.SetActive(false);
 		}
 		//골드계산후 적용
@@ -503,7 +503,7 @@ public class GameEndSceneScript : MonoBehaviour
 				        /100f);
 		}
 
-		if (G.PlayerDataInfo.UsedItemEndDateTimes[1] > ServerClock.Now)
+		if (G.PlayerDataInfo.UsedItemEndDateTimes[(int)UsedItemType.ExpBooster] > ServerClock.Now)
 			val *= 2;
 
 		return val;
@@ -535,7 +535,7 @@ public class GameEndSceneScript : MonoBehaviour
 				        /100f);
 		}
 
-		if (G.PlayerDataInfo.UsedItemEndDateTimes[0] > ServerClock.Now)
+		if (G.PlayerDataInfo.UsedItemEndDateTimes[(int)UsedItemType.GoldBooster] > ServerClock.Now)
 			val *= 2;
 
 		return val;

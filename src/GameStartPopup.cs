@@ -139,17 +139,17 @@ public class GameStartPopup : PopupBase
 
     private void SetItem(int itemId)
     {
-        int count = NetExtension.GetInvenItemCount(Net_ST.I, itemId + 11);
+        int count = NetExtension.GetInvenItemCount(Net_ST.I, itemId + (int)ItemSubType.GameBoosterStartIndex);
         this.boughtItemsList.GetChild(itemId).GetChild(3).GetChild(0).GetComponent<Text>().text = count.ToString();
     }
 
     private void SetDescription(int itemId)
     {
-        int id = itemId + 11;
+        int id = itemId + (int)ItemSubType.GameBoosterStartIndex;
 
         this.itemName.text = InvenItem.Table[id].Name;
         this.itemPriceText.text = InvenItem.Table[id].Price.ToString();
-        if(id == 12)
+        if(id == (int)ItemSubType.GameFastStart)
         {
             this.itemExplain.text = string.Format(InvenItem.Table[id].Explain, Character.Table[G.PlayerDataInfo.EquipedCharID].FastStartPoint);
         }
@@ -180,13 +180,13 @@ public class GameStartPopup : PopupBase
 
     private IEnumerator ProccessBuy(int itemId)
     {
-        int itemUid = itemId + 11;
+        int itemUid = itemId + (int)ItemSubType.GameBoosterStartIndex;
         NetReply reply = new NetReply();
         yield return StartCoroutine(G.Net.ProcessBuyInvenItem(reply, itemUid, 1));
         if (reply.IsSuccess)
         {
-            yield return StartCoroutine(AchievementData.AchivementSetValue((int)Net_ST.I.INVEN_GEM, 4, null));
-            yield return StartCoroutine(AchievementData.AchivementSetValue((int)Net_ST.I.INVEN_GOLD, 3, null));
+            yield return StartCoroutine(AchievementData.AchivementSetValue((int)Net_ST.I.INVEN_GEM, (int)Achievement.AchivementId.HoldJewel, null));
+            yield return StartCoroutine(AchievementData.AchivementSetValue((int)Net_ST.I.INVEN_GOLD, (int)Achievement.AchivementId.HoldGold, null));
             SetItem(itemId);
         }
         else

@@ -278,15 +278,14 @@ public class MainMenuSceneScript : SceneObject
                 yield return null;
             }
 
-            // The number arguments are achievement identifiers; each update finishes before the
-            // next starts.
-            yield return content.StartCoroutine(AchievementData.AchivementSetValue((int)G.PlayerDataInfo.Gold, 3, null));
-            yield return content.StartCoroutine(AchievementData.AchivementSetValue((int)G.PlayerDataInfo.Jewel, 4, null));
-            yield return content.StartCoroutine(AchievementData.AchivementSetValue(QuestManager.AllQuestClearCount(), 7, null));
-            yield return content.StartCoroutine(AchievementData.AchivementSetValue(Character.Table.Values.Count(x => (int)x.GetCharLevel() > 0), 11, null));
-            yield return content.StartCoroutine(AchievementData.AchivementSetValue(Character.Table.Values.Count(x => (int)x.GetCharLevel() >= 10), 12, null));
-            yield return content.StartCoroutine(AchievementData.AchivementSetValue(TreasureData.Table.Values.Count(x => (int)x.UserLevel >= 0), 13, null));
-            yield return content.StartCoroutine(AchievementData.AchivementSetValue(TreasureData.Table.Values.Count(x => (int)x.UserLevel >= 9), 15, null));
+            // Each update finishes before the next starts.
+            yield return content.StartCoroutine(AchievementData.AchivementSetValue((int)G.PlayerDataInfo.Gold, (int)Achievement.AchivementId.HoldGold, null));
+            yield return content.StartCoroutine(AchievementData.AchivementSetValue((int)G.PlayerDataInfo.Jewel, (int)Achievement.AchivementId.HoldJewel, null));
+            yield return content.StartCoroutine(AchievementData.AchivementSetValue(QuestManager.AllQuestClearCount(), (int)Achievement.AchivementId.CompleteQuest, null));
+            yield return content.StartCoroutine(AchievementData.AchivementSetValue(Character.Table.Values.Count(x => (int)x.GetCharLevel() > 0), (int)Achievement.AchivementId.UnlockAllCharacter, null));
+            yield return content.StartCoroutine(AchievementData.AchivementSetValue(Character.Table.Values.Count(x => (int)x.GetCharLevel() >= 10), (int)Achievement.AchivementId.UpgradeAllCharacter, null));
+            yield return content.StartCoroutine(AchievementData.AchivementSetValue(TreasureData.Table.Values.Count(x => (int)x.UserLevel >= 0), (int)Achievement.AchivementId.UnlockAllTreasure, null));
+            yield return content.StartCoroutine(AchievementData.AchivementSetValue(TreasureData.Table.Values.Count(x => (int)x.UserLevel >= 9), (int)Achievement.AchivementId.UpgradeAllTreasure, null));
 
             Debug.Log("Login:: MainScene Initialize Complete0: " + Time.realtimeSinceStartup);
         }

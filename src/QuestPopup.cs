@@ -137,7 +137,7 @@ public class QuestPopup : PopupBase
         reply.SendCompleteCallback = delegate (NetReply p)
         {
             SetQuestData();
-            G.Net.StartCoroutine(AchievementData.AchivementAddValue(1, 7, delegate (bool res) {
+            G.Net.StartCoroutine(AchievementData.AchivementAddValue(1, (int)Achievement.AchivementId.CompleteQuest, delegate (bool res) {
                 jewelAddResObj.StartAnimation(reward >= 25 ? 25 : reward % 25, 0.5f, 1.5f);
             }));
         };

@@ -510,9 +510,9 @@ public class TreasureScreenScript : MonoBehaviour
     // 보물뽑기 팝업 오픈
     public void OnGachaPopupOn(int idx)
     {
-        // Only Draw_1 can use the inventory item with id 8 as a ticket. With a ticket the price
-        // confirmation popup is skipped.
-        if(string.Compare(gachaItemNode[idx]["Id"].Value, "Draw_1") == 0 && NetExtension.GetInvenItemCount(Net_ST.I, 8) > 0)
+        // Only Draw_1 can use the gacha ticket. With a ticket the price confirmation popup is
+        // skipped.
+        if(string.Compare(gachaItemNode[idx]["Id"].Value, "Draw_1") == 0 && NetExtension.GetInvenItemCount(Net_ST.I, (int)ItemSubType.GachaTicket) > 0)
         {
             OpenGacha_CallbackFunc(true, idx);
         }
@@ -533,7 +533,7 @@ public class TreasureScreenScript : MonoBehaviour
         if(result)
         {
             // The shop prompt appears only when there is no ticket and not enough jewels.
-            if(NetExtension.GetInvenItemCount(Net_ST.I, 8) <= 0 && (int)G.PlayerDataInfo.Jewel < gachaItemNode[idx]["Price"].AsInt)
+            if(NetExtension.GetInvenItemCount(Net_ST.I, (int)ItemSubType.GachaTicket) <= 0 && (int)G.PlayerDataInfo.Jewel < gachaItemNode[idx]["Price"].AsInt)
             {
                 G.ActivePopupManager.OpenPopup(PopupListEnum.Popup_IsOpenedNewSomething).GetComponent<NewSomethingPopup>().InitSomethingPopup(
                     GameStringManager.GetString(GameStringEnum.str_NotEnoughJewel_AskGotoShop), (bool res) =>
@@ -580,7 +580,7 @@ public class TreasureScreenScript : MonoBehaviour
                 IgawHelper.SetInAppActivityBuyGacha(gachaItemNode[idx]);
 
                 // 보물뽑기 1회용 티켓이 있으면?
-                if(string.Compare(gachaItemNode[idx]["Id"].Value, "Draw_1") == 0 && NetExtension.GetInvenItemCount(Net_ST.I, 8) > 0)
+                if(string.Compare(gachaItemNode[idx]["Id"].Value, "Draw_1") == 0 && NetExtension.GetInvenItemCount(Net_ST.I, (int)ItemSubType.GachaTicket) > 0)
                     G.Net.StartCoroutine(G.Net.ProcessBuyGacha_Ticket(reply, gachaItemNode[idx]["Product"].AsInt));
                 else
                     G.Net.StartCoroutine(G.Net.ProcessBuyGacha(reply, gachaItemNode[idx]["Price"].AsInt, gachaItemNode[idx]["Product"].AsInt));
