@@ -120,10 +120,6 @@ public class GameAdvantageDialog : MonoBehaviour
 
     public void OnExitButtonClick()
     {
-        if (_closed)
-        {
-            return;
-        }
         _argument.CloseType = CloseType.Exit;
         Close();
     }

@@ -102,10 +102,6 @@ public class GameEndDialog : MonoBehaviour
 
 	public void OnExitButtonClick()
 	{
-		if (_closed)
-		{
-			return;
-		}
 		_argument.CloseType = CloseType.Exit;
 		Close();
 	}
