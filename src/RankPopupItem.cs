@@ -107,7 +107,7 @@ public class RankPopupItem : MonoBehaviour
         yield return downloader;
 
         Texture2D texture = downloader.error == null ? downloader.texture : null;
-        if (downloader.error != null || texture == null)
+        if (texture == null)
         {
             Debug.LogError(gameObject.name + " : LoadingPicture WWW ERROR :: " + downloader.error);
             yield break;

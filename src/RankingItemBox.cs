@@ -72,7 +72,7 @@ public class RankingItemBox : MonoBehaviour {
 		yield return downloader;
 		
 		Texture2D tex = (downloader.error == null) ? downloader.texture : null;
-		if (downloader.error != null || tex == null)
+		if (tex == null)
 		{
 			Debug.LogError (gameObject.name + " : LoadingPicture WWW ERROR :: " + downloader.error);
 		}

@@ -163,7 +163,7 @@ public class TopMenuScript : MonoBehaviour
         yield return downloader;
 
         Texture2D texture = downloader.error == null ? downloader.texture : null;
-        if (downloader.error != null || texture == null)
+        if (texture == null)
         {
             Debug.LogError(gameObject.name + " : LoadingPicture WWW ERROR :: " + downloader.error);
             FBProfileImgLoad = false;

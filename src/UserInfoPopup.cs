@@ -116,7 +116,7 @@ public class UserInfoPopup : PopupBase
         yield return downloader;
 
         Texture2D texture = downloader.error == null ? downloader.texture : null;
-        if (downloader.error != null || texture == null)
+        if (texture == null)
         {
             Debug.LogError(gameObject.name + " : LoadingPicture WWW ERROR :: " + downloader.error);
             yield break;
