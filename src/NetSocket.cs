@@ -95,8 +95,8 @@ public class NetSocket : MonoBehaviour
     void Update()
     {
         // A socket that is missing or no longer connected forces DISCONNECT, which starts the
-        // retry timer below.
-        if (Sock == null || Sock.Connected == false)
+        // retry timer below; a connect still pending keeps CONNECTING.
+        if ((Sock == null || Sock.Connected == false) && STATE != SOCKET_STATE.CONNECTING)
             STATE = SOCKET_STATE.DISCONNECT;
 
         if (STATE == SOCKET_STATE.DISCONNECT)
@@ -235,7 +235,7 @@ public class NetSocket : MonoBehaviour
         string recvMessage = Encoding.UTF8.GetString(m_MergeBuff.ToArray());
         if (recvMessage.IndexOf('\0') != -1)
         {
-            foreach (string taskMessage in recvMessage.TrimEnd('\0').Split('\0'))
+            foreach (string taskMessage in recvMessage.Substring(0, recvMessage.LastIndexOf('\0')).Split('\0'))
             {
                 if (taskMessage.Length == 0) continue;
                 Parseing(taskMessage);
