@@ -45,9 +45,8 @@ public class ItemController : GameControlObject {
             _itemDataMap.Add(gameItemData.Id, gameItemData);
         }
 
-        // These bonuses run before the loop below fills _itemTemplateMap. They therefore only
-        // change templates already in the map, and on the first initialize that map is still
-        // empty.
+        // These bonuses change the item data before the loop below hands it to the templates, so
+        // the first spawn distances already use them.
         SetTreasureBonus(GameItem.Type.RandomBox, TreasureType.RandomBoxSpawnBonusRate);
         SetTreasureBonus(GameItem.Type.BigGold, TreasureType.BigGoldSpawnBonusRate);
 
@@ -128,7 +127,7 @@ public class ItemController : GameControlObject {
     private void SetTreasureBonus(GameItem.Type itemType, TreasureType treasureType)
     {
         var bonus = G.GameStartInfo.GetTreasureValue(treasureType);
-        // A zero bonus leaves the template data untouched.
+        // A zero bonus leaves the item data untouched.
         if (Math.Abs(bonus) < float.Epsilon)
         {
             return;
@@ -137,24 +136,24 @@ public class ItemController : GameControlObject {
         if (itemType == GameItem.Type.RandomBox)
         {
             // Bonus RandomBox Spawn Percent
-            foreach (var keyValuePair in _itemTemplateMap)
+            foreach (var keyValuePair in _itemDataMap)
             {
-                if (keyValuePair.Value.Data.ItemType == itemType)
+                if (keyValuePair.Value.ItemType == itemType)
                 {
                     // The RandomBox bonus is a percentage cut to ShowDistanceMax, which shortens
                     // the gap between boxes. Example: a 20 bonus turns a max of 50 into (int)(0.8
                     // * 50) = 40. Other item types instead add bonus/100 to ShowRate.
-                    keyValuePair.Value.Data.ShowDistanceMax = (int)((1f - bonus * 0.01f) * keyValuePair.Value.Data.ShowDistanceMax);
+                    keyValuePair.Value.ShowDistanceMax = (int)((1f - bonus * 0.01f) * keyValuePair.Value.ShowDistanceMax);
                 }
             }
         }
         else
         {
-            foreach (var keyValuePair in _itemTemplateMap)
+            foreach (var keyValuePair in _itemDataMap)
             {
-                if (keyValuePair.Value.Data.ItemType == itemType)
+                if (keyValuePair.Value.ItemType == itemType)
                 {
-                    keyValuePair.Value.Data.ShowRate += bonus * 0.01f;
+                    keyValuePair.Value.ShowRate += bonus * 0.01f;
                 }
             }
         }

@@ -219,16 +219,19 @@ public class SettingsTests
         _game.Tap("MapIdText ten");
         Assert.Equal("10001", test.MapIdText.text);
         foreach (var line in new[] { "MapIdText 10002", "OnGameModeChange 1", "CharacterDropdown 2", "CharacerLevelDropdown 1",
-            "TreasureDropdowns 0 5", "TresureLevelDropdowns 0 2", "QuestDropdown 1", "QuestStartCountText 7" })
+            "TreasureDropdowns 0 5", "TresureLevelDropdowns 0 2", "TreasureDropdowns 1 10", "TresureLevelDropdowns 1 2", "QuestDropdown 1", "QuestStartCountText 7" })
             _game.Tap(line);
         _game.Tap("OnStartButtonClick");
         _game.RunUntil(() => G.ActiveSceneObject is GameScene scene && scene.Controller.IsInitialized && scene.Controller.IsPlayingGame);
 
         var start = G.GameStartInfo;
         Assert.Equal("1 1 1 3 2", string.Join(" ", start.EpisodeIndex, start.GameMode, G.GameSettings.GameMode, start.CharacterId, start.CharacterLevel));
-        Assert.Equal("5:2", string.Join(" ", start.Treasures.Select(t => t.Id + ":" + t.Level)));
+        Assert.Equal("5:2 10:2", string.Join(" ", start.Treasures.Select(t => t.Id + ":" + t.Level)));
         Assert.Equal(7, start.Quest.Count);
         Assert.Equal(Character.Table[3].GetMaxHp(2), (int)((GameScene)G.ActiveSceneObject).Controller.Player.MaxHp);
+        // Treasure 10 at level 2 (random boxes 6% more often) cuts the 35 rows between boxes to 32.
+        var items = GameSession.Field<System.Collections.Generic.Dictionary<string, GameItem>>(((GameScene)G.ActiveSceneObject).Controller.Item, "_itemTemplateMap");
+        Assert.Equal(32, items["RandomBox"].Data.ShowDistanceMax);
 
         _game.LeaveRunToTheMainMenu();
     }
