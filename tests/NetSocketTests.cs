@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -38,14 +37,6 @@ public class NetSocketTests
         Object.DestroyImmediate(socket.gameObject);
     }
 
-    static bool WaitFor(System.Func<bool> condition)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!condition() && clock.ElapsedMilliseconds < 5000)
-            Thread.Sleep(10);
-        return condition();
-    }
-
     [Fact]
     public void MessagesSplitAcrossReadsArriveOnceAndWhole()
     {
@@ -61,10 +52,9 @@ public class NetSocketTests
                 string[] Received() { lock (messages) return messages.ToArray(); }
                 // Two messages and the start of a third in one read, the rest of the third in the next.
                 server.GetStream().Write(Encoding.UTF8.GetBytes("CHUNK|1234\0ALERT|one\0ALERT|tw"));
-                Assert.True(WaitFor(() => Received().Length >= 2));
-                Thread.Sleep(200);
+                _game.RunUntil(() => Received().Length >= 2);
                 server.GetStream().Write(Encoding.UTF8.GetBytes("o\0"));
-                Assert.True(WaitFor(() => Received().Contains("ALERT|two")));
+                _game.RunUntil(() => Received().Contains("ALERT|two"));
                 Assert.Equal(new[] { "CHUNK|1234", "ALERT|one", "ALERT|two" }, Received());
             }
         }
